@@ -1,0 +1,177 @@
+using Android.Content;
+using Android.Views;
+using Android.Widget;
+using WFAndroidMobile.Activities;
+using WFAndroidMobile.Helpers;
+using System;
+using System.Collections.ObjectModel;
+using Android.App;
+using WFCoreLib.DataModels.Workflow;
+
+namespace WFAndroidMobile.Adapters
+{
+   /// <summary>
+   /// Two-level list for starting a new transaction: one group per process
+   /// (brivoNorNewTransactionType), one child row per role name in its ListOfRoles.
+   /// </summary>
+   public class TransactionProcessExpAdapter : BaseExpandableListAdapter
+    {
+        Context _context;
+        ObservableCollection<brivoNorNewTransactionType> _values;
+
+        public TransactionProcessExpAdapter(Context context, ObservableCollection<brivoNorNewTransactionType> values)
+        {
+            _context = context;
+
+            _values = values;
+        }
+
+        public override bool IsChildSelectable(int groupPosition, int childPosition)
+        {
+            return false;
+        }
+
+        public override bool HasStableIds
+        {
+            get { return false; }
+        }
+
+        public override Java.Lang.Object GetChild(int groupPosition, int childPosition)
+        {
+            // Falls back to an empty string when the indexes do not resolve, after the shared
+            // error dialog 999 has been requested.
+            string child = "";
+
+            try
+            {
+                 child = _values[groupPosition].ListOfRoles[childPosition].ToString();
+            }
+            catch (Exception ex)
+            {
+                GlobalHelper.HideProgressDialog();
+                GlobalHelper._lastErrorMessage = ex.Message;
+                if (ex.InnerException != null) GlobalHelper._lastErrorMessage = GlobalHelper._lastErrorMessage + " InnerEx: " + ex.InnerException.Message;
+                ((Activity)_context).ShowDialog(999);
+            }
+
+            return child;
+        }
+
+        public override long GetChildId(int groupPosition, int childPosition)
+        {
+            return (long)childPosition;
+        }
+
+        public override int GetChildrenCount(int groupPosition)
+        {
+            // Stays -1 only if the lookup throws; the error dialog is then requested before the
+            // count is returned.
+            int result = -1;
+
+            try
+            {
+                result = _values[groupPosition].ListOfRoles.Count;
+            }
+            catch (Exception ex)
+            {
+                GlobalHelper.HideProgressDialog();
+                GlobalHelper._lastErrorMessage = ex.Message;
+                if (ex.InnerException != null) GlobalHelper._lastErrorMessage = GlobalHelper._lastErrorMessage + " InnerEx: " + ex.InnerException.Message;
+                ((Activity)_context).ShowDialog(999);
+            }
+
+            return result;
+        }
+
+        public override Java.Lang.Object GetGroup(int groupPosition)
+        {
+            return (Java.Lang.Object) _values[groupPosition].ProcessName.ToString();
+        }
+
+
+
+        /// <summary>
+        /// Every group reports id 0 and HasStableIds is false, so ids cannot tell groups apart.
+        /// </summary>
+        public override long GetGroupId(int groupPosition)
+        {
+            return (long)0;
+        }
+
+        public override int GroupCount
+        {
+            get
+            {
+                return _values.Count;
+            }
+        }
+
+        public override View GetChildView(int groupPosition, int childPosition, bool isLastChild, View convertView, ViewGroup parent)
+        {
+            View View = null;
+
+            try
+            {
+                if ((convertView != null) ) View = convertView;
+                else View = ((LayoutInflater)_context.GetSystemService(Context.LayoutInflaterService)).Inflate(Resource.Layout.listviewrolechildrow, parent, false);
+
+                TextView textView = (TextView)View.FindViewById(Resource.Id.userlist_child_txt);
+                textView.Text = _values[groupPosition].ListOfRoles[childPosition];
+
+
+                Button btnInboxArrow = (Button)View.FindViewById(Resource.Id.btnRoleArrow);
+                // The click handler is attached only when the row is first inflated; a recycled
+                // row keeps its first handler, which captured the group and child positions of
+                // that first binding.
+                if ((convertView == null))
+                {
+                    btnInboxArrow.Click += (obj, args) =>
+                    {
+                       // Exact type comparison, not "is", so a subclass of either activity gets no
+                       // handler action; only these two hosts are routed to ShowNewTrx.
+                       if (_context.GetType() == typeof(TransactionNewSelectActivity)) ((TransactionNewSelectActivity)_context).ShowNewTrx(_values[groupPosition], childPosition);
+                       else if (_context.GetType() == typeof(MainActivity)) ((MainActivity)_context).ShowNewTrx(_values[groupPosition], childPosition);
+                   };
+                }
+            }
+            catch (Exception ex)
+            {
+                GlobalHelper.HideProgressDialog();
+                GlobalHelper._lastErrorMessage = ex.Message;
+                if (ex.InnerException != null) GlobalHelper._lastErrorMessage = GlobalHelper._lastErrorMessage + " InnerEx: " + ex.InnerException.Message;
+                ((Activity)_context).ShowDialog(999);
+            }
+
+            // Stays null if inflation itself threw.
+            return View;
+        }
+
+        public override View GetGroupView(int groupPosition, bool isExpanded, View convertView, ViewGroup parent)
+        {
+            View View = null;
+
+            try
+            {
+                // Reuses the recycled row when given; otherwise inflates without attaching, since
+                // the list view adds it to the parent.
+                if ((convertView != null) ) View = convertView;
+                else View = ((LayoutInflater)_context.GetSystemService(Context.LayoutInflaterService)).Inflate(Resource.Layout.listviewrolegroup, parent, false);
+
+                TextView textView = (TextView)View.FindViewById(Resource.Id.userlist_row_header_txt);
+
+                brivoNorNewTransactionType groupInbox = _values[groupPosition];
+                textView.Text = groupInbox.ProcessName;
+
+            }
+            catch (Exception ex)
+            {
+                GlobalHelper.HideProgressDialog();
+                GlobalHelper._lastErrorMessage = ex.Message;
+                if (ex.InnerException != null) GlobalHelper._lastErrorMessage = GlobalHelper._lastErrorMessage + " InnerEx: " + ex.InnerException.Message;
+                ((Activity)_context).ShowDialog(999);
+            }
+
+            return View;
+        }
+    }
+}

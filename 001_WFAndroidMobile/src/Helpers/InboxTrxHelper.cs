@@ -1,0 +1,201 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Android.Content;
+using WFAndroidMobile.Activities;
+using WFCoreLib;
+using WFCoreLib.DataModels.Generic;
+
+namespace WFAndroidMobile.Helpers
+{
+    public static class InboxTrxHelper
+    {
+        /// <summary>
+        /// This is async void, so the caller cannot await it or catch its errors. Failures inside
+        /// the try end in dialog 999. The context must be a DocumentActivity, or this cast throws
+        /// before the try.
+        /// </summary>
+        public static async void RouteTheInboxDocument(Context context, int ActionID, int RoutingDialogID)
+        {
+            GlobalHelper.ShowProgressDialog((DocumentActivity)context);
+            // Cleared first so that dialog 999 shows only this call's error.
+            GlobalHelper._lastErrorMessage = "";
+
+            try
+            {
+                // Create needed variables
+                var currentUser = WorkflowBase.CurrentUserCredentials;
+
+                // Create the Transaction
+                brivoNorTransactionNew currentTransaction = new brivoNorTransactionNew();
+                currentTransaction.RoutingData = WorkflowBase.ViewModel_WFTransaction.Transaction.RoutingData;
+                currentTransaction.RoutingData.Comments = GlobalHelper._currentComments;
+                currentTransaction.Form = WorkflowBase.ViewModel_WFTransaction.Transaction.Form;
+                currentTransaction.AttachmentList = WorkflowBase.ViewModel_WFTransaction.Transaction.AttachmentList;
+                List<RoutingAction> actions = WorkflowBase.ViewModel_WFTransaction.Transaction.ActivityActions.ToList();
+                currentTransaction.SaveAction = ActionID;
+
+                // Validate the comments/attachments/signature
+                if (actions != null)
+                {
+                    // Validate comments
+                    if (string.IsNullOrEmpty(currentTransaction.RoutingData.Comments))
+                    {
+                        // Only the first matching rule throws. A Comments action requires comments
+                        // for every ActionID; the others apply only to their own ActionID, for
+                        // example ApprovalComments with ActionID 1.
+                        if (actions.Contains(RoutingAction.Comments))
+                        {
+                            throw new Exception("Comments must be supplied.");
+                        }
+                        else if (actions.Contains(RoutingAction.AdHoc) && ActionID == 5)
+                        {
+                            throw new Exception("Comments must be supplied on adhoc.");
+                        }
+                        else if (actions.Contains(RoutingAction.ApprovalComments) && ActionID == 1)
+                        {
+                            throw new Exception("Comments must be supplied on approval.");
+                        }
+                        else if (actions.Contains(RoutingAction.ReplyToAdHoc) && ActionID == 12)
+                        {
+                            throw new Exception("Comments must be supplied on replying from adhoc.");
+                        }
+                        else if (actions.Contains(RoutingAction.Resubmit) && ActionID == 10)
+                        {
+                            throw new Exception("Comments must be supplied on resubmit.");
+                        }
+                        else if (actions.Contains(RoutingAction.ResubmitToPrevious) && ActionID == 11)
+                        {
+                            throw new Exception("Comments must be supplied on resubmitting to previous position.");
+                        }
+                        else if (actions.Contains(RoutingAction.ReturnToOriginator) && ActionID == 6)
+                        {
+                            throw new Exception("Comments must be supplied on return to originator.");
+                        }
+                        else if (actions.Contains(RoutingAction.SentBack) && ActionID == 2)
+                        {
+                            throw new Exception("Comments must be supplied on sending back.");
+                        }
+                    }
+
+                    // Validate attachments
+                    if (actions.Contains(RoutingAction.Attach))
+                    {
+                        // For ActionIDs 1 and 7, a null attachment list is replaced with an empty
+                        // one. No attachment is actually required.
+                        if (ActionID == 1 || ActionID == 7)
+                        {// Approved / Completed
+                            if (currentTransaction.AttachmentList == null)
+                            {
+                                currentTransaction.AttachmentList = new System.Collections.ObjectModel.ObservableCollection<brivoNorAttachmentList>();
+                            }
+                        }
+                    }
+
+                    // Validate signature
+                    if (actions.Contains(RoutingAction.Signature))
+                    {
+                        // ActionID 0 is the only action exempt from the signature requirement.
+                        if (ActionID != 0)
+                        {
+                            if (GlobalHelper._hasSignature != true)
+                            {
+                                throw new Exception("Signature must be supplied.");
+                            }
+                        }
+                    }
+                }
+
+                // Build up the routing attributes
+                currentTransaction.AttachmentList = new System.Collections.ObjectModel.ObservableCollection<brivoNorAttachmentList>();
+                // The list is set to empty, then replaced by the loaded list when one exists, so
+                // it is never null when sent.
+                if (WorkflowBase.ViewModel_WFTransaction.Transaction.AttachmentList != null)
+                {
+                    currentTransaction.AttachmentList = WorkflowBase.ViewModel_WFTransaction.Transaction.AttachmentList;
+                }
+
+                // Setup routing and send the transaction
+                var routingResult = await WorkflowBase.ViewModel_WFTransactionNew.PutTransaction(currentUser, currentTransaction, GlobalHelper._currentRoutingID.ToString());
+                // A null result and an empty FormattedDocNo both end in the catch. In the second
+                // case the server's Message becomes the error text.
+                if (routingResult == null)
+                {
+                    throw new Exception("Transaction could not be routed.");
+                }
+                // Check if there was an error
+                if (string.IsNullOrEmpty(routingResult.FormattedDocNo))
+                {// Error occured
+                    throw new Exception(routingResult.Message);
+                }
+
+                // Success, set message for the user
+                // Check routing type
+                if (ActionID == 3 || ActionID == 9)
+                {// Discarded
+                    GlobalHelper._currentRoutingStatus = "The transaction " + routingResult.FormattedDocNo + " was discarded.";
+                }
+                else if (ActionID == 4)
+                {// Saved
+                    GlobalHelper._currentRoutingStatus = "The transaction " + routingResult.FormattedDocNo + " was saved.";
+                }
+                else if (ActionID == 8)
+                {// Completed
+                    GlobalHelper._currentRoutingStatus = "The transaction " + routingResult.FormattedDocNo + " was routed to the end of the process.";
+                }
+                else
+                {// Routed
+                    // Example: users A and B with no adhoc user give "routed to A, B, ", which the
+                    // trim turns into "routed to A, B.". With nobody at all the result is "was
+                    // routed to.".
+                    GlobalHelper._currentRoutingStatus = "The transaction " + routingResult.FormattedDocNo + " was routed to ";
+                    // Add users
+                    foreach (List<string> aUserList in routingResult.RolesUsers.Values)
+                    {
+                        foreach (string aUser in aUserList)
+                        {
+                            GlobalHelper._currentRoutingStatus = GlobalHelper._currentRoutingStatus + aUser + ", ";
+                        }
+                    }
+                    // Add adhoc user
+                    if (!string.IsNullOrEmpty(routingResult.AdhocUser))
+                    {
+                        GlobalHelper._currentRoutingStatus = GlobalHelper._currentRoutingStatus + routingResult.AdhocUser;
+                    }
+                    // Build the string
+                    GlobalHelper._currentRoutingStatus = GlobalHelper._currentRoutingStatus.Trim(", ".ToCharArray()) + ".";
+                }
+
+                // Refresh the inbox
+                try
+                {
+                    // A failed inbox refresh is ignored, so a routed document is still reported as
+                    // a success.
+                    await WorkflowBase.ViewModel_WFDocumentHeaders.LoadData(currentUser, GlobalHelper._currentProcessID.ToString());
+                }
+                catch (Exception)
+                {
+                }
+
+                // Hide the progress dialog and show the dialog
+                GlobalHelper.HideProgressDialog();
+                ((DocumentActivity)context).ShowDialog(RoutingDialogID);
+            }
+            catch (Exception EX)
+            {
+                // The progress dialog is hidden on every failure path before the error dialog
+                // opens.
+                GlobalHelper.HideProgressDialog();
+
+                // Show error
+                GlobalHelper._lastErrorMessage = EX.Message;
+                if (EX.InnerException != null)
+                {
+                    // Only the first inner exception is appended. Deeper nesting is not included.
+                    GlobalHelper._lastErrorMessage = GlobalHelper._lastErrorMessage + " InnerEx: " + EX.InnerException.Message;
+                }
+                ((DocumentActivity)context).ShowDialog(999);
+            }
+        }
+    }
+}

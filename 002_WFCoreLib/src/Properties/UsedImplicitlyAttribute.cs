@@ -1,0 +1,53 @@
+using System;
+
+namespace WFCoreLib.Properties
+{
+  /// <summary>
+  /// Marks a symbol as used implicitly, so that usage inspections
+  /// do not report it as unused
+  /// </summary>
+  [AttributeUsage(AttributeTargets.All)]
+  public sealed class UsedImplicitlyAttribute : Attribute
+  {
+    /// <summary>
+    /// Marked with itself so that its own constructors are not reported as unused.
+    /// </summary>
+    [UsedImplicitly]
+    public UsedImplicitlyAttribute()
+      : this(ImplicitUseKindFlags.Default, ImplicitUseTargetFlags.Default)
+    {
+    }
+    /// <summary>
+    /// The other constructors all chain here, and any flags argument they leave out is passed as
+    /// Default.
+    /// </summary>
+    [UsedImplicitly]
+    public UsedImplicitlyAttribute(ImplicitUseKindFlags useKindFlags, ImplicitUseTargetFlags targetFlags)
+    {
+      UseKindFlags = useKindFlags;
+      TargetFlags = targetFlags;
+    }
+    [UsedImplicitly]
+    public UsedImplicitlyAttribute(ImplicitUseKindFlags useKindFlags)
+      : this(useKindFlags, ImplicitUseTargetFlags.Default)
+    {
+    }
+    [UsedImplicitly]
+    public UsedImplicitlyAttribute(ImplicitUseTargetFlags targetFlags)
+      : this(ImplicitUseKindFlags.Default, targetFlags)
+    {
+    }
+    /// <summary>
+    /// Is Default when built with the parameterless constructor or the one taking only target
+    /// flags.
+    /// </summary>
+    [UsedImplicitly]
+    public ImplicitUseKindFlags UseKindFlags { get; private set; }
+
+    /// <summary>
+    /// Gets value indicating what is meant to be used
+    /// </summary>
+    [UsedImplicitly]
+    public ImplicitUseTargetFlags TargetFlags { get; private set; }
+  }
+}
