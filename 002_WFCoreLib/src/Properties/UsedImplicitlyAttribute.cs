@@ -50,4 +50,36 @@ namespace WFCoreLib.Properties
     [UsedImplicitly]
     public ImplicitUseTargetFlags TargetFlags { get; private set; }
   }
+
+  /// <summary>
+  /// Marks an attribute whose targets are used implicitly, so usage inspections do not report
+  /// them as unused
+  /// </summary>
+  [AttributeUsage(AttributeTargets.Class | AttributeTargets.GenericParameter)]
+  public sealed class MeansImplicitUseAttribute : Attribute
+  {
+    [UsedImplicitly]
+    public MeansImplicitUseAttribute()
+      : this(ImplicitUseKindFlags.Default, ImplicitUseTargetFlags.Default)
+    {
+    }
+    [UsedImplicitly]
+    public MeansImplicitUseAttribute(ImplicitUseKindFlags useKindFlags, ImplicitUseTargetFlags targetFlags)
+    {
+      UseKindFlags = useKindFlags;
+      TargetFlags = targetFlags;
+    }
+    [UsedImplicitly]
+    public ImplicitUseKindFlags UseKindFlags { get; private set; }
+    [UsedImplicitly]
+    public ImplicitUseTargetFlags TargetFlags { get; private set; }
+  }
+
+  /// <summary>
+  /// Marks a parameter, field or return value that is never null
+  /// </summary>
+  [AttributeUsage(AttributeTargets.Method | AttributeTargets.Parameter | AttributeTargets.Property | AttributeTargets.Field | AttributeTargets.Delegate)]
+  public sealed class NotNullAttribute : Attribute
+  {
+  }
 }

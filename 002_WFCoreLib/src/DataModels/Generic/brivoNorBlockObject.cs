@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using WFCoreLib.DataModels.Generic;
-using WFCoreLib.Objects;
 
 namespace WFCoreLib.DataModels.Generic
 {

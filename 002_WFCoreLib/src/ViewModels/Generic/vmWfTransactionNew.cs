@@ -85,7 +85,7 @@ namespace WFCoreLib.ViewModels.Generic
         {
             if (DocumentUpdate.AttachmentList != null)
             {
-                foreach (var item in DocumentUpdate.AttachmentList.Where(item => item.ObjectState != ObjectState.Unchanged || item.ObjectState != ObjectState.Deleted))
+                foreach (var item in DocumentUpdate.AttachmentList.Where(item => item.ObjectState != (int)brivoNorObjectStates.Unchanged || item.ObjectState != (int)brivoNorObjectStates.Delete))
                 {
                     item.Attachment = null;
                 }
@@ -163,7 +163,7 @@ namespace WFCoreLib.ViewModels.Generic
 
                 // Attachments that are neither Unchanged nor New have their content removed before
                 // serializing. This changes the caller's objects.
-                foreach (var item in transaction.AttachmentList.Where(item => item.ObjectState != ObjectState.Unchanged && item.ObjectState != ObjectState.New))
+                foreach (var item in transaction.AttachmentList.Where(item => item.ObjectState != (int)brivoNorObjectStates.Unchanged && item.ObjectState != (int)brivoNorObjectStates.Create))
                 {
                     item.Attachment = null;
                 }
