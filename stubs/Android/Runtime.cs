@@ -145,13 +145,11 @@ namespace AndroidStandIn
         public static string DataDir { get; private set; }
         public static bool Tablet { get; private set; }
         public static Assembly App { get; private set; }
-        public static bool Closed => Activities.Count == 0 && _started;
         public static PendingPick Pick;
         internal static readonly List<Activity> Activities = new List<Activity>();
         internal static readonly List<string> Notices = new List<string>();
         internal static Application Application;
         internal static string ExternalStorage => Path.Combine(DataDir, "sdcard");
-        static bool _started;
         static HashSet<string> _granted;
 
         public static Activity Top => Activities.Count == 0 ? null : Activities[Activities.Count - 1];
@@ -173,7 +171,6 @@ namespace AndroidStandIn
             Res.Load(app);
             Application = new Application();
             var launcher = app.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
-            _started = true;
             Launch(new Intent(Application, launcher), null, -1, null);
         }
 

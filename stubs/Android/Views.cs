@@ -88,6 +88,8 @@ namespace Android.Views
             if (Enabled) Click?.Invoke(this, EventArgs.Empty);
         }
 
+        internal bool HasClick => Click != null;
+
         internal void SetFocus(bool hasFocus) => FocusChange?.Invoke(this, new FocusChangeEventArgs(hasFocus));
 
         /// <summary>The layout pass of a list or pager (see Platform.RequestLayout).</summary>

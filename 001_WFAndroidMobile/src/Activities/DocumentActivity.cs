@@ -6,7 +6,7 @@ using Android.Widget;
 using WFAndroidMobile.Fragments;
 using WFAndroidMobile.Helpers;
 using System.Linq;
-using WFCoreLib.WorkflowBase;
+using static WFCoreLib.WorkflowBase;
 using System.Collections.Generic;
 using System;
 using WFCoreLib.DataModels.Generic;

@@ -6,7 +6,7 @@ using WFAndroidMobile.Fragments;
 using WFAndroidMobile.Helpers;
 using System;
 using Android.Content;
-using WFCoreLib.WorkflowBase;
+using static WFCoreLib.WorkflowBase;
 using WFCoreLib.DataModels.Workflow;
 using AndroidX.Fragment.App;
 

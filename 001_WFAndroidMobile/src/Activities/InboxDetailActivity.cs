@@ -14,7 +14,8 @@ using WFAndroidMobile.Helpers;
 using WFAndroidMobile.PreferenceClasses;
 using WFCoreLib.DataModels.Generic;
 using WFCoreLib.DataModels.Workflow;
-using WFCoreLib.WorkflowBase;
+using static WFCoreLib.WorkflowBase;
+using WFCoreLib;
 
 namespace WFAndroidMobile.Activities
 {
@@ -32,7 +33,7 @@ namespace WFAndroidMobile.Activities
     {
         Android.Views.IMenu _menu;
         FormFactor _formFactor;
-        FormSDK _formSDK = null;
+        FormSDK _formSDK = FormSDK.SDK_NOT_DEFINED;
         public bool _isSplitScreen;
         ProcessDocsFragment _frgInboxList;
         TransactionReviewFragment _frgTrx;

@@ -176,7 +176,7 @@ namespace WFAndroidMobile.Activities
 
             switch (id)
             {
-                case GlobalHelper._systemDialogValue:
+                case GlobalHelper._error_Dialog:
                     return alert.SetTitle(Resource.String.error)
                         .SetMessage(GlobalHelper._lastErrorMessage)
                         .SetCancelable(false)
@@ -288,7 +288,7 @@ namespace WFAndroidMobile.Activities
                     GlobalHelper._lastErrorMessage = (GlobalHelper._lastErrorMessage + (" InnerEx: " + ex.InnerException.Message));
                 }
 
-                ShowDialog(GlobalHelper._systemDialogValue);
+                ShowDialog(GlobalHelper._error_Dialog);
             }
 
         }
@@ -341,7 +341,7 @@ namespace WFAndroidMobile.Activities
                     GlobalHelper._lastErrorMessage = (GlobalHelper._lastErrorMessage + (" InnerEx: " + ex.InnerException.Message));
                 }
 
-                ShowDialog(GlobalHelper._systemDialogValue);
+                ShowDialog(GlobalHelper._error_Dialog);
             }
         }
 
@@ -362,7 +362,7 @@ namespace WFAndroidMobile.Activities
 
         void ClearErrorDialog(object sender, System.EventArgs e)
         {
-            RemoveDialog(GlobalHelper._systemDialogValue);
+            RemoveDialog(GlobalHelper._error_Dialog);
             GlobalHelper._lastErrorMessage = "";
         }
 
@@ -406,7 +406,7 @@ namespace WFAndroidMobile.Activities
                     GlobalHelper._lastErrorMessage = (GlobalHelper._lastErrorMessage + (" InnerEx: " + ex.InnerException.Message));
                 }
 
-                ShowDialog(GlobalHelper._systemDialogValue);
+                ShowDialog(GlobalHelper._error_Dialog);
 
             }
 
@@ -427,8 +427,8 @@ namespace WFAndroidMobile.Activities
                     UpdatePreferences(userCreds.username, userCreds.password);
 
                     //save session-credentials in file
-                    WFCoreLib.HelpersandExtensions.IsolatedStorage.WriteIsolatedStorage(WorkflowBase.CurrentUserCredentials, WFCoreLib.HelpersandExtensions.IsolatedStorage.StorageType.File);
-                    WFCoreLib.HelpersandExtensions.IsolatedStorage.WriteIsolatedStorage(WorkflowBase.CurrentUserCredentials, WFCoreLib.HelpersandExtensions.IsolatedStorage.StorageType.Local);
+                    WFCoreLib.HelpersandExtensions.IsolatedStorage.WriteIsolatedStorage(WorkflowBase.CurrentUserCredentials, WFCoreLib.HelpersandExtensions.IsolatedStorage.StorageType.UserCredentials);
+                    WFCoreLib.HelpersandExtensions.IsolatedStorage.WriteIsolatedStorage(WorkflowBase.CurrentUserCredentials, WFCoreLib.HelpersandExtensions.IsolatedStorage.StorageType.BackgroundAgentUserCredentials);
 
                     GlobalHelper.HideProgressDialog();
                     GlobalHelper.SetLoggedIn(this, true);
@@ -444,7 +444,7 @@ namespace WFAndroidMobile.Activities
                 {
                     GlobalHelper.HideProgressDialog();
                     GlobalHelper._lastErrorMessage = WorkflowBase.CurrentUserCredentials.error;
-                    ShowDialog(GlobalHelper._systemDialogValue);
+                    ShowDialog(GlobalHelper._error_Dialog);
                 }
 
             }
@@ -452,7 +452,7 @@ namespace WFAndroidMobile.Activities
             {
                 GlobalHelper.HideProgressDialog();
                 GlobalHelper._lastErrorMessage = Resources.GetString(Resource.String.errorLoginNothingReturned);
-                ShowDialog(GlobalHelper._systemDialogValue);
+                ShowDialog(GlobalHelper._error_Dialog);
             }
         }
 
@@ -542,7 +542,7 @@ namespace WFAndroidMobile.Activities
                     GlobalHelper._lastErrorMessage = (GlobalHelper._lastErrorMessage + (" InnerEx: " + e.InnerException.Message));
                 }
 
-                ShowDialog(GlobalHelper._systemDialogValue);
+                ShowDialog(GlobalHelper._error_Dialog);
             }
 
         }

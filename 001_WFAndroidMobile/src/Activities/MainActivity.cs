@@ -87,7 +87,7 @@ namespace WFAndroidMobile.Activities
 					GlobalHelper._lastErrorMessage = (GlobalHelper._lastErrorMessage + (" InnerEx: " + ex.InnerException.Message));
 				}
 
-				ShowDialog(GlobalHelper._systemDialogValue);
+				ShowDialog(GlobalHelper._error_Dialog);
 			}
 
 			GlobalHelper.HideProgressDialog();
@@ -160,7 +160,7 @@ namespace WFAndroidMobile.Activities
 					GlobalHelper._lastErrorMessage = (GlobalHelper._lastErrorMessage + (" InnerEx: " + ex.InnerException.Message));
 				}
 
-				ShowDialog(GlobalHelper._systemDialogValue);
+				ShowDialog(GlobalHelper._error_Dialog);
 			}
 
 			GlobalHelper.HideProgressDialog();
@@ -216,7 +216,7 @@ namespace WFAndroidMobile.Activities
 
 			switch (id)
 			{
-				case GlobalHelper._systemDialogValue:
+				case GlobalHelper._error_Dialog:
 					return alert.SetTitle(Resource.String.error)
 						.SetMessage(GlobalHelper._lastErrorMessage)
 						.SetCancelable(false)
@@ -254,7 +254,7 @@ namespace WFAndroidMobile.Activities
 		#region Events Selected Dialogs
 		void ReturnToPrevScreen(object sender, System.EventArgs e)
 		{
-			RemoveDialog(GlobalHelper._systemDialogValue);
+			RemoveDialog(GlobalHelper._error_Dialog);
 			GlobalHelper._lastErrorMessage = "";
 		}
 

@@ -19,7 +19,6 @@ using WFCoreLib.DataModels.Generic;
 using WFAndroidMobile.Helpers;
 using WFAndroidMobile.Fragments;
 using Plugin.CurrentActivity;
-using NavigationPageName = WFCoreLib.Constants.Constants.NavigationPageName;
 using Timer = System.Threading.Timer;
 using Xamarin.Essentials;
 using System.Diagnostics;

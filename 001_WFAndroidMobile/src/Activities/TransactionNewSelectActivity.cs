@@ -119,7 +119,7 @@ namespace WFAndroidMobile.Activities {
 
                     //recreate menu
                     if (_formSDK == FormSDK.SDK_GINGERBREAD) {
-                        RecreateMenus4();
+                        RecreateMenus11();
                     }
                     else {
                         RecreateMenus11();

@@ -12,7 +12,7 @@ using WFAndroidMobile.Fragments;
 using WFAndroidMobile.Helpers;
 using WFCoreLib.DataModels.Workflow;
 using WFCoreLib.ViewModels.Workflow;
-using WFCoreLib.WorkflowBase;
+using static WFCoreLib.WorkflowBase;
 using Fragment = AndroidX.Fragment.App.Fragment;
 
 namespace WFAndroidMobile.Adapters

@@ -7,7 +7,7 @@ using WFAndroidMobile.Helpers;
 using WFCoreLib.DataModels.Generic;
 using WFCoreLib.DataModels.Workflow;
 using WFCoreLib.ViewModels.Generic;
-using WFCoreLib.WorkflowBase;
+using static WFCoreLib.WorkflowBase;
 using WFAndroidMobile.Dialogs;
 using System.Collections.ObjectModel;
 

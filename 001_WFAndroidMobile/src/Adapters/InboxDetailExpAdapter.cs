@@ -136,7 +136,7 @@ namespace WFAndroidMobile.Adapters
                 foreach (brivoNorActionBarList item in brivoNorDocumentHeaderData.ActionBarList)
                 {
                     // Enquire is never offered as a quick action, so it gets no button or spacer.
-                    if (Convert.ToInt32(item.Key) != (int)RoutingAction.Enquire)
+                    if (Convert.ToInt32(item.Key) != (int)RoutingAction.aAddHoc)
                     {
                         ImageView imgAction = new ImageView(_context);
                         // The tag carries "RoutingID;ActionKey", for example "1042;3".
@@ -157,27 +157,22 @@ namespace WFAndroidMobile.Adapters
                         {
                             switch (action)
                             {
-                                case RoutingAction.Approve:
-                                case RoutingAction.Escalate:
-                                case RoutingAction.Post:
-                                case RoutingAction.Submit:
+                                case RoutingAction.aApprove:
+                                case RoutingAction.aStart:
                                     imgAction.SetBackgroundResource(Resource.Drawable.btn_action_approve);
                                     break;
-                                case RoutingAction.Question:
+                                case RoutingAction.aReply:
                                     imgAction.SetBackgroundResource(Resource.Drawable.btn_action_question);
                                     break;
-                                case RoutingAction.Return:
+                                case RoutingAction.aReturnOriginator:
                                     imgAction.SetBackgroundResource(Resource.Drawable.btn_action_return);
                                     break;
-                                case RoutingAction.Reject:
-                                case RoutingAction.SubmitAndComplete:
+                                case RoutingAction.aDiscard:
+                                case RoutingAction.aEnd:
                                     imgAction.SetBackgroundResource(Resource.Drawable.btn_action_reject);
                                     break;
-                                case RoutingAction.Update:
+                                case RoutingAction.aHold:
                                     imgAction.SetBackgroundResource(Resource.Drawable.btn_action_save);
-                                    break;
-                                case RoutingAction.Delivery:
-                                    imgAction.SetBackgroundResource(Resource.Drawable.btn_action_notes);
                                     break;
                                 default:
                                     Console.WriteLine(action.ToString());

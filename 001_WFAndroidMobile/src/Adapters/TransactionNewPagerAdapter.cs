@@ -37,7 +37,7 @@ namespace WFAndroidMobile.Adapters
                     {
                         foreach (brivoNorBlockObject item in TrxHelper._trx.Form.Blocks)
                         {
-                            if (item.blockType == BlockAttributes.BlockType.Comment || item.blockType == BlockAttributes.BlockType.Comment_Read)
+                            if (item.blockType == BlockAttributes.BlockType.DetailGrid || item.blockType == BlockAttributes.BlockType.DetailReport)
                             {
                                 isCommentBlock = true;
                                 break;

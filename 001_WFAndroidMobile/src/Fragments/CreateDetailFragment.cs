@@ -220,7 +220,7 @@ namespace WFAndroidMobile.Fragments
                     llRecordContainer.LayoutParameters = lpR;
                     llRecordContainer.SetPadding(_borderWidth, _borderWidth, _borderWidth, _borderWidth);
                     llRecordContainer.SetBackgroundDrawable(Activity.Resources.GetDrawable(Resource.Drawable.border));
-                    llRecordContainer.Orientation = Orientation.Vertical;
+                    llRecordContainer.Orientation = Android.Widget.Orientation.Vertical;
 
                     TextView tvHeader = new TextView(Activity);
                     tvHeader.Gravity = GravityFlags.Left;
@@ -235,7 +235,7 @@ namespace WFAndroidMobile.Fragments
                     foreach (BrivoNorFieldObject field in block.Fields)
                     {
                         LinearLayout ll = new LinearLayout(Activity);
-                        ll.Orientation = Orientation.Horizontal;
+                        ll.Orientation = Android.Widget.Orientation.Horizontal;
 
                         // A field appears on a card only when it is flagged for the current form
                         // factor and is not hidden. The empty horizontal layout is still added for
@@ -385,7 +385,7 @@ namespace WFAndroidMobile.Fragments
                     // TrxHelper below, so the stored value ends up empty.
                     if (!string.IsNullOrEmpty(strVal))
                     {
-                        if (field.CtlType == FieldAttributes.ControlType.switchButton)
+                        if (field.CtlType == FieldAttributes.ControlType.ctCheckBox)
                         {
                             Android.Widget.Switch control = view.FindViewById<Android.Widget.Switch>(_baseId + field.FieldID);
                             bool bVal = false;
@@ -422,11 +422,11 @@ namespace WFAndroidMobile.Fragments
             {
                 switch (field.CtlType)
                 {
-                    case FieldAttributes.ControlType.textbox:
-                    case FieldAttributes.ControlType.edit:
-                    case FieldAttributes.ControlType.calendar:
-                    case FieldAttributes.ControlType.label:
-                    case FieldAttributes.ControlType.finder:
+                    case FieldAttributes.ControlType.ctTextBox:
+                    case FieldAttributes.ControlType.ctDropDown:
+                    case FieldAttributes.ControlType.ctDatePicker:
+                    case FieldAttributes.ControlType.ctCalculated:
+                    case FieldAttributes.ControlType.ctFinder:
                         var lbl = new TextView(Activity);
                         lbl.Id = Resource.Id.txtvFieldValue;
                         lbl.Gravity = GravityFlags.Left;
@@ -435,7 +435,7 @@ namespace WFAndroidMobile.Fragments
                         lbl.SetSingleLine(false);
                         // Date values are parsed with the current culture and shown as a short
                         // date; an empty value throws here and becomes null.
-                        if (field.FieldType == FieldAttributes.DataType.Date)
+                        if (field.FieldType == FieldAttributes.DataType.dtDate)
                         {
                             lbl.Text = Convert.ToDateTime(stringValue).ToShortDateString();
                         }
@@ -444,7 +444,7 @@ namespace WFAndroidMobile.Fragments
                             lbl.Text = stringValue;
                         }
                         return lbl;
-                    case FieldAttributes.ControlType.switchButton:
+                    case FieldAttributes.ControlType.ctCheckBox:
                         var cbx = new Android.Widget.Switch(Activity);
                         cbx.Id = Resource.Id.txtvFieldValue;
                         cbx.TextOn = Activity.Resources.GetString(Resource.String.yes);
@@ -462,7 +462,7 @@ namespace WFAndroidMobile.Fragments
                             cbx.Checked = Convert.ToBoolean(stringValue);
                         }
                         return cbx;
-                    case FieldAttributes.ControlType.multiLine:
+                    case FieldAttributes.ControlType.ctMemo:
                         var edToDo = new TextView(Activity) { Id = Resource.Id.txtvFieldValue, Gravity = GravityFlags.Left };
                         edToDo.SetTextAppearance(Activity, _textAppearance);
                         edToDo.SetTextColor(Activity.Resources.GetColorStateList(Resource.Color.goblue));
@@ -604,18 +604,18 @@ namespace WFAndroidMobile.Fragments
 
             switch (field.FieldType)
             {
-                case (FieldAttributes.DataType.Date):
+                case (FieldAttributes.DataType.dtDate):
                     it = InputTypes.DatetimeVariationDate;
                     break;
-                case (FieldAttributes.DataType.Boolean):
+                case (FieldAttributes.DataType.dtBoolean):
                     // Boolean fields map to the decimal-number flag; switch controls ignore it,
                     // since only text controls use this input type.
                     it = InputTypes.NumberFlagDecimal;
                     break;
-                case (FieldAttributes.DataType.Numeric):
+                case (FieldAttributes.DataType.dtDouble):
                     it = InputTypes.ClassNumber;
                     break;
-                case (FieldAttributes.DataType.Text):
+                case (FieldAttributes.DataType.dtString):
                     it = InputTypes.TextFlagAutoComplete;
                     break;
                 default:
@@ -648,7 +648,7 @@ namespace WFAndroidMobile.Fragments
 
             switch (field.CtlType)
             {
-                case FieldAttributes.ControlType.textbox:
+                case FieldAttributes.ControlType.ctTextBox:
                     var edText = new EditText(Activity);
                     edText.Id = _baseId + field.FieldID;
                     edText.Enabled = !field.IsReadOnly;
@@ -667,7 +667,7 @@ namespace WFAndroidMobile.Fragments
                     edText.FocusChange += new EventHandler<View.FocusChangeEventArgs>(OnFocusChange);
                     return edText;
 
-                case FieldAttributes.ControlType.calendar:
+                case FieldAttributes.ControlType.ctDatePicker:
                     var edDateTime = new EditText(Activity);
                     edDateTime.Id = _baseId + field.FieldID;
                     edDateTime.Enabled = !field.IsReadOnly;
@@ -692,8 +692,8 @@ namespace WFAndroidMobile.Fragments
                     edDateTime.FocusChange += new EventHandler<View.FocusChangeEventArgs>(OnFocusChange);
                     return edDateTime;
 
-                case FieldAttributes.ControlType.edit:
-                case FieldAttributes.ControlType.finder:
+                case FieldAttributes.ControlType.ctDropDown:
+                case FieldAttributes.ControlType.ctFinder:
                     var edField = new EditText(Activity);
                     edField.Id = _baseId + field.FieldID;
                     edField.Enabled = !field.IsReadOnly;
@@ -717,7 +717,7 @@ namespace WFAndroidMobile.Fragments
                     edField.Click += new EventHandler(OnClick);
                     return edField;
 
-                case FieldAttributes.ControlType.label:
+                case FieldAttributes.ControlType.ctCalculated:
                     var edLabel = new EditText(Activity) { Id = _baseId + field.FieldID, Enabled = false, Text = preVal, Gravity = GravityFlags.Left };
                     edLabel.SetTextAppearance(Activity, _textAppearance);
                     edLabel.SetTextColor(csl);
@@ -726,7 +726,7 @@ namespace WFAndroidMobile.Fragments
                     edLabel.SetEms(10);
                     return edLabel;
 
-                case FieldAttributes.ControlType.switchButton:
+                case FieldAttributes.ControlType.ctCheckBox:
                     var cbxtest = new Android.Widget.Switch(Activity);
                     cbxtest.Id = _baseId + field.FieldID;
                     cbxtest.Text = "";
@@ -763,7 +763,7 @@ namespace WFAndroidMobile.Fragments
                     cbxtest.CheckedChange += new EventHandler<Android.Widget.CompoundButton.CheckedChangeEventArgs>(cbx_CheckedChange);
                     return cbxtest;
 
-                case FieldAttributes.ControlType.multiLine:
+                case FieldAttributes.ControlType.ctMemo:
                     var edToDo = new EditText(Activity);
                     edToDo.Id = _baseId + field.FieldID;
                     edToDo.Enabled = !field.IsReadOnly;
@@ -907,7 +907,7 @@ namespace WFAndroidMobile.Fragments
 
             View popupView = _detailCapPopup.ContentView;
 
-            foreach (BrivoNorFieldObject field in block.Fields.Where(f => f.CtlType == FieldAttributes.ControlType.label))
+            foreach (BrivoNorFieldObject field in block.Fields.Where(f => f.CtlType == FieldAttributes.ControlType.ctCalculated))
             {
                 col = field.ColumnName;
                 if (string.IsNullOrEmpty(col))

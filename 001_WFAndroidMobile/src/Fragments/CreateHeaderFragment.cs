@@ -62,7 +62,7 @@ namespace WFAndroidMobile.Fragments
         private void LoadFormattingOptions()
         {
             _formFactor = GlobalHelper.GetFormFactor(Activity);
-            if (_formFactor == FormFactor.Phone)
+            if (_formFactor == FormFactor.FORM_FACTOR_PHONE)
             {
                 _textAppearance = 16842818;
             }
@@ -162,16 +162,16 @@ namespace WFAndroidMobile.Fragments
             InputTypes inputType;
             switch (field.FieldType)
             {
-                case WFCoreLib.DataModels.Generic.FieldAttributes.DataType.DateTime:
+                case WFCoreLib.DataModels.Generic.FieldAttributes.DataType.dtDate:
                     inputType = InputTypes.DatetimeVariationDate;
                     break;
-                case WFCoreLib.DataModels.Generic.FieldAttributes.DataType.Numeric:
+                case WFCoreLib.DataModels.Generic.FieldAttributes.DataType.dtDouble:
                     inputType = InputTypes.NumberFlagDecimal;
                     break;
-                case WFCoreLib.DataModels.Generic.FieldAttributes.DataType.Integer:
+                case WFCoreLib.DataModels.Generic.FieldAttributes.DataType.dtInteger:
                     inputType = InputTypes.ClassNumber;
                     break;
-                case WFCoreLib.DataModels.Generic.FieldAttributes.DataType.Text:
+                case WFCoreLib.DataModels.Generic.FieldAttributes.DataType.dtString:
                     inputType = InputTypes.TextFlagAutoComplete;
                     break;
                 default:
@@ -200,7 +200,7 @@ namespace WFAndroidMobile.Fragments
             //From back office using Data controls module
             switch (field.CtlType)
             {
-                case WFCoreLib.DataModels.Generic.FieldAttributes.ControlType.Text:
+                case WFCoreLib.DataModels.Generic.FieldAttributes.ControlType.ctTextBox:
                     EditText txtText = new EditText(Activity);
                     // Every control's view ID is _baseId + FieldID, and the event handlers
                     // subtract _baseId to get the field back, so this offset must stay the same
@@ -228,7 +228,7 @@ namespace WFAndroidMobile.Fragments
                     txtText.FocusChange += OnFocusChange;
 
                     return txtText;
-                case WFCoreLib.DataModels.Generic.FieldAttributes.ControlType.Calendar:
+                case WFCoreLib.DataModels.Generic.FieldAttributes.ControlType.ctDatePicker:
                     EditText txtCalendar = new EditText(Activity);
                     txtCalendar.Id = _baseId + field.FieldID;
                     txtCalendar.Enabled = !field.IsReadOnly;
@@ -268,8 +268,8 @@ namespace WFAndroidMobile.Fragments
                     txtCalendar.FocusChange += OnFocusChange;
 
                     return txtCalendar;
-                case WFCoreLib.DataModels.Generic.FieldAttributes.ControlType.Finder1:
-                case WFCoreLib.DataModels.Generic.FieldAttributes.ControlType.Finder:
+                case WFCoreLib.DataModels.Generic.FieldAttributes.ControlType.ctDropDown:
+                case WFCoreLib.DataModels.Generic.FieldAttributes.ControlType.ctFinder:
                     EditText txtFinder = new EditText(Activity);
 
                     // The finder is loaded with the current value before the control exists, keyed
@@ -303,7 +303,7 @@ namespace WFAndroidMobile.Fragments
                     txtFinder.Click += OnClick;
 
                     return txtFinder;
-                case WFCoreLib.DataModels.Generic.FieldAttributes.ControlType.Calculated:
+                case WFCoreLib.DataModels.Generic.FieldAttributes.ControlType.ctCalculated:
                     EditText txtCalculated = new EditText(Activity)
                     {
                         Id = _baseId + field.FieldID,
@@ -319,7 +319,7 @@ namespace WFAndroidMobile.Fragments
                     txtCalculated.SetEms(10);
 
                     return txtCalculated;
-                case WFCoreLib.DataModels.Generic.FieldAttributes.ControlType.Check:
+                case WFCoreLib.DataModels.Generic.FieldAttributes.ControlType.ctCheckBox:
                     Switch swBooleanField = new Switch(Activity);
                     swBooleanField.Id = _baseId + field.FieldID;
 
@@ -367,7 +367,7 @@ namespace WFAndroidMobile.Fragments
                     swBooleanField.CheckedChange += CheckBox_CheckedChange;
 
                     return swBooleanField;
-                case WFCoreLib.DataModels.Generic.FieldAttributes.ControlType.MultiLineText:
+                case WFCoreLib.DataModels.Generic.FieldAttributes.ControlType.ctMemo:
                     EditText txtMultiLine = new EditText(Activity);
                     txtMultiLine.Id = _baseId + field.FieldID;
                     txtMultiLine.Enabled = !field.IsReadOnly;
@@ -407,10 +407,10 @@ namespace WFAndroidMobile.Fragments
                 // Calculated values are read back from row 0 of each Header or FixedData block.
                 // The column name is used as the key, with FieldDesc as the fallback when it is
                 // empty.
-                foreach (brivoNorBlockObject bl in TrxHelper._trx.Form.Blocks.Where(b => b.blockType == BlockAttributes.BlockType.Header
-                                                                             || b.blockType == BlockAttributes.BlockType.FixedData))
+                foreach (brivoNorBlockObject bl in TrxHelper._trx.Form.Blocks.Where(b => b.blockType == BlockAttributes.BlockType.HeaderList
+                                                                             || b.blockType == BlockAttributes.BlockType.HeaderReport))
                 {
-                    foreach (BrivoNorFieldObject field in bl.Fields.Where(f => f.CtlType == FieldAttributes.ControlType.Calculated))
+                    foreach (BrivoNorFieldObject field in bl.Fields.Where(f => f.CtlType == FieldAttributes.ControlType.ctCalculated))
                     {
                         sFieldName = field.ColumnName;
                         if (string.IsNullOrEmpty(sFieldName))

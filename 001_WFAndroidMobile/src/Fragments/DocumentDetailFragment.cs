@@ -95,10 +95,10 @@ namespace WFAndroidMobile.Fragments
             }
             foreach (brivoNorBlockObject blk in WorkflowBase.ViewModel_WFTransaction.Transaction.Form.Blocks)
             {
-                if (blk.blockType == BlockAttributes.BlockType.BlockTypeDetail 
-                    || blk.blockType == BlockAttributes.BlockType.BlockTypeDetailKey
-                    || blk.blockType == BlockAttributes.BlockType.BlockTypeMaster
-                    || blk.blockType == BlockAttributes.BlockType.BlockTypeMasterKey)
+                if (blk.blockType == BlockAttributes.BlockType.DetailGrid 
+                    || blk.blockType == BlockAttributes.BlockType.DetailReport
+                    || blk.blockType == BlockAttributes.BlockType.DetailList
+                    || blk.blockType == BlockAttributes.BlockType.DetailSelectionGrid)
                 {
                     _detailBlockList.Add(blk);
                 }
@@ -308,11 +308,11 @@ namespace WFAndroidMobile.Fragments
         {
             switch (field.CtlType)
             {
-                case FieldAttributes.ControlType.ControlTypeText:
-                case FieldAttributes.ControlType.ControlTypeNumber:
-                case FieldAttributes.ControlType.ControlTypeDate:
-                case FieldAttributes.ControlType.ControlTypeAuto:
-                case FieldAttributes.ControlType.ControlTypeCombo:
+                case FieldAttributes.ControlType.ctTextBox:
+                case FieldAttributes.ControlType.ctMemo:
+                case FieldAttributes.ControlType.ctDatePicker:
+                case FieldAttributes.ControlType.ctFinder:
+                case FieldAttributes.ControlType.ctDropDown:
                     TextView txtTest = new TextView(Activity);
                     txtTest.Id = Resource.Id.txtText;
                     txtTest.Gravity = GravityFlags.Left;
@@ -320,13 +320,13 @@ namespace WFAndroidMobile.Fragments
                     txtTest.SetTextColor(Activity.Resources.GetColorStateList(Resource.Color.black));
                     txtTest.SetSingleLine(false);
 
-                    if (field.FieldType == FieldAttributes.DataType.DataTypeDate)
+                    if (field.FieldType == FieldAttributes.DataType.dtDate)
                     {
                         // Convert.ToDateTime throws on an unparsable non-empty value. A null value
                         // gives DateTime.MinValue.
                         txtTest.Text = Convert.ToDateTime(stringValue).ToShortDateString();
                     }
-                    else if (field.FieldType == FieldAttributes.DataType.DataTypeNumeric)
+                    else if (field.FieldType == FieldAttributes.DataType.dtDouble)
                     {
                         // This shows numbers with a dot decimal separator, the same as the totals
                         // line.
@@ -338,7 +338,7 @@ namespace WFAndroidMobile.Fragments
                     }
 
                     return txtTest;
-                case FieldAttributes.ControlType.ControlTypeCheckbox:
+                case FieldAttributes.ControlType.ctCheckBox:
                     CheckBox chkField = new CheckBox(Activity);
                     chkField.Id = Resource.Id.txtText;
                     chkField.Text = "";
@@ -354,7 +354,7 @@ namespace WFAndroidMobile.Fragments
                     }
                     
                     return chkField;
-                case FieldAttributes.ControlType.ControlTypeLabel:
+                case FieldAttributes.ControlType.ctCalculated:
                     TextView txtLabel = new TextView(Activity)
                     {
                         Id = Resource.Id.txtText,

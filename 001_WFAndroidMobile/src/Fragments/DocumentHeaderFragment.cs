@@ -87,8 +87,8 @@ namespace WFAndroidMobile.Fragments
             }
             foreach (brivoNorBlockObject blk in WorkflowBase.ViewModel_WFTransaction.Transaction.Form.Blocks)
             {
-                if (blk.blockType == BlockAttributes.BlockType.BlockTypeHeader
-                    || blk.blockType == BlockAttributes.BlockType.BlockTypeHeaderKey)
+                if (blk.blockType == BlockAttributes.BlockType.HeaderList
+                    || blk.blockType == BlockAttributes.BlockType.HeaderReport)
                 {
                     _headerblockList.Add(blk);
                 }
@@ -202,18 +202,18 @@ namespace WFAndroidMobile.Fragments
 
             switch (field.CtlType)
             {
-                case FieldAttributes.ControlType.ControlTypeText:
-                case FieldAttributes.ControlType.ControlTypeNumber:
-                case FieldAttributes.ControlType.ControlTypeDate:
-                case FieldAttributes.ControlType.ControlTypeAuto:
-                case FieldAttributes.ControlType.ControlTypeCombo:
+                case FieldAttributes.ControlType.ctTextBox:
+                case FieldAttributes.ControlType.ctMemo:
+                case FieldAttributes.ControlType.ctDatePicker:
+                case FieldAttributes.ControlType.ctFinder:
+                case FieldAttributes.ControlType.ctDropDown:
                     TextView txtText = new TextView(Activity);
                     txtText.Gravity = GravityFlags.Left;
                     txtText.SetTextAppearance(Activity, _textAppearance);
                     txtText.SetTextColor(Activity.Resources.GetColorStateList(Resource.Color.black));
                     txtText.SetSingleLine(false);
                     txtText.SetEms(10);
-                    if (field.FieldType == FieldAttributes.DataType.DataTypeDate)
+                    if (field.FieldType == FieldAttributes.DataType.dtDate)
                     {
                         txtText.Text = Convert.ToDateTime(value).ToShortDateString();
                     }
@@ -223,7 +223,7 @@ namespace WFAndroidMobile.Fragments
                     }
                     
                     return txtText;
-                case FieldAttributes.ControlType.ControlTypeCheckbox:
+                case FieldAttributes.ControlType.ctCheckBox:
                     TextView txtCheckbox = new TextView(Activity);
                     txtCheckbox.Gravity = GravityFlags.Left;
                     txtCheckbox.SetTextAppearance(Activity, _textAppearance);
@@ -245,7 +245,7 @@ namespace WFAndroidMobile.Fragments
                     txtCheckbox.Text = blnChecked.ToString();
                    
                     return txtCheckbox;
-                case FieldAttributes.ControlType.ControlTypeLabel:
+                case FieldAttributes.ControlType.ctCalculated:
                     TextView txtLabel = new TextView(Activity)
                     {
                         Gravity = GravityFlags.Left,

@@ -3,7 +3,7 @@ using Android.Views;
 using Android.OS;
 using Android.Content;
 using WFAndroidMobile.Adapters;
-using WFCoreLib.WorkflowBase;
+using static WFCoreLib.WorkflowBase;
 using WFCoreLib.DataModels.Workflow;
 using WFAndroidMobile.Helpers;
 using ViewGroup = Android.Views.ViewGroup;

@@ -1,7 +1,7 @@
 using AndroidX.Fragment.App;
 using WFAndroidMobile.Adapters;
 using System;
-using WFCoreLib.WorkflowBase;
+using static WFCoreLib.WorkflowBase;
 using Android.Views;
 using Android.OS;
 using Android.Widget;

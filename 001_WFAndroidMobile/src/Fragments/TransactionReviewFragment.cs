@@ -3,7 +3,7 @@ using AndroidX.Fragment.App;
 using Android.Views;
 using Android.OS;
 using WFAndroidMobile.Adapters;
-using WFCoreLib.WorkflowBase;
+using static WFCoreLib.WorkflowBase;
 using WFCoreLib.DataModels.Workflow;
 using WFAndroidMobile.Helpers;
 using AndroidX.ViewPager.Widget;

@@ -44,42 +44,42 @@ namespace WFAndroidMobile.Helpers
                         // Only the first matching rule throws. A Comments action requires comments
                         // for every ActionID; the others apply only to their own ActionID, for
                         // example ApprovalComments with ActionID 1.
-                        if (actions.Contains(RoutingAction.Comments))
+                        if (actions.Contains(RoutingAction.aForceComment))
                         {
                             throw new Exception("Comments must be supplied.");
                         }
-                        else if (actions.Contains(RoutingAction.AdHoc) && ActionID == 5)
+                        else if (actions.Contains(RoutingAction.aForceCommentOnAdhoc) && ActionID == 5)
                         {
                             throw new Exception("Comments must be supplied on adhoc.");
                         }
-                        else if (actions.Contains(RoutingAction.ApprovalComments) && ActionID == 1)
+                        else if (actions.Contains(RoutingAction.aForceCommentWhenApproving) && ActionID == 1)
                         {
                             throw new Exception("Comments must be supplied on approval.");
                         }
-                        else if (actions.Contains(RoutingAction.ReplyToAdHoc) && ActionID == 12)
+                        else if (actions.Contains(RoutingAction.aForceCommentWhenReplyingFromadhoc) && ActionID == 12)
                         {
                             throw new Exception("Comments must be supplied on replying from adhoc.");
                         }
-                        else if (actions.Contains(RoutingAction.Resubmit) && ActionID == 10)
+                        else if (actions.Contains(RoutingAction.aForceCommentWhenResubmitting) && ActionID == 10)
                         {
                             throw new Exception("Comments must be supplied on resubmit.");
                         }
-                        else if (actions.Contains(RoutingAction.ResubmitToPrevious) && ActionID == 11)
+                        else if (actions.Contains(RoutingAction.aForceCommentWhenResubmittingToPreviousPos) && ActionID == 11)
                         {
                             throw new Exception("Comments must be supplied on resubmitting to previous position.");
                         }
-                        else if (actions.Contains(RoutingAction.ReturnToOriginator) && ActionID == 6)
+                        else if (actions.Contains(RoutingAction.aForceCommentWhenReturningToOriginator) && ActionID == 6)
                         {
                             throw new Exception("Comments must be supplied on return to originator.");
                         }
-                        else if (actions.Contains(RoutingAction.SentBack) && ActionID == 2)
+                        else if (actions.Contains(RoutingAction.aForceCommentWhenSendingBack) && ActionID == 2)
                         {
                             throw new Exception("Comments must be supplied on sending back.");
                         }
                     }
 
                     // Validate attachments
-                    if (actions.Contains(RoutingAction.Attach))
+                    if (actions.Contains(RoutingAction.aForceAttachment))
                     {
                         // For ActionIDs 1 and 7, a null attachment list is replaced with an empty
                         // one. No attachment is actually required.
@@ -93,7 +93,7 @@ namespace WFAndroidMobile.Helpers
                     }
 
                     // Validate signature
-                    if (actions.Contains(RoutingAction.Signature))
+                    if (actions.Contains(RoutingAction.aForceSignature))
                     {
                         // ActionID 0 is the only action exempt from the signature requirement.
                         if (ActionID != 0)

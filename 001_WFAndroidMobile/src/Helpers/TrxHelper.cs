@@ -232,7 +232,7 @@ namespace WFAndroidMobile.Helpers
             AddToLog("Function GetHeaderBlockList - Start");
             // The list keeps form order, while the count below sorts first. Sorting does not
             // change the count.
-            List<brivoNorBlockObject> list = _trx.Form.Blocks.Where(b => b.blockType == BlockAttributes.BlockType.HEADER || b.blockType == BlockAttributes.BlockType.HEADERLABEL).ToList();
+            List<brivoNorBlockObject> list = _trx.Form.Blocks.Where(b => b.blockType == BlockAttributes.BlockType.HeaderList || b.blockType == BlockAttributes.BlockType.HeaderReport).ToList();
             AddToLog("Function GetHeaderBlockList - End");
 
             return list;
@@ -241,7 +241,7 @@ namespace WFAndroidMobile.Helpers
         public static int GetHeaderBlockListCount()
         {
             AddToLog("Function GetHeaderBlockListCount - Start");
-            List<brivoNorBlockObject> result = _trx.Form.Blocks.Where(b => b.blockType == BlockAttributes.BlockType.HEADER || b.blockType == BlockAttributes.BlockType.HEADERLABEL)
+            List<brivoNorBlockObject> result = _trx.Form.Blocks.Where(b => b.blockType == BlockAttributes.BlockType.HeaderList || b.blockType == BlockAttributes.BlockType.HeaderReport)
                                                                 .OrderBy(b => b.RowPosition).ThenBy(b => b.ColumnPosition).ToList();
             AddToLog("Function GetHeaderBlockListCount - End");
 
@@ -256,7 +256,7 @@ namespace WFAndroidMobile.Helpers
         {
             foreach (brivoNorBlockObject obj in _trx.Form.Blocks)
             {
-                if ((obj.blockType == BlockAttributes.BlockType.DETAIL) || (obj.blockType == BlockAttributes.BlockType.DETAILLABEL))
+                if ((obj.blockType == BlockAttributes.BlockType.DetailGrid) || (obj.blockType == BlockAttributes.BlockType.DetailReport))
                 {
                     return obj;
                 }
@@ -270,7 +270,7 @@ namespace WFAndroidMobile.Helpers
             AddToLog("Function TrxHelper.GetDetailBlockID - Start");
             // First throws when the form has no detail block. GetDetailBlock returns null in that
             // case instead.
-            int result = _trx.Form.Blocks.Where(b => b.blockType == BlockAttributes.BlockType.DETAIL || b.blockType == BlockAttributes.BlockType.DETAILLABEL).First().BlockID;
+            int result = _trx.Form.Blocks.Where(b => b.blockType == BlockAttributes.BlockType.DetailGrid || b.blockType == BlockAttributes.BlockType.DetailReport).First().BlockID;
             AddToLog("Function TrxHelper.GetDetailBlockID - End");
             return result;
         }
@@ -278,7 +278,7 @@ namespace WFAndroidMobile.Helpers
         public static string GetDetailBlockCode()
         {
             AddToLog("Function TrxHelper.GetDetailBlockCode - Start");
-            string result = _trx.Form.Blocks.Where(b => b.blockType == BlockAttributes.BlockType.DETAIL || b.blockType == BlockAttributes.BlockType.DETAILLABEL).First().BlockCode;
+            string result = _trx.Form.Blocks.Where(b => b.blockType == BlockAttributes.BlockType.DetailGrid || b.blockType == BlockAttributes.BlockType.DetailReport).First().BlockCode;
             AddToLog("Function TrxHelper.GetDetailBlockCode - End");
             return result;
         }
@@ -286,7 +286,7 @@ namespace WFAndroidMobile.Helpers
         public static ObservableCollection<brivoNorBlockRow> GetDetailBlockRows()
         {
             AddToLog("Function TrxHelper.GetDetailBlockRows - Start");
-            ObservableCollection<brivoNorBlockRow> result = _trx.Form.Blocks.Where(b => b.blockType == BlockAttributes.BlockType.DETAIL || b.blockType == BlockAttributes.BlockType.DETAILLABEL).First().Rows;
+            ObservableCollection<brivoNorBlockRow> result = _trx.Form.Blocks.Where(b => b.blockType == BlockAttributes.BlockType.DetailGrid || b.blockType == BlockAttributes.BlockType.DetailReport).First().Rows;
             AddToLog("Function TrxHelper.GetDetailBlockRows - End");
             return result;
         }
@@ -316,8 +316,8 @@ namespace WFAndroidMobile.Helpers
         {
             foreach (brivoNorBlockObject block in _trx.Form.Blocks)
             {
-                if (block.blockType == BlockAttributes.BlockType.DETAILLABEL || block.blockType == BlockAttributes.BlockType.HEADERLABEL
-                    || block.blockType == BlockAttributes.BlockType.DETAIL || block.blockType == BlockAttributes.BlockType.HEADER)
+                if (block.blockType == BlockAttributes.BlockType.DetailReport || block.blockType == BlockAttributes.BlockType.HeaderReport
+                    || block.blockType == BlockAttributes.BlockType.DetailGrid || block.blockType == BlockAttributes.BlockType.HeaderList)
                 {
                     foreach (BrivoNorFieldObject field in block.Fields)
                     {
@@ -340,8 +340,8 @@ namespace WFAndroidMobile.Helpers
         {
             foreach (brivoNorBlockObject block in _trx.Form.Blocks)
             {
-                if (block.blockType == BlockAttributes.BlockType.DETAILLABEL || block.blockType == BlockAttributes.BlockType.HEADERLABEL
-                    || block.blockType == BlockAttributes.BlockType.DETAIL || block.blockType == BlockAttributes.BlockType.HEADER)
+                if (block.blockType == BlockAttributes.BlockType.DetailReport || block.blockType == BlockAttributes.BlockType.HeaderReport
+                    || block.blockType == BlockAttributes.BlockType.DetailGrid || block.blockType == BlockAttributes.BlockType.HeaderList)
                 {
                     foreach (BrivoNorFieldObject field in block.Fields)
                     {
@@ -609,8 +609,8 @@ namespace WFAndroidMobile.Helpers
 
             foreach (brivoNorBlockObject block in _trx.Form.Blocks)
             {
-                if (block.blockType == BlockAttributes.BlockType.HEADER || block.blockType == BlockAttributes.BlockType.HEADERLABEL
-                                || block.blockType == BlockAttributes.BlockType.DETAIL || block.blockType == BlockAttributes.BlockType.DETAILLABEL)
+                if (block.blockType == BlockAttributes.BlockType.HeaderList || block.blockType == BlockAttributes.BlockType.HeaderReport
+                                || block.blockType == BlockAttributes.BlockType.DetailGrid || block.blockType == BlockAttributes.BlockType.DetailReport)
                 {
                     if (block.Rows != null)
                     {
@@ -642,8 +642,8 @@ namespace WFAndroidMobile.Helpers
             {
                 foreach (brivoNorBlockObject block in _trx.Form.Blocks)
                 {
-                    if (block.blockType == BlockAttributes.BlockType.HEADER || block.blockType == BlockAttributes.BlockType.HEADERLABEL
-                                    || block.blockType == BlockAttributes.BlockType.DETAIL || block.blockType == BlockAttributes.BlockType.DETAILLABEL)
+                    if (block.blockType == BlockAttributes.BlockType.HeaderList || block.blockType == BlockAttributes.BlockType.HeaderReport
+                                    || block.blockType == BlockAttributes.BlockType.DetailGrid || block.blockType == BlockAttributes.BlockType.DetailReport)
                     {
                         if (block.Rows != null)
                         {
@@ -712,7 +712,7 @@ namespace WFAndroidMobile.Helpers
             // Several failures for one field are appended into one string with no separator.
             switch (field.FieldType)
             {
-                case FieldAttributes.DataType.BOOLEAN:
+                case FieldAttributes.DataType.dtBoolean:
                     if (GenralHelpers.IsBoolean(fieldValue) == false)
                     {
                         sResult.Append("The value for field ");
@@ -721,7 +721,7 @@ namespace WFAndroidMobile.Helpers
                     }
                     break;
 
-                case FieldAttributes.DataType.DATETIME:
+                case FieldAttributes.DataType.dtDate:
                     if (GenralHelpers.IsDateTime(fieldValue) == false)
                     {
                         sResult.Append("The value for field ");
@@ -750,7 +750,7 @@ namespace WFAndroidMobile.Helpers
 
                     }
                     break;
-                case FieldAttributes.DataType.DOUBLE:
+                case FieldAttributes.DataType.dtDouble:
                     if (GenralHelpers.IsDouble(fieldValue) == false)
                     {
                         sResult.Append("The value for field ");
@@ -779,7 +779,7 @@ namespace WFAndroidMobile.Helpers
 
                     }
                     break;
-                case FieldAttributes.DataType.INTEGER:
+                case FieldAttributes.DataType.dtInteger:
                     if (GenralHelpers.IsInteger(fieldValue) == false)
                     {
                         sResult.Append("The value for field ");
@@ -809,7 +809,7 @@ namespace WFAndroidMobile.Helpers
                     }
                     break;
                 default:
-                    if (field.CtlType == FieldAttributes.ControlType.DATEPICKER)
+                    if (field.CtlType == FieldAttributes.ControlType.ctDatePicker)
                     {
                         if (GenralHelpers.IsDateTime(fieldValue) == false)
                         {
@@ -927,11 +927,11 @@ namespace WFAndroidMobile.Helpers
             // and are skipped when they have no rows.
             foreach (brivoNorBlockObject block in _trx.Form.Blocks)
             {
-                if (block.blockType == BlockAttributes.BlockType.HEADER || block.blockType == BlockAttributes.BlockType.HEADERLABEL)
+                if (block.blockType == BlockAttributes.BlockType.HeaderList || block.blockType == BlockAttributes.BlockType.HeaderReport)
                 {
                     sResult.Append(ValidateRow(block.BlockID, 0));
                 }
-                else if (block.blockType == BlockAttributes.BlockType.DETAIL || block.blockType == BlockAttributes.BlockType.DETAILLABEL)
+                else if (block.blockType == BlockAttributes.BlockType.DetailGrid || block.blockType == BlockAttributes.BlockType.DetailReport)
                 {
                     if (block.Rows != null)
                     {
@@ -958,7 +958,7 @@ namespace WFAndroidMobile.Helpers
                 bool result = false;
                 BrivoNorFieldObject field = GetFieldByID(fieldID);
 
-                if (field.CtlType == FieldAttributes.ControlType.FINDER || field.CtlType == FieldAttributes.ControlType.MASKEDFINDER)
+                if (field.CtlType == FieldAttributes.ControlType.ctFinder || field.CtlType == FieldAttributes.ControlType.ctDropDown)
                 {
                     result = true;
                 }
@@ -1240,43 +1240,43 @@ namespace WFAndroidMobile.Helpers
                     //Comments
                     if (string.IsNullOrEmpty(_trx.RoutingData.Comments) && ActionId != 0)
                     {
-                        if (_routingActions.Contains(RoutingAction.EnableCommentsOnRouting))
+                        if (_routingActions.Contains(RoutingAction.aForceComment))
                         {
                             throw new Exception("Comments must be supplied.");
                         }
-                        else if (_routingActions.Contains(RoutingAction.EnableCommentsOnAdhoc) && ActionId == 5)
+                        else if (_routingActions.Contains(RoutingAction.aForceCommentOnAdhoc) && ActionId == 5)
                         {
                             throw new Exception("Comments must be supplied on adhoc.");
                         }
-                        else if (_routingActions.Contains(RoutingAction.EnableCommentsOnApproval) && ActionId == 1)
+                        else if (_routingActions.Contains(RoutingAction.aForceCommentWhenApproving) && ActionId == 1)
                         {
                             throw new Exception("Comments must be supplied on approval.");
                         }
-                        else if (_routingActions.Contains(RoutingAction.EnableCommentsOnReplyAdhoc) && ActionId == 12)
+                        else if (_routingActions.Contains(RoutingAction.aForceCommentWhenReplyingFromadhoc) && ActionId == 12)
                         {
                             throw new Exception("Comments must be supplied on replying from adhoc.");
                         }
 
-                        else if (_routingActions.Contains(RoutingAction.EnableCommentsOnResubmit) && ActionId == 10)
+                        else if (_routingActions.Contains(RoutingAction.aForceCommentWhenResubmitting) && ActionId == 10)
                         {
                             throw new Exception("Comments must be supplied on resubmit.");
                         }
-                        else if (_routingActions.Contains(RoutingAction.EnableCommentsOnResubmitToPrevious) && ActionId == 11)
+                        else if (_routingActions.Contains(RoutingAction.aForceCommentWhenResubmittingToPreviousPos) && ActionId == 11)
                         {
                             throw new Exception("Comments must be supplied on resubmitting to previous position.");
                         }
-                        else if (_routingActions.Contains(RoutingAction.EnableCommentsOnReturn) && ActionId == 6)
+                        else if (_routingActions.Contains(RoutingAction.aForceCommentWhenReturningToOriginator) && ActionId == 6)
                         {
                             throw new Exception("Comments must be supplied on return to originator.");
                         }
-                        else if (_routingActions.Contains(RoutingAction.EnableCommentsOnSendBack) && ActionId == 2)
+                        else if (_routingActions.Contains(RoutingAction.aForceCommentWhenSendingBack) && ActionId == 2)
                         {
                             throw new Exception("Comments must be supplied on sending back.");
                         }
                     }
 
                     // Attachments
-                    if (_routingActions.Contains(RoutingAction.MandatoryAttachmentOnRoute) && ActionId != 0)
+                    if (_routingActions.Contains(RoutingAction.aForceAttachment) && ActionId != 0)
                     {
                         if (_trx.AttachmentList == null)
                         {
@@ -1294,7 +1294,7 @@ namespace WFAndroidMobile.Helpers
                             // Only attachments in the Added state count. Attachments already
                             // present with any other state do not satisfy the mandatory-attachment
                             // rule.
-                            if (att.ObjectState == BO.ObjectState.Added)
+                            if (att.ObjectState == (int)brivoNorObjectStates.Create)
                             {
                                 hasAttachments = true;
                             }
@@ -1307,7 +1307,7 @@ namespace WFAndroidMobile.Helpers
                     }
 
                     // Signature
-                    if (_routingActions.Contains(RoutingAction.MandatorySignatureOnRoute) && ActionId != 0 && GlobalHelper._hasSignature == false)
+                    if (_routingActions.Contains(RoutingAction.aForceSignature) && ActionId != 0 && GlobalHelper._hasSignature == false)
                     {
                         throw new Exception("Signature must be supplied.");
                     }
