@@ -49,7 +49,8 @@ namespace AndroidX.Fragment.App
 
         internal override void PerformStop()
         {
-            foreach (var f in SupportFragmentManager.All()) f.OnSaveInstanceState(new Bundle());
+            if (!Finishing)
+                foreach (var f in SupportFragmentManager.All()) f.OnSaveInstanceState(new Bundle());
             base.PerformStop();
             FragmentState = Fragment.ViewCreated;
             SupportFragmentManager.MoveAll(Fragment.ViewCreated);

@@ -176,7 +176,11 @@ namespace Android.App
         }
 
         internal virtual void PerformPause() { Resumed = false; }
-        internal virtual void PerformStop() => OnSaveInstanceState(new Bundle());
+        /// <summary>An activity that may come back saves its state when it stops; a finishing one does not.</summary>
+        internal virtual void PerformStop()
+        {
+            if (!Finishing) OnSaveInstanceState(new Bundle());
+        }
 
         internal virtual void PerformDestroy()
         {

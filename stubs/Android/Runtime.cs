@@ -289,6 +289,7 @@ namespace AndroidStandIn
 
         static void Destroy(Activity activity)
         {
+            activity.Finishing = true;
             activity.PerformPause();
             Activities.Remove(activity);
             activity.PerformStop();
