@@ -34,7 +34,7 @@ namespace Device
             switch (words[0])
             {
                 case "tap": Touchable(Arg(1)).PerformClick(); break;
-                case "long": List<ListView>(Arg(1)).LongClickItem(Row(List<ListView>(Arg(1)), Num(2))); break;
+                case "long": LongClick(List<ListView>(Arg(1)), Num(2)); break;
                 case "check": Touchable<CompoundButton>(Arg(1)).PerformClick(); break;
                 case "type": Type(Touchable<TextView>(Arg(1)), line.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries).ElementAtOrDefault(2) ?? ""); break;
                 case "item": Item(Arg(1), Num(2)); break;
@@ -89,6 +89,8 @@ namespace Device
             return position;
         }
 
+        static void LongClick(ListView list, int position) => list.LongClickItem(Row(list, position));
+
         static void Type(TextView view, string text)
         {
             view.SetFocus(true);
@@ -101,15 +103,18 @@ namespace Device
             var list = Touchable<AdapterView>(id);
             Row(list, position);
             if (list is ListView lv && !(list is ExpandableListView)) lv.ClickItem(position);
-            else (Visible(list.ChildViews[position]).FirstOrDefault(c => c.HasClick) ?? list.ChildViews[position]).PerformClick();
+            else TapRow(list.ChildViews[position]);
         }
+
+        /// <summary>A tap on a row of a grid or expandable list reaches the first view in it that listens for clicks.</summary>
+        static void TapRow(View row) => (Visible(row).FirstOrDefault(c => c.HasClick) ?? row).PerformClick();
 
         static void Child(ExpandableListView list, int group, int child)
         {
             if (!list.Expanded.Contains(group)) throw new CommandException("group " + group + " is not expanded (group ID " + group + ")");
             int row = list.Rows.IndexOf("g" + group + "." + child);
             if (row < 0) throw new CommandException("no child " + child + " in group " + group);
-            list.ChildViews[row].PerformClick();
+            TapRow(list.ChildViews[row]);
         }
 
         static void SelectMenu(string name)

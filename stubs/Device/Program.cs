@@ -53,6 +53,7 @@ namespace Device
                 if (line.Length == 0 || line.StartsWith("#")) { Screen.Write("> "); Screen.Flush(); continue; }
                 try { phone.Execute(line); }
                 catch (CommandException e) { Screen.WriteLine("! " + e.Message); }
+                catch (Exception e) { Platform.Crash(e); }
                 phone.Settle();
             }
         }
