@@ -52,6 +52,22 @@ namespace WFMobile.Tests
             return Screen;
         }
 
+        /// <summary>
+        /// Signs in the way a user does: the server address in Settings, back, Refresh, user,
+        /// password (and "remember"), Login. Returns the screen after Login.
+        /// </summary>
+        public string SignIn(string apiUrl, string user, string password = "password", bool remember = false)
+        {
+            Send("menu Settings");
+            Send("type PreferencesWFURL " + apiUrl);
+            Send("back");
+            Send("menu Refresh");
+            Send("type txtUser " + user);
+            Send("type txtPass " + password);
+            if (remember) Send("check chkRmbr");
+            return Send("tap btnLogin");
+        }
+
         /// <summary>Reads up to the prompt "> " that ends every screen.</summary>
         string ReadScreen()
         {
