@@ -13,6 +13,7 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Http.Features;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -46,8 +47,10 @@ namespace WorkflowServer
         {
             var builder = WebApplication.CreateBuilder(args);
             builder.Logging.AddFilter("Microsoft.AspNetCore", LogLevel.Warning);
+            var store = Store.Load(Path.Combine(AppContext.BaseDirectory, "seed.json"));
+            builder.Services.AddSingleton(store);
             var app = builder.Build();
-            new Server(Store.Load(Path.Combine(AppContext.BaseDirectory, "seed.json"))).Map(app);
+            new Server(store).Map(app);
             return app;
         }
 

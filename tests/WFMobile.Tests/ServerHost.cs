@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
 using WorkflowServer;
 
 namespace WFMobile.Tests
@@ -14,6 +15,8 @@ namespace WFMobile.Tests
         private WebApplication _app;
         public string BaseAddress { get; private set; }
         public string ApiUrl => BaseAddress + "/api";
+        /// <summary>What the server holds now, e.g. its sessions with the credentials each sign-in sent.</summary>
+        public Store Store => _app.Services.GetRequiredService<Store>();
 
         public static async Task<ServerHost> StartAsync()
         {
