@@ -102,7 +102,8 @@ namespace Android.Content
 
         /// <summary>
         /// An implicit intent is the device's: a file picker or the camera asks the device's user
-        /// for a file and returns it as content; any other is shown by the device with its data.
+        /// for a file and returns it as content; any other is shown by the device with its data and
+        /// the file a content address points at.
         /// </summary>
         internal void Serve(Activity caller, int requestCode, AndroidX.Fragment.App.Fragment fragment)
         {
@@ -120,7 +121,8 @@ namespace Android.Content
             }
             Platform.Notice("intent for another app: " + target.Action
                 + (target._data != null ? " data=" + target._data : "")
-                + (target.MimeType != null ? " type=" + target.MimeType : ""));
+                + (target.MimeType != null ? " type=" + target.MimeType : "")
+                + (target._data != null && ContentResolver.PathOf(target._data) is string file ? " file=" + file : ""));
             if (caller != null && requestCode >= 0)
                 Looper.Post(() => caller.DispatchResult(requestCode, Result.Canceled, null, fragment));
         }
@@ -140,7 +142,7 @@ namespace Android.Content
             return Android.Net.Uri.Parse(uri);
         }
 
-        static string PathOf(Android.Net.Uri uri)
+        internal static string PathOf(Android.Net.Uri uri)
         {
             if (uri.Scheme == "file") return uri.Path;
             return Files.TryGetValue(uri.ToString(), out var path) ? path : null;
