@@ -223,7 +223,7 @@ namespace WFAndroidMobile.Adapters
                         brivoNorTransaction.RoutingData = new brivoNorRoutingData();
                         brivoNorTransaction.RoutingData.RoutingID = Convert.ToInt32(routingDetails[0]);
                         brivoNorTransaction.RoutingData.Comments = "Actioned on summary information";
-                        brivoNorTransaction.Form = new BrivoNorFormObject();
+                        brivoNorTransaction.Form = new BrivoNorFormObject { Blocks = new System.Collections.ObjectModel.ObservableCollection<brivoNorBlockObject>() };
                         brivoNorTransaction.AttachmentList = new System.Collections.ObjectModel.ObservableCollection<brivoNorAttachmentList>();
                         brivoNorTransaction.SaveAction = Convert.ToInt32(routingDetails[1]);
                         brivoNorRoutingStatus result = await WorkflowBase.ViewModel_WFTransactionNew.PutTransaction(UserCredential, brivoNorTransaction, routingDetails[0]);
