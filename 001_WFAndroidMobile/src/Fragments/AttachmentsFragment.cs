@@ -638,7 +638,7 @@ namespace WFAndroidMobile.Fragments
                 if (byteData != null)
                 {
                     brivoNorAttachmentList att = new brivoNorAttachmentList();
-                    att.ProcessID = Helpers.TrxHelper._processID;
+                    att.ProcessID = WorkflowBase.ViewModel_WFTransaction.Transaction.RoutingData.ProcessID;
                     att.UniqueID = GetRandomUID();
                     att.FileName = fileResult.FileName;
                     att.AttachedDate = System.DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss");
@@ -647,7 +647,7 @@ namespace WFAndroidMobile.Fragments
                     att.IsAttachment = true;
                     att.ObjectState = 0;
                     att.FilePath = fileResult.FullPath;
-                    Helpers.TrxHelper._trx.AttachmentList.Add(att);
+                    WorkflowBase.ViewModel_WFTransaction.Transaction.AttachmentList.Add(att);
                 }
                 LoadData();
             }
