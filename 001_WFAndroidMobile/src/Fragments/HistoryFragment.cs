@@ -36,6 +36,7 @@ namespace WFAndroidMobile.Fragments
         {
             base.OnCreate(savedInstanceState);
             HasOptionsMenu = true;
+            GlobalHelper._currentComments = "";
         }
 
         public override View OnCreateView(LayoutInflater inflator, ViewGroup container, Bundle savedInstanceState)
