@@ -324,7 +324,7 @@ namespace Android.Content.Res
 
         public Configuration Configuration => new Configuration();
         public string GetString(int id) => AndroidStandIn.Res.Value("string", id);
-        public Android.Graphics.Color GetColor(int id) => Android.Graphics.Color.Parse(AndroidStandIn.Res.Value("color", id));
+        public Android.Graphics.Color GetColor(int id) => new Android.Graphics.Color(Android.Graphics.Color.Parse(AndroidStandIn.Res.Value("color", id)).Argb, AndroidStandIn.Res.Name("Color", id));
         public ColorStateList GetColorStateList(int id) => new ColorStateList(GetColor(id));
         public Android.Graphics.Drawables.Drawable GetDrawable(int id) =>
             new Android.Graphics.Drawables.Drawable { Name = AndroidStandIn.Res.Name("Drawable", id) };

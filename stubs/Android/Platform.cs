@@ -104,7 +104,8 @@ namespace Android.Graphics
     public struct Color
     {
         internal readonly uint Argb;
-        internal Color(uint argb) { Argb = argb; }
+        internal readonly string Name; // the colour resource it was read from, if any
+        internal Color(uint argb, string name = null) { Argb = argb; Name = name; }
         public static Color Black => new Color(0xff000000);
         public static Color White => new Color(0xffffffff);
 

@@ -18,6 +18,7 @@ namespace Android.Widget
     {
         string _text = "";
         internal bool Password;
+        internal string TextColor;
 
         public TextView(Context context) : base(context) { }
 
@@ -40,7 +41,7 @@ namespace Android.Widget
 
         public void SetTextAppearance(Context context, int resId) { }
         public void SetTextColor(ColorStateList colors) { }
-        public void SetTextColor(Android.Graphics.Color color) { }
+        public void SetTextColor(Android.Graphics.Color color) { TextColor = color.Name; }
         public void SetSingleLine(bool singleLine) { }
         public void SetEms(int ems) { }
         public void SetMinLines(int minLines) { }

@@ -300,7 +300,14 @@ namespace Device
         static string Cell(View cell)
         {
             var first = Visible(cell).FirstOrDefault(c => Handle(c) != null);
-            return first is TextView t ? "\"" + t.Text + "\"" : first == null ? "" : Handle(first);
+            return first is TextView t ? "\"" + t.Text + "\"" + Marking(t) : first == null ? "" : Handle(first);
+        }
+
+        /// <summary>The colour resources a cell got: " (text red, bg white)", or "" when none.</summary>
+        static string Marking(TextView t)
+        {
+            var marks = new[] { t.TextColor == null ? null : "text " + t.TextColor, t.Background == null ? null : "bg " + t.Background }.Where(m => m != null);
+            return marks.Any() ? " (" + string.Join(", ", marks) + ")" : "";
         }
 
         static string Line(View v, Dictionary<string, int> counts)
