@@ -243,7 +243,7 @@ namespace WFAndroidMobile.Helpers
         public static void SetRememberMe(Context context, bool RememberMe)
         {
             ISharedPreferencesEditor editor = PreferenceManager.GetDefaultSharedPreferences(context).Edit();
-            editor.PutBoolean("RememberMe", RememberMe);
+            editor.PutString("RememberUser", RememberMe.ToString());
             editor.Commit();
         }
 
@@ -349,7 +349,7 @@ namespace WFAndroidMobile.Helpers
         public static void SetUsername(Context context, string Username)
         {
             ISharedPreferencesEditor editor = PreferenceManager.GetDefaultSharedPreferences(context).Edit();
-            editor.PutString("Username", Username);
+            editor.PutString("LoginUser", Username);
             editor.Commit();
         }
 
@@ -365,7 +365,7 @@ namespace WFAndroidMobile.Helpers
         public static void SetPassword(Context context, string Password)
         {
             ISharedPreferencesEditor editor = PreferenceManager.GetDefaultSharedPreferences(context).Edit();
-            editor.PutString("Password", Password);
+            editor.PutString("LoginPass", Password);
             editor.Commit();
         }
 
