@@ -28,6 +28,8 @@ namespace AndroidStandIn
         static int _outstanding;
         static int _httpInFlight;
         static long _lastPost = Stopwatch.GetTimestamp();
+        /// <summary>When the UI queue last got an item, and when the last HTTP response came in.</summary>
+        static long _lastQueued, _lastResponse;
         static Thread _thread;
 
         /// <summary>Makes the calling thread the UI thread.</summary>
@@ -43,7 +45,7 @@ namespace AndroidStandIn
             lock (Queue)
             {
                 Queue.Enqueue(action);
-                _lastPost = Stopwatch.GetTimestamp();
+                _lastPost = _lastQueued = Stopwatch.GetTimestamp();
                 Monitor.PulseAll(Queue);
             }
         }
@@ -101,7 +103,10 @@ namespace AndroidStandIn
                 RunPending();
                 if (Volatile.Read(ref _outstanding) <= 0) return true;
                 long quietMs = (Stopwatch.GetTimestamp() - Interlocked.Read(ref _lastPost)) * 1000 / Stopwatch.Frequency;
-                if (Volatile.Read(ref _httpInFlight) <= 0 && quietMs > 300) return true;
+                // A response is handled once its continuation is queued; on a busy machine reading
+                // its body can take longer than the quiet time, so that wait is longer.
+                bool handled = Interlocked.Read(ref _lastQueued) >= Interlocked.Read(ref _lastResponse) || quietMs > 3000;
+                if (Volatile.Read(ref _httpInFlight) <= 0 && quietMs > 300 && handled) return true;
                 if (DateTime.UtcNow > until) return false;
                 WaitForWork(50);
             }
@@ -119,7 +124,11 @@ namespace AndroidStandIn
             public void OnNext(KeyValuePair<string, object> e)
             {
                 if (e.Key == "System.Net.Http.HttpRequestOut.Start") Interlocked.Increment(ref _httpInFlight);
-                else if (e.Key == "System.Net.Http.HttpRequestOut.Stop") Interlocked.Decrement(ref _httpInFlight);
+                else if (e.Key == "System.Net.Http.HttpRequestOut.Stop")
+                {
+                    Interlocked.Decrement(ref _httpInFlight);
+                    _lastResponse = Stopwatch.GetTimestamp();
+                }
                 _lastPost = Stopwatch.GetTimestamp();
             }
 
