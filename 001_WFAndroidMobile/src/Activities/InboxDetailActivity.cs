@@ -252,8 +252,8 @@ namespace WFAndroidMobile.Activities
         }
 
         /// <summary>
-        /// Action 5 opens the ad hoc recipient picker. Any other action opens the next-step picker
-        /// when there is more than one next step, and routes directly otherwise.
+        /// Action 5 opens the ad hoc recipient picker until a user is chosen. Any other action opens
+        /// the next-step picker when there is more than one next step, and routes directly otherwise.
         /// </summary>
         public void OnAction(int ActionId)
         {
@@ -262,12 +262,16 @@ namespace WFAndroidMobile.Activities
             if (_nextList == null)
                 _nextList = new List<string>();
 
-            if (ActionId == 5)
+            if (ActionId == 5 && string.IsNullOrEmpty(_adhocUser))
                 ShowDialog(_adhocDialog);
             else if (_nextList.Count > 1)
                 ShowDialog(_nextActionDialog);
             else
+            {
+                // The chosen user is reset before each route, so the next ad hoc action asks again.
+                _adhocUser = "";
                 InboxTrxHelper.RouteTheInboxDocument(this, ActionId, _routingDialog);
+            }
         }
 
         private void OnNextActivitySelected(object sender, DialogClickEventArgs e)
@@ -280,8 +284,11 @@ namespace WFAndroidMobile.Activities
 
         private void OnAdHocUserSelected(object sender, DialogClickEventArgs e)
         {
-            // e.Which indexes _adhocList, the same list that was given to the dialog.
-            _adhocUser = _adhocList[e.Which];
+            // e.Which indexes _adhocList, the same list that was given to the dialog; the user with
+            // that full name is the one the document is routed to.
+            brivoNorUser user = WorkflowBase.ViewModel_WFTransaction.Users.FirstOrDefault(u => _adhocList[e.Which] == $"{u.Fname} {u.Sname}");
+            if (user != null)
+                WorkflowBase.ViewModel_WFTransaction.Transaction.RoutingData.AdhocUserID = _adhocUser = user.UserID;
             OnAction(5);
         }
 
@@ -370,11 +377,8 @@ namespace WFAndroidMobile.Activities
         {
             if (_adhocList == null)
             {
-                _adhocList = new List<string>();
-
-                _adhocList.Add("Demo User 1");
-                _adhocList.Add("Demo User 2");
-                _adhocList.Add("Demo User 3");
+                _adhocList = WorkflowBase.ViewModel_WFTransaction.Users.OrderBy(u => $"{u.Fname} {u.Sname}")
+                                                      .Select(u => $"{u.Fname} {u.Sname}").ToList();
             }
             return _adhocList.ToArray();
         }

@@ -12,12 +12,12 @@ namespace WFAndroidMobile.Helpers
     {
         /// <summary>
         /// This is async void, so the caller cannot await it or catch its errors. Failures inside
-        /// the try end in dialog 999. The context must be a DocumentActivity, or this cast throws
-        /// before the try.
+        /// the try end in dialog 999. The context is the activity that shows the routing and error
+        /// dialogs (DocumentActivity, or InboxDetailActivity on a split screen).
         /// </summary>
         public static async void RouteTheInboxDocument(Context context, int ActionID, int RoutingDialogID)
         {
-            GlobalHelper.ShowProgressDialog((DocumentActivity)context);
+            GlobalHelper.ShowProgressDialog((Android.App.Activity)context);
             // Cleared first so that dialog 999 shows only this call's error.
             GlobalHelper._lastErrorMessage = "";
 
@@ -179,7 +179,7 @@ namespace WFAndroidMobile.Helpers
 
                 // Hide the progress dialog and show the dialog
                 GlobalHelper.HideProgressDialog();
-                ((DocumentActivity)context).ShowDialog(RoutingDialogID);
+                ((Android.App.Activity)context).ShowDialog(RoutingDialogID);
             }
             catch (Exception EX)
             {
@@ -194,7 +194,7 @@ namespace WFAndroidMobile.Helpers
                     // Only the first inner exception is appended. Deeper nesting is not included.
                     GlobalHelper._lastErrorMessage = GlobalHelper._lastErrorMessage + " InnerEx: " + EX.InnerException.Message;
                 }
-                ((DocumentActivity)context).ShowDialog(999);
+                ((Android.App.Activity)context).ShowDialog(999);
             }
         }
     }
