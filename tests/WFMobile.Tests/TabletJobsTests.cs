@@ -1,0 +1,103 @@
+using System.Linq;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace WFMobile.Tests
+{
+    /// <summary>
+    /// Issue 12: the two-pane screens on the stand-in phone started as a tablet (layout-large, wide
+    /// display) against the server stand-in; each job is checked where it ends.
+    /// </summary>
+    public class TabletJobsTests
+    {
+        static string Activity(string screen) => screen.Split('\n').First(l => l.StartsWith("["));
+
+        /// <summary>A tablet signed in as the user.</summary>
+        static Phone Tablet(string apiUrl, string user)
+        {
+            var phone = new Phone(tablet: true);
+            phone.SignIn(apiUrl, user);
+            return phone;
+        }
+
+        /// <summary>Back to the sign-in screen, then in as the user.</summary>
+        static void SignInAs(Phone phone, string user)
+        {
+            for (int i = 0; i < 5 && !Activity(phone.Screen).StartsWith("[LoginActivity]"); i++) phone.Send("back");
+            phone.Send("type txtUser " + user);
+            phone.Send("type txtPass password");
+            phone.Send("tap btnLogin");
+        }
+
+        [Fact]
+        public async Task HomeOpensTheInboxAndTheNewListInTheRightPane()
+        {
+            await using var server = await ServerHost.StartAsync();
+            using var phone = Tablet(server.ApiUrl, "msmith");
+
+            var screen = phone.Send("tap btnInboxLbl");
+            Assert.StartsWith("[MainActivity]", Activity(screen));
+            Assert.Contains("RelativeLayout layoutRight\n    ListView lvInbox (2 rows)", screen);
+            screen = phone.Send("item lvInbox 0");
+            Assert.StartsWith("[InboxActivity]", Activity(screen));
+            Assert.Contains("RelativeLayout processdocs_fragment\n    ExpandableListView lvInboxDetail (2 rows)", screen);
+
+            Assert.StartsWith("[MainActivity]", Activity(phone.Send("back")));
+            screen = phone.Send("tap btnNewLbl");
+            Assert.Contains("RelativeLayout layoutRight\n    ExpandableListView lvTransactions (2 rows)", screen);
+            phone.Send("group lvTransactions 0");
+            screen = phone.Send("tap btnRoleArrow");
+            Assert.StartsWith("[TransactionNewSelectActivity]", Activity(screen));
+            Assert.Contains("RelativeLayout trx_new_detail_frag\n    ViewPager pager page 0 of 4: [Form] | Detail | Attachments | Comments", screen);
+            Assert.Contains("EditText #806 \"Mary Smith\" (disabled)", screen);
+        }
+
+        [Fact]
+        public async Task InboxShowsTheChosenProcessDocumentsBesideTheListWithTheBackStack()
+        {
+            await using var server = await ServerHost.StartAsync();
+            using var phone = Tablet(server.ApiUrl, "msmith");
+            phone.Send("tap btnInboxLbl");
+            Assert.Contains("txtDescription@1 \"Office chairs\"", phone.Send("item lvInbox 0"));
+
+            var screen = phone.Send("item lvInbox 1");
+
+            Assert.StartsWith("[InboxActivity] \"Leave Request (1)\"", Activity(screen));
+            Assert.Contains("RelativeLayout processdocs_fragment\n    ExpandableListView lvInboxDetail (1 rows)", screen);
+            Assert.Contains("txtDescription \"Leave 2027/01/03 - 2027/01/07\"", screen);
+            Assert.StartsWith("[InboxActivity]", Activity(phone.Send("back")));
+            Assert.StartsWith("[MainActivity]", Activity(phone.Send("back")));
+        }
+
+        [Fact]
+        public async Task InboxDetailRoutesTheDocumentInTheSplitPane()
+        {
+            await using var server = await ServerHost.StartAsync();
+            using var phone = Tablet(server.ApiUrl, "msmith");
+            phone.Send("tap btnInboxLbl");
+            phone.Send("item lvInbox 0");
+            phone.Send("item lvInbox 1");
+            var screen = phone.Send("tap btnActions");
+            Assert.StartsWith("[InboxDetailActivity] \"LV000010\"", Activity(screen));
+            Assert.Contains("RelativeLayout pnlSplitPane\n    ViewPager pager page 0 of 4: [Header]", screen);
+            Assert.Contains("-- dialog \"An error occurred\" (not cancelable) --\n  Comments must be supplied on approval.", phone.Send("menu Approve"));
+            phone.Send("button neutral");
+
+            phone.Send("menu home");
+            phone.Send("tap btnInboxLbl");
+            phone.Send("item lvInbox 0");
+            phone.Send("tap btnActions");
+            Assert.StartsWith("[InboxDetailActivity] \"PR000122\"", Activity(phone.Send("tap btnActions@1")));
+            phone.Send("page pager 3");
+            phone.Send("type txtComment Bob, please check the chairs.");
+            Assert.Contains("choose 1: Bob Jones\n", phone.Send("menu Ad hoc"));
+            screen = phone.Send("choose 1");
+            Assert.Contains("-- dialog \"Route document\" (not cancelable) --\n  The transaction PR000122 was routed to Bob Jones.", screen);
+            Assert.StartsWith("[MainActivity]", Activity(phone.Send("button neutral")));
+
+            SignInAs(phone, "bjones");
+            phone.Send("tap btnInboxLbl");
+            Assert.Contains("TextView txtDescription \"Office chairs\"", phone.Send("item lvInbox 0"));
+        }
+    }
+}
