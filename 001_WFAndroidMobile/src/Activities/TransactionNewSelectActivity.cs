@@ -215,7 +215,13 @@ namespace WFAndroidMobile.Activities {
                         break;
                     }
                 default: {
-                        returnValue = base.OnOptionsItemSelected(item);
+                        // Ids below 15 are the routing action keys of the actions sub-menu, as in
+                        // TransactionNewActivity.
+                        if (item.ItemId < 15 && TrxHelper._trx != null) {
+                            TrxHelper.RouteNewTransaction(this, item.ItemId, _routingDialog);
+                            returnValue = true;
+                        }
+                        else returnValue = base.OnOptionsItemSelected(item);
                         break;
                     }
             }
@@ -260,7 +266,7 @@ namespace WFAndroidMobile.Activities {
             switch (id) {
                 case _routingDialog: {
                         return dialogBuilder.SetTitle(Resource.String.notice_single)
-                        .SetMessage(message)
+                        .SetMessage(GlobalHelper._currentRoutingStatus)
                         .SetCancelable(false)
                         .SetNeutralButton(Resource.String.btn_ok, RestartActivity)
                         .Create();
