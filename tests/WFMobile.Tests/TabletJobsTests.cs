@@ -99,5 +99,32 @@ namespace WFMobile.Tests
             phone.Send("tap btnInboxLbl");
             Assert.Contains("TextView txtDescription \"Office chairs\"", phone.Send("item lvInbox 0"));
         }
+
+        [Fact]
+        public async Task NewTransactionBesideTheRoleListIsSubmittedToTheNextUser()
+        {
+            await using var server = await ServerHost.StartAsync();
+            using var phone = Tablet(server.ApiUrl, "jdoe");
+            phone.Send("tap btnNewLbl");
+            phone.Send("group lvTransactions 0");
+            Assert.Contains("txtFormCardViewLabel \"Requisition\"", phone.Send("tap btnRoleArrow"));
+
+            phone.Send("group lvTransactions 1");
+            var screen = phone.Send("tap btnRoleArrow");
+            Assert.StartsWith("[TransactionNewSelectActivity] \"Leave Request\"", Activity(screen));
+            Assert.Contains("RelativeLayout trx_new_detail_frag\n    ViewPager pager page 0 of 3: [Form] | Attachments | Comments", screen);
+            phone.Send("tap #822");
+            phone.Send("date 2031 3 9");
+            phone.Send("type #823 3");
+            phone.Send("type #824 Family visit");
+            phone.Send("page pager 2");
+            phone.Send("type txtCreateComment Visiting family");
+            Assert.Contains("-- dialog \"Notice\" (not cancelable) --\n  The transaction LV000011 was routed to Mary Smith.", phone.Send("menu Submit"));
+            Assert.StartsWith("[MainActivity]", Activity(phone.Send("button neutral")));
+
+            SignInAs(phone, "msmith");
+            phone.Send("tap btnInboxLbl");
+            Assert.Contains(" - 2031/03/09\"", phone.Send("item lvInbox 1"));
+        }
     }
 }
