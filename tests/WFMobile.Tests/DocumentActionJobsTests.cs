@@ -34,7 +34,7 @@ namespace WFMobile.Tests
         }
 
         /// <summary>Back to the sign-in screen, then in as the user.</summary>
-        static void SignInAs(Phone phone, string user)
+        internal static void SignInAs(Phone phone, string user)
         {
             for (int i = 0; i < 5 && !Activity(phone.Screen).StartsWith("[LoginActivity]"); i++) phone.Send("back");
             phone.Send("type txtUser " + user);

@@ -20,15 +20,6 @@ namespace WFMobile.Tests
             return phone;
         }
 
-        /// <summary>Back to the sign-in screen, then in as the user.</summary>
-        static void SignInAs(Phone phone, string user)
-        {
-            for (int i = 0; i < 5 && !Activity(phone.Screen).StartsWith("[LoginActivity]"); i++) phone.Send("back");
-            phone.Send("type txtUser " + user);
-            phone.Send("type txtPass password");
-            phone.Send("tap btnLogin");
-        }
-
         [Fact]
         public async Task HomeOpensTheInboxAndTheNewListInTheRightPane()
         {
@@ -95,7 +86,7 @@ namespace WFMobile.Tests
             Assert.Contains("-- dialog \"Route document\" (not cancelable) --\n  The transaction PR000122 was routed to Bob Jones.", screen);
             Assert.StartsWith("[MainActivity]", Activity(phone.Send("button neutral")));
 
-            SignInAs(phone, "bjones");
+            DocumentActionJobsTests.SignInAs(phone, "bjones");
             phone.Send("tap btnInboxLbl");
             Assert.Contains("TextView txtDescription \"Office chairs\"", phone.Send("item lvInbox 0"));
         }
@@ -122,7 +113,7 @@ namespace WFMobile.Tests
             Assert.Contains("-- dialog \"Notice\" (not cancelable) --\n  The transaction LV000011 was routed to Mary Smith.", phone.Send("menu Submit"));
             Assert.StartsWith("[MainActivity]", Activity(phone.Send("button neutral")));
 
-            SignInAs(phone, "msmith");
+            DocumentActionJobsTests.SignInAs(phone, "msmith");
             phone.Send("tap btnInboxLbl");
             Assert.Contains(" - 2031/03/09\"", phone.Send("item lvInbox 1"));
         }
