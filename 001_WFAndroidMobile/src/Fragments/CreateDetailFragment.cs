@@ -1147,7 +1147,7 @@ namespace WFAndroidMobile.Fragments
                 EditText txtBox = _llDetailCapFields.FindViewById<EditText>(_baseId + TrxHelper._finderFieldID);
                 txtBox.Text = TrxHelper._finderSelectedItem.properties.First().Value;
                 TrxHelper.UpdateFieldValue(TrxHelper._finderFieldID, txtBox.Text, _rowID);
-                TrxHelper.UpdateRelationalValues(_llDetailCapFields, _baseId);
+                TrxHelper.UpdateRelationalValues(_llDetailCapFields, _baseId, _rowID);
 
                 TrxHelper._finderPopup.Dismiss();
                 TrxHelper.ClearFinder();

@@ -666,7 +666,7 @@ namespace WFAndroidMobile.Fragments
                 TrxHelper.UpdateFieldValue(TrxHelper._finderFieldID, txtFinder.Text);
                 // Related fields are updated from the selection before the popup is dismissed and
                 // the finder state is cleared.
-                TrxHelper.UpdateRelationalValues(this._llHeaderBlocks, _baseId);
+                TrxHelper.UpdateRelationalValues(this._llHeaderBlocks, _baseId, 0);
                 TrxHelper._finderPopup.Dismiss();
                 TrxHelper.ClearFinder();
 

@@ -636,7 +636,7 @@ namespace WFAndroidMobile.Helpers
 
         }
 
-        public static void UpdateRelationalValues(View ContentView, int baseId)
+        public static void UpdateRelationalValues(View ContentView, int baseId, int rowNumber)
         {
             try
             {
@@ -655,10 +655,9 @@ namespace WFAndroidMobile.Helpers
                                     {
                                         // A missing RelationGetValue key in the selected item's
                                         // properties throws here and becomes the generic error
-                                        // below.
-                                        for (int i = 0; i < block.Rows.Count(); i++)
+                                        // below. Only the row being edited is filled.
                                         {
-                                            UpdateFieldValue(field.FieldID, _finderSelectedItem.properties[field.RelationGetValue], i);
+                                            UpdateFieldValue(field.FieldID, _finderSelectedItem.properties[field.RelationGetValue], rowNumber);
 
                                             // Edit box ids follow the convention baseId + FieldID.
                                             // A field with no view on screen is still updated in
