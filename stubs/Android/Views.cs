@@ -82,10 +82,11 @@ namespace Android.Views
 
         public virtual bool OnTouchEvent(MotionEvent e) => false;
 
-        /// <summary>A tap: the click listeners run if the view is enabled.</summary>
+        /// <summary>A tap: the click listeners run if the view is enabled; a view that takes no taps passes it to its parent.</summary>
         internal virtual void PerformClick()
         {
-            if (Enabled) Click?.Invoke(this, EventArgs.Empty);
+            if (Click == null && !Clickable && Parent != null) Parent.PerformClick();
+            else if (Enabled) Click?.Invoke(this, EventArgs.Empty);
         }
 
         internal bool HasClick => Click != null;

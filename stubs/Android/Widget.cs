@@ -48,12 +48,12 @@ namespace Android.Widget
 
     public class EditText : TextView
     {
-        public EditText(Context context) : base(context) { Focusable = true; }
+        public EditText(Context context) : base(context) { Focusable = true; Clickable = true; }
     }
 
     public class Button : TextView
     {
-        public Button(Context context) : base(context) { }
+        public Button(Context context) : base(context) { Clickable = true; }
     }
 
     public abstract class CompoundButton : Button
@@ -136,7 +136,7 @@ namespace Android.Widget
 
     public class ImageButton : ImageView
     {
-        public ImageButton(Context context) : base(context) { }
+        public ImageButton(Context context) : base(context) { Clickable = true; }
     }
 
     public class ProgressBar : View
