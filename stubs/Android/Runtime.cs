@@ -98,7 +98,8 @@ namespace AndroidStandIn
             Interlocked.Exchange(ref _lastPost, Stopwatch.GetTimestamp());
             while (true)
             {
-                RunPending();
+                // Time the UI thread spends running queued work is not quiet time.
+                if (RunPending()) Interlocked.Exchange(ref _lastPost, Stopwatch.GetTimestamp());
                 if (Volatile.Read(ref _outstanding) <= 0) return true;
                 long quietMs = (Stopwatch.GetTimestamp() - Interlocked.Read(ref _lastPost)) * 1000 / Stopwatch.Frequency;
                 if (Volatile.Read(ref _httpInFlight) <= 0 && quietMs > 300) return true;
