@@ -1,0 +1,276 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace WFMobile.Tests
+{
+    /// <summary>
+    /// Issue 9: creating a new transaction on the stand-in phone against the server stand-in, one
+    /// test per job. Form 101 (Purchase Requisition: header, detail lines) is process row 0 of the
+    /// New list, form 201 (Leave Request: header only) row 1.
+    /// </summary>
+    public class NewTransactionJobsTests
+    {
+        static string Send(Phone phone, params string[] commands)
+        {
+            string screen = null;
+            foreach (var command in commands) screen = phone.Send(command);
+            return screen;
+        }
+
+        static Phone SignedIn(ServerHost server, string user)
+        {
+            var phone = new Phone();
+            Assert.Contains("[MainActivity]", phone.SignIn(server.ApiUrl, user));
+            return phone;
+        }
+
+        /// <summary>Home → New → the process's group → its first role's arrow.</summary>
+        static string StartNew(Phone phone, int process) =>
+            Send(phone, "tap btnNewLbl", "group lvTransactions " + process, "tap btnRoleArrow");
+
+        /// <summary>In the Detail tab: Add, the item finder's row, the quantity; the popup stays open.</summary>
+        static string FillRow(Phone phone, int item, string quantity) =>
+            Send(phone, "menu detailActionAdd", "tap #4059", "item lvFinderList " + item, "type #4061 " + quantity);
+
+        /// <summary>Home → Inbox → the process → the document with that description → its pager.</summary>
+        static string OpenFromInbox(Phone phone, int process, string description)
+        {
+            var screen = Send(phone, "tap btnInboxLbl", "item lvInbox " + process);
+            var handle = screen.Split('\n').Single(l => l.Contains("txtDescription") && l.Contains('"' + description + '"')).Trim().Split(' ')[1];
+            return phone.Send("tap btnActions" + handle.Substring("txtDescription".Length));
+        }
+
+        [Fact]
+        public async Task ARoleOfAProcessOpensItsBlankTemplateAndAUserWhoMayStartNothingIsTold()
+        {
+            await using var server = await ServerHost.StartAsync();
+            using (var phone = SignedIn(server, "msmith"))
+            {
+                var screen = Send(phone, "tap btnNewLbl", "group lvTransactions 0");
+                Assert.Contains("[TransactionNewSelectActivity]", screen);
+                Assert.Contains("[g1] TextView userlist_row_header_txt@1 \"Leave Request\"", screen);
+                Assert.Contains("TextView userlist_child_txt \"Requester\"", screen);
+                Assert.Contains("TextView userlist_child_txt@1 \"Manager\"", screen);
+
+                screen = phone.Send("tap btnRoleArrow@1");
+                Assert.Contains("[TransactionNewActivity]", screen);
+                Assert.Contains("page 0 of 4: [Form] | Detail | Attachments | Comments", screen);
+                Assert.Contains("TextView txtFormCardViewLabel \"Requisition\"", screen);
+            }
+            using (var phone = SignedIn(server, "bjones"))
+            {
+                var screen = phone.Send("tap btnNewLbl");
+                Assert.Contains("You can't create anything.", screen);
+                Assert.Contains("[MainActivity]", screen);
+            }
+        }
+
+        [Fact]
+        public async Task TheFormTabDrawsEachControlWithItsDefaultAndStoresWhatIsEntered()
+        {
+            await using var server = await ServerHost.StartAsync();
+            using var phone = SignedIn(server, "jdoe");
+
+            var screen = StartNew(phone, 0);
+            Assert.Contains("EditText #801 hint=\"Enter Value\"", screen);
+            Assert.Contains("EditText #803 (disabled)", screen);
+            Assert.Contains("EditText #805 \"" + DateTime.Now.ToString("yyyy/MM/dd") + "\" hint=\"Enter Date\"", screen);
+            Assert.Contains("EditText #806 \"John Doe\" (disabled)", screen);
+            Assert.Contains("Switch #807 [ ] No", screen);
+            Assert.Contains("EditText #808 hint=\"Enter Value\"", screen);
+
+            Assert.Contains("-- date picker", phone.Send("tap #805"));
+            Assert.Contains("EditText #805 \"2031/03/07\"", phone.Send("date 2031 3 7"));
+            Assert.Contains("Switch #807 [x] Yes", phone.Send("check #807"));
+            Send(phone, "type #801 Spare keyboards", "type #808 For the front desk", "tap #802", "item lvFinderList 2");
+
+            Assert.Contains("The transaction PR000124 was saved.", phone.Send("menu Save"));
+            Assert.Contains("[MainActivity]", phone.Send("button neutral"));
+            screen = OpenFromInbox(phone, 0, "Spare keyboards");
+            Assert.Contains("[DocumentActivity] \"PR000124\"", screen);
+            foreach (var value in new[] { "Initech", "GBP", "True", "For the front desk" })
+                Assert.Contains('"' + value + '"', screen);
+        }
+
+        [Fact]
+        public async Task AFinderListsTheServersRowsFiltersThemAndFillsTheRelatedFields()
+        {
+            await using var server = await ServerHost.StartAsync();
+            using var phone = SignedIn(server, "jdoe");
+            StartNew(phone, 0);
+
+            var screen = phone.Send("tap #802");
+            Assert.Contains("TextView txtLvFinderHeading \"Vendor\"", screen);
+            Assert.Contains("ListView lvFinderList (3 rows)", screen);
+            screen = phone.Send("type txtLvFinderFilter globex");
+            Assert.Contains("ListView lvFinderList (1 rows)", screen);
+            Assert.Contains("TextView lblKey2 \"VendorName: Globex Corp\"", screen);
+
+            screen = phone.Send("item lvFinderList 0");
+            Assert.DoesNotContain("-- popup --", screen);
+            Assert.Contains("EditText #802 \"V002\"", screen);
+            Assert.Contains("EditText #803 \"Globex Corp\" (disabled)", screen);
+            Assert.Contains("EditText #804 \"EUR\"", screen);
+
+            // The item finder's rows depend on the chosen vendor (RelationParameters).
+            screen = Send(phone, "page pager 1", "menu detailActionAdd", "tap #4059");
+            Assert.Contains("ListView lvFinderList (1 rows)", screen);
+            Assert.Contains("TextView lblKey1 \"ItemNo: I-200\"", screen);
+        }
+
+        [Fact]
+        public async Task DetailRowsAreAddedEditedAndCancelledAndAFinderPickFillsOnlyItsOwnRow()
+        {
+            await using var server = await ServerHost.StartAsync();
+            using var phone = SignedIn(server, "jdoe");
+            StartNew(phone, 0);
+            Send(phone, "tap #802", "item lvFinderList 0", "page pager 1");
+
+            FillRow(phone, 0, "2");
+            var screen = phone.Send("tap btnSaveDetailUpper");
+            Assert.DoesNotContain("-- popup --", screen);
+            Assert.Contains("TextView \"Details #1\"", screen);
+            Assert.Contains("TextView txtvFieldValue@1 \"Laptop 14 inch\"", screen);
+
+            FillRow(phone, 1, "3");
+            screen = phone.Send("tap btnSaveDetailUpper");
+            Assert.Contains("TextView txtvFieldValue@1 \"Laptop 14 inch\"", screen);
+            Assert.Contains("TextView txtvFieldValue@3 \"1200.00\"", screen);
+            Assert.Contains("TextView txtvFieldValue@6 \"Docking station\"", screen);
+            Assert.Contains("TextView txtvFieldValue@8 \"180.00\"", screen);
+
+            screen = phone.Send("tap TextView@1");
+            Assert.Contains("EditText #4059 \"I-101\"", screen);
+            screen = Send(phone, "type #4061 5", "tap btnSaveDetailLower");
+            Assert.Contains("TextView txtvFieldValue@7 \"5\"", screen);
+
+            // Cancel drops the new row: the next saved row is the third.
+            Assert.DoesNotContain("-- popup --", Send(phone, "menu detailActionAdd", "tap btnCancelDetailUpper"));
+            FillRow(phone, 0, "1");
+            screen = phone.Send("tap btnSaveDetailUpper");
+            Assert.Contains("TextView@2 \"Details #3\"", screen);
+            Assert.DoesNotContain("Details #4", screen);
+        }
+
+        [Fact]
+        public async Task ARowWithAnEmptyRequiredFieldOrANonNumberKeepsThePopupWithTheCodesMessage()
+        {
+            await using var server = await ServerHost.StartAsync();
+            using var phone = SignedIn(server, "jdoe");
+            StartNew(phone, 0);
+            Send(phone, "page pager 1", "menu detailActionAdd", "type #4061 two");
+
+            var screen = phone.Send("tap btnSaveDetailUpper");
+            Assert.Contains("The field Item is required but has no value.", screen);
+            Assert.Contains("The value for field Quantity dit not return a integer result.", screen);
+            Assert.Contains("The field Unit cost is required but has no value.", screen);
+
+            screen = phone.Send("button neutral");
+            Assert.Contains("-- popup --", screen);
+            Assert.Contains("EditText #4061 \"two\"", screen);
+        }
+
+        [Fact]
+        public async Task CalculatedFieldsFollowEachStoredValueOnTheFormAndDetailTabs()
+        {
+            await using var server = await ServerHost.StartAsync();
+            using var phone = SignedIn(server, "jdoe");
+
+            StartNew(phone, 0);
+            var screen = Send(phone, "tap #802", "item lvFinderList 0", "page pager 1", "menu detailActionAdd", "tap #4059", "item lvFinderList 0", "type #4061 2");
+            Assert.Contains("EditText #4063 \"2400\" (disabled)", screen);
+            Assert.Contains("EditText #4063 \"2000\" (disabled)", phone.Send("type #4062 1000"));
+            Assert.Contains("TextView@1 \"Line total Total:2000\"", phone.Send("tap btnSaveDetailUpper"));
+
+            Assert.Contains("[MainActivity]", phone.Send("back"));
+            screen = StartNew(phone, 1);
+            Assert.Contains("EditText #825 (disabled)", screen);
+            Assert.Contains("EditText #825 \"24\" (disabled)", phone.Send("type #823 3"));
+            Assert.Contains("EditText #825 \"40\" (disabled)", phone.Send("type #823 5"));
+        }
+
+        [Fact]
+        public async Task TheAttachmentsTabTakesAFileAPhotoAndARecordingAndALongPressRemovesOne()
+        {
+            await using var server = await ServerHost.StartAsync();
+            using var phone = SignedIn(server, "jdoe");
+            var file = Path.Combine(phone.DataDir, "quote.txt");
+            File.WriteAllText(file, "Quote");
+            StartNew(phone, 0);
+
+            Assert.Contains("file picker is waiting", Send(phone, "page pager 2", "menu mnuAttachFile"));
+            Assert.Contains("TextView lblName \"quote.txt\"", phone.Send("pick " + file));
+            Assert.Contains("camera is waiting", phone.Send("menu mnuAttachImage"));
+            Assert.Contains("TextView lblName@1 \"eWF_Camera_1.jpg\"", phone.Send("pick " + file));
+            Assert.Contains("Button btnStopRecording", phone.Send("menu mnuAttachRecording"));
+            var screen = phone.Send("tap btnStopRecording");
+            Assert.Contains("ListView lvAttachments (3 rows)", screen);
+            Assert.Contains("TextView lblName@2 \"eWF_Recording_", screen);
+
+            screen = phone.Send("long lvAttachments 1");
+            Assert.Contains("ListView lvAttachments (2 rows)", screen);
+            Assert.DoesNotContain("eWF_Camera_1.jpg", screen);
+        }
+
+        [Fact]
+        public async Task TheCommentGoesWithTheHeaderOnlyDocumentToTheNextUser()
+        {
+            await using var server = await ServerHost.StartAsync();
+            using (var phone = SignedIn(server, "jdoe"))
+            {
+                var screen = StartNew(phone, 1);
+                Assert.Contains("page 0 of 3: [Form] | Attachments | Comments", screen);
+                Send(phone, "tap #822", "date 2031 3 9", "type #823 3", "page pager 2", "type txtCreateComment Visiting family");
+                Assert.Contains("The transaction LV000011 was routed to Mary Smith.", phone.Send("menu Submit"));
+            }
+            using (var phone = SignedIn(server, "msmith"))
+            {
+                var screen = OpenFromInbox(phone, 1, "Leave " + DateTime.Now.ToString("yyyy/MM/dd") + " - 2031/03/09");
+                Assert.Contains("[DocumentActivity] \"LV000011\"", screen);
+                Assert.Contains("\"24\"", screen);
+                Assert.Contains("TextView txtActionedFor \"Visiting family\"", phone.Send("page pager 3"));
+            }
+        }
+
+        [Fact]
+        public async Task SubmittingValidatesFirstThenSendsTheDocumentWithRowsAttachmentAndCommentToTheNextUser()
+        {
+            await using var server = await ServerHost.StartAsync();
+            using (var phone = SignedIn(server, "jdoe"))
+            {
+                var file = Path.Combine(phone.DataDir, "quote-acme.txt");
+                File.WriteAllText(file, "Quote from Acme");
+                StartNew(phone, 0);
+                var screen = phone.Send("menu Submit");
+                Assert.Contains("The field Description is required but has no value.", screen);
+                Assert.Contains("The field Vendor is required but has no value.", screen);
+                phone.Send("button neutral");
+
+                Send(phone, "type #801 Laptops for the new team", "tap #802", "item lvFinderList 0", "page pager 1");
+                FillRow(phone, 0, "2");
+                phone.Send("tap btnSaveDetailUpper");
+                FillRow(phone, 1, "3");
+                Send(phone, "tap btnSaveDetailUpper", "page pager 2", "menu mnuAttachFile", "pick " + file,
+                    "page pager 3", "type txtCreateComment Please approve before Monday");
+                screen = phone.Send("menu Submit");
+                Assert.Contains("-- dialog \"Routing status\"", screen);
+                Assert.Contains("The transaction PR000124 was routed to Mary Smith.", screen);
+                Assert.Contains("[MainActivity]", phone.Send("button neutral"));
+            }
+            using (var phone = SignedIn(server, "msmith"))
+            {
+                var screen = OpenFromInbox(phone, 0, "Laptops for the new team");
+                Assert.Contains("[DocumentActivity] \"PR000124\"", screen);
+                Assert.Contains("\"Acme Supplies\"", screen);
+                screen = phone.Send("page pager 1");
+                foreach (var value in new[] { "I-100", "Laptop 14 inch", "2400", "I-101", "Docking station", "540", "Line total Total:2940" })
+                    Assert.Contains('"' + value + '"', screen);
+                Assert.Contains("TextView lblName \"quote-acme.txt\"", phone.Send("page pager 2"));
+                Assert.Contains("TextView txtActionedFor \"Please approve before Monday\"", phone.Send("page pager 3"));
+            }
+        }
+    }
+}
