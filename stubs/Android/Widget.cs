@@ -40,7 +40,7 @@ namespace Android.Widget
         public event EventHandler<TextChangedEventArgs> TextChanged;
 
         public void SetTextAppearance(Context context, int resId) { }
-        public void SetTextColor(ColorStateList colors) { }
+        public void SetTextColor(ColorStateList colors) { TextColor = colors.Color.Name; }
         public void SetTextColor(Android.Graphics.Color color) { TextColor = color.Name; }
         public void SetSingleLine(bool singleLine) { }
         public void SetEms(int ems) { }

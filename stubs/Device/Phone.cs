@@ -342,6 +342,7 @@ namespace Device
             }
             if (v is AdapterView list) sb.Append(" (").Append(list.Rows.Count).Append(" rows)");
             if (!v.Enabled) sb.Append(" (disabled)");
+            if (v is TextView coloured && coloured.TextColor != null) sb.Append(" (text ").Append(coloured.TextColor).Append(')');
             return sb.ToString();
         }
 

@@ -89,11 +89,11 @@ namespace WFMobile.Tests
 
             Assert.StartsWith("[DocumentActivity] \"PR000121\"", Activity(phone.Screen));
             Assert.Contains("page 0 of 4: [Header] | Detail | Attachments | History", phone.Screen);
-            Assert.Contains("TextView@4 \"Vendor name\"\n          TextView@5 \"Acme Supplies\"", phone.Screen);
+            Assert.Contains("TextView@4 \"Vendor name\" (text black)\n          TextView@5 \"Acme Supplies\"", phone.Screen);
 
             var screen = phone.Send("page pager 1");
             Assert.Contains("TextView \"Row #1\"", screen);
-            Assert.Contains("txtLabel@4 \"Line total\"\n          TextView txtText@4 \"2400.00\"", screen);
+            Assert.Contains("txtLabel@4 \"Line total\" (text black)\n          TextView txtText@4 \"2400.00\"", screen);
             Assert.Contains("\"Line total Total:2400\"", screen);
 
             Assert.Contains("TextView lblName \"quote.txt\"\n          TextView lblDescription \"Supplier quote\"", phone.Send("page pager 2"));

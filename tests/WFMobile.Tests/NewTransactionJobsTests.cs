@@ -81,6 +81,8 @@ namespace WFMobile.Tests
             Assert.Contains("EditText #806 \"John Doe\" (disabled)", screen);
             Assert.Contains("Switch #807 [ ] No", screen);
             Assert.Contains("EditText #808 hint=\"Enter Value\"", screen);
+            Assert.Contains("TextView \"Description\" (text cherry_red)", screen);
+            Assert.Contains("TextView@7 \"Notes\" (text blue_gray)", screen);
 
             Assert.Contains("-- date picker", phone.Send("tap #805"));
             Assert.Contains("EditText #805 \"2031/03/07\"", phone.Send("date 2031 3 7"));
