@@ -5,6 +5,8 @@ using System.Text;
 using System.Threading.Tasks;
 using Xunit;
 
+using static WFMobile.Tests.Phone;
+
 namespace WFMobile.Tests
 {
     /// <summary>
@@ -13,7 +15,6 @@ namespace WFMobile.Tests
     /// </summary>
     public class DocumentActionJobsTests
     {
-        static string Activity(string screen) => screen.Split('\n').First(l => l.StartsWith("["));
 
         static string Status(string message) => "-- dialog \"Routing status\" (not cancelable) --\n  " + message + "\n";
 
@@ -46,8 +47,7 @@ namespace WFMobile.Tests
         public async Task RoutingSaysWhereTheDocumentWentAndTheNextUserHasIt()
         {
             await using var server = await ServerHost.StartAsync();
-            using var phone = new Phone();
-            phone.SignIn(server.ApiUrl, "msmith");
+            using var phone = Phone.SignedIn(server.ApiUrl, "msmith");
 
             Open(phone, 0);
             Assert.Contains(Status("The transaction PR000121 was routed to Alice Ford."), Route(phone, "Approved, go ahead.", "Approve"));
@@ -76,8 +76,7 @@ namespace WFMobile.Tests
         public async Task AdHocRoutingSendsTheDocumentToTheChosenUserWhoReplies()
         {
             await using var server = await ServerHost.StartAsync();
-            using var phone = new Phone();
-            phone.SignIn(server.ApiUrl, "msmith");
+            using var phone = Phone.SignedIn(server.ApiUrl, "msmith");
             Open(phone, 0);
 
             var screen = Route(phone, "Bob, please check the price.", "Ad hoc");
@@ -95,8 +94,7 @@ namespace WFMobile.Tests
         public async Task RoutingWithoutTheCommentTheActivityAsksForSendsNothing()
         {
             await using var server = await ServerHost.StartAsync();
-            using var phone = new Phone();
-            phone.SignIn(server.ApiUrl, "msmith");
+            using var phone = Phone.SignedIn(server.ApiUrl, "msmith");
             // A comment typed on another document does not count for this one.
             Open(phone, 0);
             Route(phone, "Approved, go ahead.", "Approve");
@@ -115,8 +113,7 @@ namespace WFMobile.Tests
         public async Task QuickActionOnTheSummaryRoutesTheDocument()
         {
             await using var server = await ServerHost.StartAsync();
-            using var phone = new Phone();
-            phone.SignIn(server.ApiUrl, "msmith");
+            using var phone = Phone.SignedIn(server.ApiUrl, "msmith");
             phone.Send("tap btnInboxLbl");
             phone.Send("item lvInbox 0");
             Assert.Contains("LinearLayout layoutActions\n          ImageView (btn_action_approve)", phone.Send("group lvInboxDetail 0"));

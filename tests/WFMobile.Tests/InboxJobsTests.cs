@@ -4,24 +4,16 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
 
+using static WFMobile.Tests.Phone;
+
 namespace WFMobile.Tests
 {
     /// <summary>Issue 7: home, inbox and document review on the stand-in phone against the server stand-in.</summary>
     public class InboxJobsTests
     {
-        static string Activity(string screen) => screen.Split('\n').First(l => l.StartsWith("["));
-
-        /// <summary>A phone signed in as the user that has then run the commands.</summary>
-        static Phone SignedIn(string apiUrl, string user, params string[] commands)
-        {
-            var phone = new Phone();
-            phone.SignIn(apiUrl, user);
-            foreach (var command in commands) phone.Send(command);
-            return phone;
-        }
 
         static Phone OpenFirstDocument(string apiUrl, string user) =>
-            SignedIn(apiUrl, user, "tap btnInboxLbl", "item lvInbox 0", "tap btnActions");
+            Phone.SignedIn(apiUrl, user, false, "tap btnInboxLbl", "item lvInbox 0", "tap btnActions");
 
         [Fact]
         public async Task HomeGreetsTheUserWithPictureAndInboxCount()
@@ -41,7 +33,7 @@ namespace WFMobile.Tests
         public async Task InboxListsEachProcessWithItsCounts()
         {
             await using var server = await ServerHost.StartAsync();
-            using var phone = SignedIn(server.ApiUrl, "msmith");
+            using var phone = Phone.SignedIn(server.ApiUrl, "msmith");
 
             var screen = phone.Send("tap btnInboxLbl");
 
@@ -55,7 +47,7 @@ namespace WFMobile.Tests
         public async Task EmptyInboxShowsTheMessageOnHome()
         {
             await using var server = await ServerHost.StartAsync();
-            using var phone = SignedIn(server.ApiUrl, "twilson");
+            using var phone = Phone.SignedIn(server.ApiUrl, "twilson");
 
             var screen = phone.Send("tap btnInboxLbl");
             Assert.StartsWith("[MainActivity]", Activity(screen));
@@ -68,7 +60,7 @@ namespace WFMobile.Tests
         public async Task ProcessShowsItsDocumentsAndExpandsTheirInfoAndActions()
         {
             await using var server = await ServerHost.StartAsync();
-            using var phone = SignedIn(server.ApiUrl, "msmith", "tap btnInboxLbl");
+            using var phone = Phone.SignedIn(server.ApiUrl, "msmith", false, "tap btnInboxLbl");
 
             var screen = phone.Send("item lvInbox 0");
             Assert.StartsWith("[InboxDetailActivity] \"Purchase Requisition (2)\"", Activity(screen));
@@ -135,7 +127,7 @@ namespace WFMobile.Tests
         public async Task RefreshRestartsInboxProcessAndDocumentScreens()
         {
             await using var server = await ServerHost.StartAsync();
-            using var phone = SignedIn(server.ApiUrl, "msmith", "tap btnInboxLbl", "item lvInbox 0");
+            using var phone = Phone.SignedIn(server.ApiUrl, "msmith", false, "tap btnInboxLbl", "item lvInbox 0");
             Assert.Contains("ImageView imgCurrentProcess (invisible)", phone.Send("back"));
 
             // The restarted inbox marks the process chosen last; Back leaves it for Home.

@@ -13,32 +13,18 @@ namespace WFMobile.Tests
     /// </summary>
     public class NewTransactionJobsTests
     {
-        static string Send(Phone phone, params string[] commands)
-        {
-            string screen = null;
-            foreach (var command in commands) screen = phone.Send(command);
-            return screen;
-        }
-
-        static Phone SignedIn(ServerHost server, string user)
-        {
-            var phone = new Phone();
-            Assert.Contains("[MainActivity]", phone.SignIn(server.ApiUrl, user));
-            return phone;
-        }
-
         /// <summary>Home → New → the process's group → its first role's arrow.</summary>
         static string StartNew(Phone phone, int process) =>
-            Send(phone, "tap btnNewLbl", "group lvTransactions " + process, "tap btnRoleArrow");
+            phone.Run("tap btnNewLbl", "group lvTransactions " + process, "tap btnRoleArrow");
 
         /// <summary>In the Detail tab: Add, the item finder's row, the quantity; the popup stays open.</summary>
         static string FillRow(Phone phone, int item, string quantity) =>
-            Send(phone, "menu detailActionAdd", "tap #4059", "item lvFinderList " + item, "type #4061 " + quantity);
+            phone.Run("menu detailActionAdd", "tap #4059", "item lvFinderList " + item, "type #4061 " + quantity);
 
         /// <summary>Home → Inbox → the process → the document with that description → its pager.</summary>
         static string OpenFromInbox(Phone phone, int process, string description)
         {
-            var screen = Send(phone, "tap btnInboxLbl", "item lvInbox " + process);
+            var screen = phone.Run("tap btnInboxLbl", "item lvInbox " + process);
             var handle = screen.Split('\n').Single(l => l.Contains("txtDescription") && l.Contains('"' + description + '"')).Trim().Split(' ')[1];
             return phone.Send("tap btnActions" + handle.Substring("txtDescription".Length));
         }
@@ -47,9 +33,9 @@ namespace WFMobile.Tests
         public async Task ARoleOfAProcessOpensItsBlankTemplateAndAUserWhoMayStartNothingIsTold()
         {
             await using var server = await ServerHost.StartAsync();
-            using (var phone = SignedIn(server, "msmith"))
+            using (var phone = Phone.SignedIn(server.ApiUrl, "msmith"))
             {
-                var screen = Send(phone, "tap btnNewLbl", "group lvTransactions 0");
+                var screen = phone.Run("tap btnNewLbl", "group lvTransactions 0");
                 Assert.Contains("[TransactionNewSelectActivity]", screen);
                 Assert.Contains("[g1] TextView userlist_row_header_txt@1 \"Leave Request\"", screen);
                 Assert.Contains("TextView userlist_child_txt \"Requester\"", screen);
@@ -60,7 +46,7 @@ namespace WFMobile.Tests
                 Assert.Contains("page 0 of 4: [Form] | Detail | Attachments | Comments", screen);
                 Assert.Contains("TextView txtFormCardViewLabel \"Requisition\"", screen);
             }
-            using (var phone = SignedIn(server, "bjones"))
+            using (var phone = Phone.SignedIn(server.ApiUrl, "bjones"))
             {
                 var screen = phone.Send("tap btnNewLbl");
                 Assert.Contains("You can't create anything.", screen);
@@ -72,7 +58,7 @@ namespace WFMobile.Tests
         public async Task TheFormTabDrawsEachControlWithItsDefaultAndStoresWhatIsEntered()
         {
             await using var server = await ServerHost.StartAsync();
-            using var phone = SignedIn(server, "jdoe");
+            using var phone = Phone.SignedIn(server.ApiUrl, "jdoe");
 
             var screen = StartNew(phone, 0);
             Assert.Contains("EditText #801 hint=\"Enter Value\"", screen);
@@ -87,7 +73,7 @@ namespace WFMobile.Tests
             Assert.Contains("-- date picker", phone.Send("tap #805"));
             Assert.Contains("EditText #805 \"2031/03/07\"", phone.Send("date 2031 3 7"));
             Assert.Contains("Switch #807 [x] Yes", phone.Send("check #807"));
-            Send(phone, "type #801 Spare keyboards", "type #808 For the front desk", "tap #802", "item lvFinderList 2");
+            phone.Run("type #801 Spare keyboards", "type #808 For the front desk", "tap #802", "item lvFinderList 2");
 
             Assert.Contains("The transaction PR000124 was saved.", phone.Send("menu Save"));
             Assert.Contains("[MainActivity]", phone.Send("button neutral"));
@@ -101,7 +87,7 @@ namespace WFMobile.Tests
         public async Task AFinderListsTheServersRowsFiltersThemAndFillsTheRelatedFields()
         {
             await using var server = await ServerHost.StartAsync();
-            using var phone = SignedIn(server, "jdoe");
+            using var phone = Phone.SignedIn(server.ApiUrl, "jdoe");
             StartNew(phone, 0);
 
             var screen = phone.Send("tap #802");
@@ -118,7 +104,7 @@ namespace WFMobile.Tests
             Assert.Contains("EditText #804 \"EUR\"", screen);
 
             // The item finder's rows depend on the chosen vendor (RelationParameters).
-            screen = Send(phone, "page pager 1", "menu detailActionAdd", "tap #4059");
+            screen = phone.Run("page pager 1", "menu detailActionAdd", "tap #4059");
             Assert.Contains("ListView lvFinderList (1 rows)", screen);
             Assert.Contains("TextView lblKey1 \"ItemNo: I-200\"", screen);
         }
@@ -127,9 +113,9 @@ namespace WFMobile.Tests
         public async Task DetailRowsAreAddedEditedAndCancelledAndAFinderPickFillsOnlyItsOwnRow()
         {
             await using var server = await ServerHost.StartAsync();
-            using var phone = SignedIn(server, "jdoe");
+            using var phone = Phone.SignedIn(server.ApiUrl, "jdoe");
             StartNew(phone, 0);
-            Send(phone, "tap #802", "item lvFinderList 0", "page pager 1");
+            phone.Run("tap #802", "item lvFinderList 0", "page pager 1");
 
             FillRow(phone, 0, "2");
             var screen = phone.Send("tap btnSaveDetailUpper");
@@ -146,11 +132,11 @@ namespace WFMobile.Tests
 
             screen = phone.Send("tap TextView@1");
             Assert.Contains("EditText #4059 \"I-101\"", screen);
-            screen = Send(phone, "type #4061 5", "tap btnSaveDetailLower");
+            screen = phone.Run("type #4061 5", "tap btnSaveDetailLower");
             Assert.Contains("TextView txtvFieldValue@7 \"5\"", screen);
 
             // Cancel drops the new row: the next saved row is the third.
-            Assert.DoesNotContain("-- popup --", Send(phone, "menu detailActionAdd", "tap btnCancelDetailUpper"));
+            Assert.DoesNotContain("-- popup --", phone.Run("menu detailActionAdd", "tap btnCancelDetailUpper"));
             FillRow(phone, 0, "1");
             screen = phone.Send("tap btnSaveDetailUpper");
             Assert.Contains("TextView@2 \"Details #3\"", screen);
@@ -161,9 +147,9 @@ namespace WFMobile.Tests
         public async Task ARowWithAnEmptyRequiredFieldOrANonNumberKeepsThePopupWithTheCodesMessage()
         {
             await using var server = await ServerHost.StartAsync();
-            using var phone = SignedIn(server, "jdoe");
+            using var phone = Phone.SignedIn(server.ApiUrl, "jdoe");
             StartNew(phone, 0);
-            Send(phone, "page pager 1", "menu detailActionAdd", "type #4061 two");
+            phone.Run("page pager 1", "menu detailActionAdd", "type #4061 two");
 
             var screen = phone.Send("tap btnSaveDetailUpper");
             Assert.Contains("The field Item is required but has no value.", screen);
@@ -179,10 +165,10 @@ namespace WFMobile.Tests
         public async Task CalculatedFieldsFollowEachStoredValueOnTheFormAndDetailTabs()
         {
             await using var server = await ServerHost.StartAsync();
-            using var phone = SignedIn(server, "jdoe");
+            using var phone = Phone.SignedIn(server.ApiUrl, "jdoe");
 
             StartNew(phone, 0);
-            var screen = Send(phone, "tap #802", "item lvFinderList 0", "page pager 1", "menu detailActionAdd", "tap #4059", "item lvFinderList 0", "type #4061 2");
+            var screen = phone.Run("tap #802", "item lvFinderList 0", "page pager 1", "menu detailActionAdd", "tap #4059", "item lvFinderList 0", "type #4061 2");
             Assert.Contains("EditText #4063 \"2400\" (disabled)", screen);
             Assert.Contains("EditText #4063 \"2000\" (disabled)", phone.Send("type #4062 1000"));
             Assert.Contains("TextView@1 \"Line total Total:2000\"", phone.Send("tap btnSaveDetailUpper"));
@@ -198,12 +184,12 @@ namespace WFMobile.Tests
         public async Task TheAttachmentsTabTakesAFileAPhotoAndARecordingAndALongPressRemovesOne()
         {
             await using var server = await ServerHost.StartAsync();
-            using var phone = SignedIn(server, "jdoe");
+            using var phone = Phone.SignedIn(server.ApiUrl, "jdoe");
             var file = Path.Combine(phone.DataDir, "quote.txt");
             File.WriteAllText(file, "Quote");
             StartNew(phone, 0);
 
-            Assert.Contains("file picker is waiting", Send(phone, "page pager 2", "menu mnuAttachFile"));
+            Assert.Contains("file picker is waiting", phone.Run("page pager 2", "menu mnuAttachFile"));
             Assert.Contains("TextView lblName \"quote.txt\"", phone.Send("pick " + file));
             Assert.Contains("camera is waiting", phone.Send("menu mnuAttachImage"));
             Assert.Contains("TextView lblName@1 \"eWF_Camera_1.jpg\"", phone.Send("pick " + file));
@@ -221,14 +207,14 @@ namespace WFMobile.Tests
         public async Task TheCommentGoesWithTheHeaderOnlyDocumentToTheNextUser()
         {
             await using var server = await ServerHost.StartAsync();
-            using (var phone = SignedIn(server, "jdoe"))
+            using (var phone = Phone.SignedIn(server.ApiUrl, "jdoe"))
             {
                 var screen = StartNew(phone, 1);
                 Assert.Contains("page 0 of 3: [Form] | Attachments | Comments", screen);
-                Send(phone, "tap #822", "date 2031 3 9", "type #823 3", "page pager 2", "type txtCreateComment Visiting family");
+                phone.Run("tap #822", "date 2031 3 9", "type #823 3", "page pager 2", "type txtCreateComment Visiting family");
                 Assert.Contains("The transaction LV000011 was routed to Mary Smith.", phone.Send("menu Submit"));
             }
-            using (var phone = SignedIn(server, "msmith"))
+            using (var phone = Phone.SignedIn(server.ApiUrl, "msmith"))
             {
                 var screen = OpenFromInbox(phone, 1, "Leave " + DateTime.Now.ToString("yyyy/MM/dd") + " - 2031/03/09");
                 Assert.Contains("[DocumentActivity] \"LV000011\"", screen);
@@ -241,7 +227,7 @@ namespace WFMobile.Tests
         public async Task SubmittingValidatesFirstThenSendsTheDocumentWithRowsAttachmentAndCommentToTheNextUser()
         {
             await using var server = await ServerHost.StartAsync();
-            using (var phone = SignedIn(server, "jdoe"))
+            using (var phone = Phone.SignedIn(server.ApiUrl, "jdoe"))
             {
                 var file = Path.Combine(phone.DataDir, "quote-acme.txt");
                 File.WriteAllText(file, "Quote from Acme");
@@ -251,18 +237,18 @@ namespace WFMobile.Tests
                 Assert.Contains("The field Vendor is required but has no value.", screen);
                 phone.Send("button neutral");
 
-                Send(phone, "type #801 Laptops for the new team", "tap #802", "item lvFinderList 0", "page pager 1");
+                phone.Run("type #801 Laptops for the new team", "tap #802", "item lvFinderList 0", "page pager 1");
                 FillRow(phone, 0, "2");
                 phone.Send("tap btnSaveDetailUpper");
                 FillRow(phone, 1, "3");
-                Send(phone, "tap btnSaveDetailUpper", "page pager 2", "menu mnuAttachFile", "pick " + file,
+                phone.Run("tap btnSaveDetailUpper", "page pager 2", "menu mnuAttachFile", "pick " + file,
                     "page pager 3", "type txtCreateComment Please approve before Monday");
                 screen = phone.Send("menu Submit");
                 Assert.Contains("-- dialog \"Routing status\"", screen);
                 Assert.Contains("The transaction PR000124 was routed to Mary Smith.", screen);
                 Assert.Contains("[MainActivity]", phone.Send("button neutral"));
             }
-            using (var phone = SignedIn(server, "msmith"))
+            using (var phone = Phone.SignedIn(server.ApiUrl, "msmith"))
             {
                 var screen = OpenFromInbox(phone, 0, "Laptops for the new team");
                 Assert.Contains("[DocumentActivity] \"PR000124\"", screen);

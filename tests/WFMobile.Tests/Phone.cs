@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
 
 namespace WFMobile.Tests
@@ -51,6 +52,25 @@ namespace WFMobile.Tests
             Screen = output.Substring(output.IndexOf('\n') + 1);
             return Screen;
         }
+
+        /// <summary>A phone (a tablet if asked) signed in as the user, then running the commands.</summary>
+        public static Phone SignedIn(string apiUrl, string user, bool tablet = false, params string[] commands)
+        {
+            var phone = new Phone(tablet: tablet);
+            phone.SignIn(apiUrl, user);
+            phone.Run(commands);
+            return phone;
+        }
+
+        /// <summary>Sends the commands in turn and returns the screen after the last one.</summary>
+        public string Run(params string[] commands)
+        {
+            foreach (var command in commands) Send(command);
+            return Screen;
+        }
+
+        /// <summary>The activity line of a screen: [Name] "Title" theme=...</summary>
+        public static string Activity(string screen) => screen.Split('\n').First(l => l.StartsWith("["));
 
         /// <summary>
         /// Signs in the way a user does: the server address in Settings, back, Refresh, user,

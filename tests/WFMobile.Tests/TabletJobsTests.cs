@@ -2,6 +2,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xunit;
 
+using static WFMobile.Tests.Phone;
+
 namespace WFMobile.Tests
 {
     /// <summary>
@@ -10,21 +12,12 @@ namespace WFMobile.Tests
     /// </summary>
     public class TabletJobsTests
     {
-        static string Activity(string screen) => screen.Split('\n').First(l => l.StartsWith("["));
-
-        /// <summary>A tablet signed in as the user.</summary>
-        static Phone Tablet(string apiUrl, string user)
-        {
-            var phone = new Phone(tablet: true);
-            phone.SignIn(apiUrl, user);
-            return phone;
-        }
 
         [Fact]
         public async Task HomeOpensTheInboxAndTheNewListInTheRightPane()
         {
             await using var server = await ServerHost.StartAsync();
-            using var phone = Tablet(server.ApiUrl, "msmith");
+            using var phone = Phone.SignedIn(server.ApiUrl, "msmith", tablet: true);
 
             var screen = phone.Send("tap btnInboxLbl");
             Assert.StartsWith("[MainActivity]", Activity(screen));
@@ -47,7 +40,7 @@ namespace WFMobile.Tests
         public async Task InboxShowsTheChosenProcessDocumentsBesideTheListWithTheBackStack()
         {
             await using var server = await ServerHost.StartAsync();
-            using var phone = Tablet(server.ApiUrl, "msmith");
+            using var phone = Phone.SignedIn(server.ApiUrl, "msmith", tablet: true);
             phone.Send("tap btnInboxLbl");
             Assert.Contains("txtDescription@1 \"Office chairs\"", phone.Send("item lvInbox 0"));
 
@@ -64,7 +57,7 @@ namespace WFMobile.Tests
         public async Task InboxDetailRoutesTheDocumentInTheSplitPane()
         {
             await using var server = await ServerHost.StartAsync();
-            using var phone = Tablet(server.ApiUrl, "msmith");
+            using var phone = Phone.SignedIn(server.ApiUrl, "msmith", tablet: true);
             phone.Send("tap btnInboxLbl");
             phone.Send("item lvInbox 0");
             phone.Send("item lvInbox 1");
@@ -95,7 +88,7 @@ namespace WFMobile.Tests
         public async Task NewTransactionBesideTheRoleListIsSubmittedToTheNextUser()
         {
             await using var server = await ServerHost.StartAsync();
-            using var phone = Tablet(server.ApiUrl, "jdoe");
+            using var phone = Phone.SignedIn(server.ApiUrl, "jdoe", tablet: true);
             phone.Send("tap btnNewLbl");
             phone.Send("group lvTransactions 0");
             Assert.Contains("txtFormCardViewLabel \"Requisition\"", phone.Send("tap btnRoleArrow"));

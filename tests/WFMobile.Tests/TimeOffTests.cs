@@ -35,8 +35,7 @@ namespace WFMobile.Tests
         public async Task TheCalendarMarksWeekendsTodayAndTimeOffMovesByMonthAndShowsAnEntrysComment()
         {
             await using var server = await ServerHost.StartAsync();
-            using var phone = new Phone();
-            phone.SignIn(server.ApiUrl, "msmith");
+            using var phone = Phone.SignedIn(server.ApiUrl, "msmith");
             var today = DateTime.Today;
             var conference = today.AddDays(4);
 
@@ -64,8 +63,7 @@ namespace WFMobile.Tests
         public async Task ANewRequestIsSentTheFormResetAndTheEntryIsInTheCalendarWhenOpenedAgain()
         {
             await using var server = await ServerHost.StartAsync();
-            using var phone = new Phone();
-            phone.SignIn(server.ApiUrl, "msmith");
+            using var phone = Phone.SignedIn(server.ApiUrl, "msmith");
             var from = DateTime.Today.AddDays(10);
 
             phone.Send("tap btnTimeManLbl");
@@ -92,8 +90,7 @@ namespace WFMobile.Tests
         public async Task ARequestEndingBeforeItStartsOrOverlappingAnEntryIsRefused()
         {
             await using var server = await ServerHost.StartAsync();
-            using var phone = new Phone();
-            phone.SignIn(server.ApiUrl, "msmith");
+            using var phone = Phone.SignedIn(server.ApiUrl, "msmith");
             var today = DateTime.Today;
             phone.Send("tap btnTimeManLbl");
             phone.Send("page pager 1");
