@@ -12,7 +12,7 @@ namespace WFMobile.Tests
             return new BrivoNorFieldObject { FieldCode = code, ColumnName = code, FieldDesc = code, FieldType = type, CalcFormula = formula };
         }
 
-        /// <summary>Stores the values the way TrxHelper.SetFieldValue does, then recalculates the block.</summary>
+        /// <summary>Stores the values the way TrxHelper.UpdateFieldValue does, then recalculates the block.</summary>
         private static brivoNorBlockRow Calculate(BrivoNorFieldObject calculated, params (string key, string value)[] values)
         {
             var block = new brivoNorBlockObject

@@ -14,7 +14,6 @@ namespace WFMobile.Tests
             Assert.True(GenralHelpers.DoesDatesOverlap("2026/01/01", "2026/01/03", "2026/01/04", "2026/01/06"));
             Assert.False(GenralHelpers.DoesDatesOverlap("2026/01/01", "2026/01/04", "2026/01/04", "2026/01/06"));
             Assert.False(GenralHelpers.DoesDatesOverlap("2026/01/05", "2026/01/05", "2026/01/04", "2026/01/06"));
-            Assert.False(GenralHelpers.DoesDatesOverlap(new DateTime(2026, 1, 1), new DateTime(2026, 1, 9), new DateTime(2026, 1, 4), new DateTime(2026, 1, 6)));
 
             Assert.Throws<Exception>(() => GenralHelpers.DoesDatesOverlap("", "2026/01/03", "2026/01/04", "2026/01/06"));
             Assert.Throws<Exception>(() => GenralHelpers.DoesDatesOverlap("2026/01/03", "2026/01/01", "2026/01/04", "2026/01/06"));

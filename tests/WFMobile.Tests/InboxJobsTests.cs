@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -62,9 +63,15 @@ namespace WFMobile.Tests
             await using var server = await ServerHost.StartAsync();
             using var phone = Phone.SignedIn(server.ApiUrl, "msmith", false, "tap btnInboxLbl");
 
+            // The server counts whole days since the document arrived ({today-6} 09:35 in the seed),
+            // read between the clock before and after the list is loaded.
+            var arrived = DateTime.Today.AddDays(-6).AddHours(9).AddMinutes(35);
+            int before = (int)(DateTime.Now - arrived).TotalDays;
             var screen = phone.Send("item lvInbox 0");
+            int after = (int)(DateTime.Now - arrived).TotalDays;
             Assert.StartsWith("[InboxDetailActivity] \"Purchase Requisition (2)\"", Activity(screen));
-            Assert.Contains("ImageView imgUrgency (circle1)\n        Button btnDuration \"5\"\n        TextView txtDescription \"Laptops for new hires\"\n        TextView txtDateTime \"", screen);
+            Assert.Contains(Enumerable.Range(before, after - before + 1), days => screen.Contains(
+                $"ImageView imgUrgency (circle1)\n        Button btnDuration \"{days}\"\n        TextView txtDescription \"Laptops for new hires\"\n        TextView txtDateTime \""));
             Assert.Contains("TextView txtDescription@1 \"Office chairs\"", screen);
 
             screen = phone.Send("group lvInboxDetail 0");

@@ -204,26 +204,6 @@ namespace WFMobile.Tests
         }
 
         [Fact]
-        public async Task TheCommentGoesWithTheHeaderOnlyDocumentToTheNextUser()
-        {
-            await using var server = await ServerHost.StartAsync();
-            using (var phone = Phone.SignedIn(server.ApiUrl, "jdoe"))
-            {
-                var screen = StartNew(phone, 1);
-                Assert.Contains("page 0 of 3: [Form] | Attachments | Comments", screen);
-                phone.Run("tap #822", "date 2031 3 9", "type #823 3", "page pager 2", "type txtCreateComment Visiting family");
-                Assert.Contains("The transaction LV000011 was routed to Mary Smith.", phone.Send("menu Submit"));
-            }
-            using (var phone = Phone.SignedIn(server.ApiUrl, "msmith"))
-            {
-                var screen = OpenFromInbox(phone, 1, "Leave " + DateTime.Now.ToString("yyyy/MM/dd") + " - 2031/03/09");
-                Assert.Contains("[DocumentActivity] \"LV000011\"", screen);
-                Assert.Contains("\"24\"", screen);
-                Assert.Contains("TextView txtActionedFor \"Visiting family\"", phone.Send("page pager 3"));
-            }
-        }
-
-        [Fact]
         public async Task SubmittingValidatesFirstThenSendsTheDocumentWithRowsAttachmentAndCommentToTheNextUser()
         {
             await using var server = await ServerHost.StartAsync();

@@ -4,6 +4,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xunit;
 
+using static WFMobile.Tests.Phone;
+
 namespace WFMobile.Tests
 {
     /// <summary>
@@ -11,8 +13,6 @@ namespace WFMobile.Tests
     /// </summary>
     public class ProfileAndSignOutTests
     {
-        static string Header(string screen) => screen.Split('\n').First(l => l.StartsWith("["));
-
         [Fact]
         public async Task EditedProfileFieldsAndAPickedPictureAreSavedAndShownAtTheNextSignIn()
         {
@@ -27,7 +27,7 @@ namespace WFMobile.Tests
                 {
                     phone.SignIn(server.ApiUrl, "msmith");
                     var screen = phone.Send("tap btnProfileLbl");
-                    Assert.StartsWith("[ProfileActivity]", Header(screen));
+                    Assert.StartsWith("[ProfileActivity]", Activity(screen));
                     foreach (var field in new[] { "lblContactName \"Mary Smith\"", "txtEmail \"msmith@acme.example\"", "txtPhone1 \"+1 555 0102\"", "txtlExtension \"102\"", "txtFax \"+1 555 0199\"", "txtDept \"Sales\"", "txtLocation \"HQ\"", "imgContact (picture" })
                         Assert.Contains(field, screen);
                     Assert.DoesNotContain(picture, screen);
@@ -70,19 +70,19 @@ namespace WFMobile.Tests
             {
                 string screen = null;
                 foreach (var step in steps) screen = phone.Send(step);
-                Assert.StartsWith("[" + activity + "]", Header(screen));
+                Assert.StartsWith("[" + activity + "]", Activity(screen));
 
                 screen = phone.Send("menu " + signOut);
-                Assert.StartsWith("[LoginActivity]", Header(screen));
+                Assert.StartsWith("[LoginActivity]", Activity(screen));
                 Assert.Contains("EditText txtUser hint=", screen);
                 Assert.Contains("CheckBox chkRmbr [ ]", screen);
-                Assert.Equal("[no activity: the app is closed]", Header(phone.Send("back")));
-                Assert.StartsWith("[LoginActivity]", Header(phone.Send("start SplashActivity")));
+                Assert.Equal("[no activity: the app is closed]", Activity(phone.Send("back")));
+                Assert.StartsWith("[LoginActivity]", Activity(phone.Send("start SplashActivity")));
 
                 phone.Send("type txtUser msmith");
                 phone.Send("type txtPass password");
                 phone.Send("check chkRmbr");
-                Assert.StartsWith("[MainActivity]", Header(phone.Send("tap btnLogin")));
+                Assert.StartsWith("[MainActivity]", Activity(phone.Send("tap btnLogin")));
             }
         }
     }

@@ -6,6 +6,8 @@ using System.Threading.Tasks;
 using WFCoreLib.DataModels.Workflow;
 using Xunit;
 
+using static WFMobile.Tests.Phone;
+
 namespace WFMobile.Tests
 {
     /// <summary>The sign-in jobs (issue 6) on the stand-in phone against the server stand-in.</summary>
@@ -13,8 +15,6 @@ namespace WFMobile.Tests
     {
         static Dictionary<string, string> Proxy(ServerHost server) =>
             new Dictionary<string, string> { ["http_proxy"] = server.BaseAddress, ["no_proxy"] = "127.0.0.1,localhost" };
-
-        static string Header(string screen) => screen.Split('\n').First(l => l.StartsWith("["));
 
         static List<brivoNorUserCredentials> SignIns(ServerHost server, string user) =>
             server.Store.Sessions.Values.Where(s => s.Login.username == user).Select(s => s.Login).ToList();
@@ -40,7 +40,7 @@ namespace WFMobile.Tests
             phone.Send("button neutral");
             phone.Send("type txtPass password");
             screen = phone.Send("tap btnLogin");
-            Assert.StartsWith("[MainActivity]", Header(screen));
+            Assert.StartsWith("[MainActivity]", Activity(screen));
             Assert.Contains("TextView lblGreeting \"Hello Mary\"", screen);
         }
 
@@ -52,14 +52,14 @@ namespace WFMobile.Tests
             try
             {
                 using (var phone = new Phone(data))
-                    Assert.StartsWith("[MainActivity]", Header(phone.SignIn(server.ApiUrl, "msmith", remember: true)));
+                    Assert.StartsWith("[MainActivity]", Activity(phone.SignIn(server.ApiUrl, "msmith", remember: true)));
 
                 using var again = new Phone(data);
-                Assert.StartsWith("[MainActivity]", Header(again.Screen));
+                Assert.StartsWith("[MainActivity]", Activity(again.Screen));
                 Assert.Contains("Hello Mary", again.Screen);
                 Assert.Equal(2, SignIns(server, "msmith").Count);
                 var form = again.Send("back");
-                Assert.StartsWith("[LoginActivity]", Header(form));
+                Assert.StartsWith("[LoginActivity]", Activity(form));
                 Assert.Contains("EditText txtUser \"msmith\"", form);
                 Assert.Contains("CheckBox chkRmbr [x]", form);
             }
@@ -76,7 +76,7 @@ namespace WFMobile.Tests
             Assert.Contains("-- dialog \"Select Demo Server:\" --\n  choose 0: Stand-in demo (manager)\n  choose 1: Stand-in demo (requester)", screen);
 
             screen = phone.Send("choose 1");
-            Assert.StartsWith("[MainActivity]", Header(screen));
+            Assert.StartsWith("[MainActivity]", Activity(screen));
             Assert.Contains("Hello John", screen);
         }
 
@@ -96,7 +96,7 @@ namespace WFMobile.Tests
             phone.Send("type txtUser jdoe");
             Assert.Contains("choose 0: Head office\n  choose 1: Branch office", phone.Send("tap btnMulti"));
             var screen = phone.Send("choose 1");
-            Assert.StartsWith("[MainActivity]", Header(screen));
+            Assert.StartsWith("[MainActivity]", Activity(screen));
             Assert.Contains("Hello John", screen);
             Assert.Equal(2, SignIns(server, "jdoe").Single().MultiInstallationID);
         }
@@ -116,51 +116,37 @@ namespace WFMobile.Tests
 
             var screen = phone.Send("start LoginActivity multiInstallID=2");
 
-            Assert.StartsWith("[MainActivity]", Header(screen));
+            Assert.StartsWith("[MainActivity]", Activity(screen));
             Assert.Contains("Hello John", screen);
             Assert.Contains(SignIns(server, "jdoe").Skip(before), l => l.MultiInstallationID == 2);
         }
 
         [Fact]
-        public async Task TheChosenThemeAppliesOnEachScreensNextStartAndAlertsDecideWhetherAPushIdIsSent()
+        public async Task TheChosenThemeAppliesOnEachScreensNextStartAndTheRegisteredPushIdIsSentUnlessAlertsAreOff()
         {
             await using var server = await ServerHost.StartAsync();
             using var phone = new Phone(environment: Proxy(server));
             phone.Send("menu Settings");
             phone.Send("tap Theme");
-            Assert.Equal("[PreferencesActivity] \"Settings\" theme=Theme.ValsaBex.Holo.Green", Header(phone.Send("choose 0")));
-            Assert.Equal("[LoginActivity] \"Workflow\" theme=Theme.ValsaBex.Holo.Green", Header(phone.Send("back")));
-            Assert.Equal("[LoginActivity] \"Workflow\" theme=Theme.ValsaBex.Holo", Header(phone.Send("menu Refresh")));
+            Assert.Equal("[PreferencesActivity] \"Settings\" theme=Theme.ValsaBex.Holo.Green", Activity(phone.Send("choose 0")));
+            Assert.Equal("[LoginActivity] \"Workflow\" theme=Theme.ValsaBex.Holo.Green", Activity(phone.Send("back")));
+            Assert.Equal("[LoginActivity] \"Workflow\" theme=Theme.ValsaBex.Holo", Activity(phone.Send("menu Refresh")));
             await Task.Delay(11000); // the sign-in screen registers for push 10 s after it starts
 
-            phone.Send("tap btnDemo");
-            Assert.Equal("[MainActivity] \"Workflow\" theme=Theme.ValsaBex.Holo", Header(phone.Send("choose 0")));
-            Assert.Equal("[AlertPreferencesActivity] \"Alerts\" theme=Theme.ValsaBex.Holo", Header(phone.Send("tap btnAlertsLbl")));
+            // Each sign-in screen started registers; the sign-in sends the id registered last.
+            var registered = Regex.Matches(phone.Send("tap btnDemo"), @"\* push: registered for (\w+) as (\w+)").Last();
+            Assert.Equal("[MainActivity] \"Workflow\" theme=Theme.ValsaBex.Holo", Activity(phone.Send("choose 0")));
+            Assert.Equal("[AlertPreferencesActivity] \"Alerts\" theme=Theme.ValsaBex.Holo", Activity(phone.Send("tap btnAlertsLbl")));
             Assert.Contains("CheckBox enablePushNotifications [ ]", phone.Send("check enablePushNotifications"));
             phone.Send("back");
             phone.Send("back");
             phone.Send("tap btnDemo");
-            Assert.StartsWith("[MainActivity]", Header(phone.Send("choose 0")));
+            Assert.StartsWith("[MainActivity]", Activity(phone.Send("choose 0")));
 
-            var pushIds = SignIns(server, "msmith").Select(l => l.pushUrl).ToList();
-            Assert.Equal(2, pushIds.Count);
-            Assert.NotEqual("", pushIds[0]);
-            Assert.Equal("", pushIds[1]);
-        }
-
-        [Fact]
-        public async Task TheSignInScreenRegistersTheDeviceForPushAndTheNextSignInSendsItsId()
-        {
-            await using var server = await ServerHost.StartAsync();
-            using var phone = new Phone(environment: Proxy(server));
-            await Task.Delay(11000);
-
-            var registered = Regex.Match(phone.Send("tap btnDemo"), @"\* push: registered for (\w+) as (\w+)");
-            Assert.True(registered.Success);
-            phone.Send("choose 0");
-
-            var signIn = SignIns(server, "msmith").Single();
-            Assert.Equal((registered.Groups[1].Value, registered.Groups[2].Value), (signIn.deviceid, signIn.pushUrl));
+            var signIns = SignIns(server, "msmith");
+            Assert.Equal(2, signIns.Count);
+            Assert.Equal((registered.Groups[1].Value, registered.Groups[2].Value), (signIns[0].deviceid, signIns[0].pushUrl));
+            Assert.Equal("", signIns[1].pushUrl);
         }
     }
 }

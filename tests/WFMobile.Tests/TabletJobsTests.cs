@@ -1,3 +1,5 @@
+using System;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using Xunit;
@@ -12,6 +14,7 @@ namespace WFMobile.Tests
     /// </summary>
     public class TabletJobsTests
     {
+        static string Day(int offset) => DateTime.Today.AddDays(offset).ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
 
         [Fact]
         public async Task HomeOpensTheInboxAndTheNewListInTheRightPane()
@@ -48,7 +51,8 @@ namespace WFMobile.Tests
 
             Assert.StartsWith("[InboxActivity] \"Leave Request (1)\"", Activity(screen));
             Assert.Contains("RelativeLayout processdocs_fragment\n    ExpandableListView lvInboxDetail (1 rows)", screen);
-            Assert.Contains("txtDescription \"Leave 2027/01/03 - 2027/01/07\"", screen);
+            // The seed's description is "Leave {today+20} - {today+24}".
+            Assert.Contains($"txtDescription \"Leave {Day(20)} - {Day(24)}\"", screen);
             Assert.StartsWith("[InboxActivity]", Activity(phone.Send("back")));
             Assert.StartsWith("[MainActivity]", Activity(phone.Send("back")));
         }
