@@ -296,7 +296,7 @@ namespace WorkflowServer
             app.MapGet("/api/multiinstall", (HttpContext c) => Json(s.Installations.Select(i =>
                 new brivoNorMultiInstall { InstallationID = i.InstallationID, InstallName = i.InstallName, ApiUrl = Self(c) + "/api" })));
 
-            app.MapGet("/api/values", (HttpContext c) => Json(s.DemoServers.OrderBy(d => d.ServerName).Select(d =>
+            app.MapGet("/api/values", (HttpContext c) => Json(s.DemoServers.Select(d =>
                 new brivoNorDemoServers { ServerName = d.ServerName, ServerUrl = Self(c), Username = d.Username, Password = d.Password })));
         }
 

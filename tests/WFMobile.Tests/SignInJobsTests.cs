@@ -72,10 +72,11 @@ namespace WFMobile.Tests
             await using var server = await ServerHost.StartAsync();
             using var phone = new Phone(environment: Proxy(server));
 
+            // The server sends its list in seed order (Zulu, Alpha, Mike); the dialog shows it by name.
             var screen = phone.Send("tap btnDemo");
-            Assert.Contains("-- dialog \"Select Demo Server:\" --\n  choose 0: Stand-in demo (manager)\n  choose 1: Stand-in demo (requester)", screen);
+            Assert.Contains("-- dialog \"Select Demo Server:\" --\n  choose 0: Alpha server (msmith)\n  choose 1: Mike server (aford)\n  choose 2: Zulu server (jdoe)\n", screen);
 
-            screen = phone.Send("choose 1");
+            screen = phone.Send("choose 2");
             Assert.StartsWith("[MainActivity]", Activity(screen));
             Assert.Contains("Hello John", screen);
         }

@@ -256,7 +256,9 @@ namespace WFAndroidMobile.Activities
 
             try
             {
-                string selectedUrl = _demoServerList[e.Which].ServerUrl;
+                // The dialog lists the servers by name, so the position tapped is read in that order.
+                brivoNorDemoServers demoServer = _demoServerList.OrderBy(s => s.ServerName).ElementAt(e.Which);
+                string selectedUrl = demoServer.ServerUrl;
 
                 //Android apk expects "/api"-part of the URL, full URL is only used for modern apps --> add "/api" if missing
                 if (selectedUrl != "" && !selectedUrl.EndsWith("/api"))
@@ -267,8 +269,8 @@ namespace WFAndroidMobile.Activities
                 GlobalHelper.SetWebServiceUrl(this, selectedUrl, 0);
 
                 brivoNorUserCredentials usercreds = new brivoNorUserCredentials();
-                usercreds.username = _demoServerList[e.Which].Username;
-                usercreds.password = _demoServerList[e.Which].Password;
+                usercreds.username = demoServer.Username;
+                usercreds.password = demoServer.Password;
                 usercreds.deviceid = Settings.Secure.GetString(Application.Context.ContentResolver, Settings.Secure.AndroidId);
                 usercreds.devicename = GlobalHelper.GetDeviceName();
                 usercreds.devicetype = GlobalHelper.GetDeviceType(this).ToString();
