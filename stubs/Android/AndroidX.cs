@@ -177,11 +177,14 @@ namespace AndroidX.Fragment.App
 
         public void Show(FragmentManager manager, string tag) => manager.BeginTransaction().Add(0, this).Commit();
 
+        public virtual void OnCancel(IDialogInterface dialog) { }
+
         internal override void ViewReady()
         {
             var dialog = OnCreateDialog(null);
             dialog.Cancelable = _cancelable;
             dialog.OnDismiss = () => Manager?.Remove(this, false);
+            dialog.OnCancel = () => OnCancel(dialog);
             dialog.Show();
         }
     }

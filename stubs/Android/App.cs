@@ -230,12 +230,12 @@ namespace Android.App
     }
 
     /// <summary>A window in front of an activity; the device shows the top one and its buttons.</summary>
-    public class Dialog : Java.Lang.Object
+    public class Dialog : Java.Lang.Object, IDialogInterface
     {
         internal readonly Context Context;
         internal bool Cancelable = true;
         internal bool Showing;
-        internal Action OnDismiss;
+        internal Action OnDismiss, OnCancel;
         internal Dialog(Context context) { Context = context; }
 
         Activity Owner => Platform.ActivityOf(Context);
@@ -253,6 +253,13 @@ namespace Android.App
             Showing = false;
             foreach (var a in Platform.Activities) a.Dialogs.Remove(this);
             OnDismiss?.Invoke();
+        }
+
+        /// <summary>Closed without an answer (back, or a picker's Cancel): the cancel listener, then dismissed.</summary>
+        internal void Cancel()
+        {
+            OnCancel?.Invoke();
+            Dismiss();
         }
     }
 

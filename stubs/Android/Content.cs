@@ -179,6 +179,9 @@ namespace Android.Content
             Android.Net.Uri.Parse(contentUri.ToString().TrimEnd('/') + "/" + id);
     }
 
+    /// <summary>A dialog, as a DialogFragment's OnCancel receives it.</summary>
+    public interface IDialogInterface { }
+
     public interface ISharedPreferences
     {
         ISharedPreferencesEditor Edit();

@@ -157,7 +157,7 @@ namespace Device
             if (dialog is DatePickerDialog date && code == AlertDialog.ButtonPositive) date.SetDate(date.Year, date.Month, date.Day);
             else if (dialog is TimePickerDialog time && code == AlertDialog.ButtonPositive) time.SetTime(time.Hour, time.Minute);
             else if (dialog.Buttons.ContainsKey(code)) dialog.Click(code);
-            else if ((dialog is DatePickerDialog || dialog is TimePickerDialog) && code == AlertDialog.ButtonNegative) dialog.Dismiss();
+            else if ((dialog is DatePickerDialog || dialog is TimePickerDialog) && code == AlertDialog.ButtonNegative) dialog.Cancel();
             else throw new CommandException("the dialog has no " + which + " button");
         }
 
@@ -185,7 +185,7 @@ namespace Device
             {
                 var dialog = top.Dialogs.Last();
                 if (!dialog.Cancelable) throw new CommandException("this dialog cannot be cancelled");
-                dialog.Dismiss();
+                dialog.Cancel();
                 return;
             }
             top.OnBackPressed();
@@ -351,10 +351,10 @@ namespace Device
             switch (dialog)
             {
                 case DatePickerDialog d:
-                    sb.AppendLine($"-- date picker {d.Year:0000}-{d.Month + 1:00}-{d.Day:00}: date Y M D (button positive keeps it, back cancels) --");
+                    sb.AppendLine($"-- date picker {d.Year:0000}-{d.Month + 1:00}-{d.Day:00}: date Y M D (button positive keeps it, button negative cancels) --");
                     return;
                 case TimePickerDialog t:
-                    sb.AppendLine($"-- time picker {t.Hour:00}:{t.Minute:00}: time H M (button positive keeps it, back cancels) --");
+                    sb.AppendLine($"-- time picker {t.Hour:00}:{t.Minute:00}: time H M (button positive keeps it, button negative cancels) --");
                     return;
                 case ProgressDialog p:
                     sb.AppendLine($"-- progress \"{p.Title}\": {p.Message} --");

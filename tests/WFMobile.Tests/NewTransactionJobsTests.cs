@@ -71,6 +71,8 @@ namespace WFMobile.Tests
             Assert.Contains("TextView@7 \"Notes\" (text blue_gray)", screen);
 
             Assert.Contains("-- date picker", phone.Send("tap #805"));
+            Assert.DoesNotContain("-- date picker", phone.Send("button negative"));
+            Assert.Contains("-- date picker", phone.Send("tap #805"));
             Assert.Contains("EditText #805 \"2031/03/07\"", phone.Send("date 2031 3 7"));
             Assert.Contains("Switch #807 [x] Yes", phone.Send("check #807"));
             phone.Run("type #801 Spare keyboards", "type #808 For the front desk", "tap #802", "item lvFinderList 2");
@@ -141,6 +143,26 @@ namespace WFMobile.Tests
             screen = phone.Send("tap btnSaveDetailUpper");
             Assert.Contains("TextView@2 \"Details #3\"", screen);
             Assert.DoesNotContain("Details #4", screen);
+        }
+
+        [Fact]
+        public async Task ACancelledRowEditLeavesTheRowAndTheColumnTotalAsTheyWereAndTheyAreSubmitted()
+        {
+            await using var server = await ServerHost.StartAsync();
+            using var phone = Phone.SignedIn(server.ApiUrl, "jdoe");
+            StartNew(phone, 0);
+            phone.Run("type #801 Laptops", "tap #802", "item lvFinderList 0", "page pager 1");
+            FillRow(phone, 0, "2");
+            phone.Send("tap btnSaveDetailUpper");
+
+            Assert.Contains("EditText #4063 \"10800\"", phone.Run("tap TextView", "type #4061 9"));
+            var screen = phone.Send("tap btnCancelDetailUpper");
+            Assert.Contains("TextView txtvFieldValue@2 \"2\"", screen);
+            Assert.Contains("\"Line total Total:2400\"", screen);
+
+            Assert.Contains("was routed to Mary Smith.", phone.Send("menu Submit"));
+            var row = server.Store.Routings.Single(r => r.DocDesc == "Laptops").Data["1002"].Single();
+            Assert.Equal(("2", "2400"), ((string)row["OQORDERED"], (string)row["EXTENDED"]));
         }
 
         [Fact]

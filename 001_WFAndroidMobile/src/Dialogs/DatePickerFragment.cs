@@ -31,6 +31,9 @@ namespace WFAndroidMobile.Dialogs
 
         public event DateSelectedEventHandler DateSelected;
 
+        /// <summary>Raised when the picker is closed without a date (back or Cancel).</summary>
+        public event System.EventHandler Cancelled;
+
         public override Dialog OnCreateDialog(Bundle savedInstanceState)
         {
            
@@ -68,6 +71,12 @@ namespace WFAndroidMobile.Dialogs
 
             // Raised without a null check, so a DateSelected handler must be attached before Show.
             DateSelected(view, e);
+        }
+
+        public override void OnCancel(Android.Content.IDialogInterface dialog)
+        {
+            base.OnCancel(dialog);
+            Cancelled?.Invoke(this, System.EventArgs.Empty);
         }
 
 

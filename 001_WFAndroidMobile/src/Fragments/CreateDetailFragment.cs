@@ -38,6 +38,7 @@ namespace WFAndroidMobile.Fragments
         /// ShowAddForm then creates a new row and replaces this with its index.
         /// </summary>
         private int _rowID = -1;
+        private Dictionary<string, object> _rowValuesWhenOpened;
         private int _popupWidth = 0;
         private int _popupHeight = 0;
         /// <summary>
@@ -813,6 +814,7 @@ namespace WFAndroidMobile.Fragments
                     else
                     {
                         _isNewRow = false;
+                        _rowValuesWhenOpened = new Dictionary<string, object>(block.Rows[_rowID].properties);
                         //This will preset all the fields with their current value from the row
                         LoadRowDataIntoPopup();
                     }
@@ -923,9 +925,8 @@ namespace WFAndroidMobile.Fragments
 
         /// <summary>
         /// Both focus and click open the picker, and _isCalendarOpen keeps a second picker from
-        /// opening while one is showing. The flag is only cleared in Calendar_DateSelected, so
-        /// after closing the click-opened picker without choosing a date, neither handler opens the
-        /// picker again.
+        /// opening while one is showing. The flag is cleared when a date is chosen or the picker
+        /// is cancelled.
         /// </summary>
         private void CalendarText_FocusChange(object sender, View.FocusChangeEventArgs e)
         {
@@ -936,6 +937,7 @@ namespace WFAndroidMobile.Fragments
                     _isCalendarOpen = true;
                     DatePickerFragment frag = new DatePickerFragment();
                     frag.DateSelected += Calendar_DateSelected;
+                    frag.Cancelled += (s, a) => _isCalendarOpen = false;
                     frag.Cancelable = false;
                     frag._callerId = ((EditText)sender).Id;
                     FragmentManager fm = Activity.SupportFragmentManager;
@@ -955,6 +957,7 @@ namespace WFAndroidMobile.Fragments
                 _isCalendarOpen = true;
                 DatePickerFragment frag = new DatePickerFragment();
                 frag.DateSelected += Calendar_DateSelected;
+                frag.Cancelled += (s, a) => _isCalendarOpen = false;
                 frag._callerId = ((EditText)sender).Id;
                 FragmentManager fm = Activity.SupportFragmentManager;
 
@@ -1049,8 +1052,9 @@ namespace WFAndroidMobile.Fragments
         }
         private void btnCancelPopup_Click(object sender, EventArgs e)
         {
-            // Only a row added by this popup is removed on cancel. Changes to an existing row were
-            // already written to TrxHelper as they were made, so cancelling keeps them.
+            // A row added by this popup is removed on cancel. Changes to an existing row were
+            // written to TrxHelper as they were made, so the row gets back the values it had when
+            // the popup opened.
             if (_isNewRow == true)
             {
                 brivoNorBlockObject block = TrxHelper.GetDetailBlock();
@@ -1058,6 +1062,10 @@ namespace WFAndroidMobile.Fragments
                 {
                     block.Rows.RemoveAt(_rowID);
                 }
+            }
+            else
+            {
+                TrxHelper.GetDetailBlock().Rows[_rowID].properties = _rowValuesWhenOpened;
             }
             _detailCapPopup.Dismiss();
         }

@@ -526,7 +526,7 @@ namespace WFAndroidMobile.Fragments
         private void CalendarText_FocusChange(object sender, View.FocusChangeEventArgs e)
         {
             // _isCalendarOpen stops a focus change and a click on the same field from opening two
-            // pickers. It is reset only in Calendar_DateSelected.
+            // pickers. It is reset when a date is chosen or the picker is cancelled.
             if (e.HasFocus && !_isCalendarOpen)
             {
                 //calendar onfocus
@@ -536,6 +536,7 @@ namespace WFAndroidMobile.Fragments
 
                     WFAndroidMobile.Dialogs.DatePickerFragment dateFrag = new WFAndroidMobile.Dialogs.DatePickerFragment();
                     dateFrag.DateSelected += Calendar_DateSelected;
+                    dateFrag.Cancelled += (s, a) => _isCalendarOpen = false;
                     dateFrag.Cancelable = false;
                     dateFrag._callerId = ((EditText)sender).Id;
 
@@ -556,6 +557,7 @@ namespace WFAndroidMobile.Fragments
                 _isCalendarOpen = true;
                 WFAndroidMobile.Dialogs.DatePickerFragment dateFrag = new WFAndroidMobile.Dialogs.DatePickerFragment();
                 dateFrag.DateSelected += Calendar_DateSelected;
+                dateFrag.Cancelled += (s, a) => _isCalendarOpen = false;
 
                 dateFrag._callerId = ((EditText)sender).Id;
 
