@@ -131,6 +131,21 @@ namespace WFMobile.Tests
         }
 
         [Fact]
+        public async Task RefreshOnTheInboxShowsADocumentRoutedFromAnotherPhone()
+        {
+            await using var server = await ServerHost.StartAsync();
+            using var phone = Phone.SignedIn(server.ApiUrl, "aford", false, "tap btnInboxLbl");
+            Assert.Contains("lblHighCount \"0\"", phone.Screen);
+            using (var other = OpenFirstDocument(server.ApiUrl, "msmith"))
+                Assert.Contains("was routed to Alice Ford.", other.Run("page pager 3", "type txtComment Fine", "menu Approve"));
+
+            var screen = phone.Send("menu mnu_refresh");
+
+            Assert.StartsWith("[InboxActivity]", Activity(screen));
+            Assert.Contains("lblProcessName \"Purchase Requisition\"\n        TextView lblHighCount \"1\"\n        TextView lblMeduimCount \"1\"", screen);
+        }
+
+        [Fact]
         public async Task RefreshRestartsInboxProcessAndDocumentScreens()
         {
             await using var server = await ServerHost.StartAsync();

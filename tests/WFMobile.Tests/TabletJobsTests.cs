@@ -53,7 +53,10 @@ namespace WFMobile.Tests
             Assert.Contains("RelativeLayout processdocs_fragment\n    ExpandableListView lvInboxDetail (1 rows)", screen);
             // The seed's description is "Leave {today+20} - {today+24}".
             Assert.Contains($"txtDescription \"Leave {Day(20)} - {Day(24)}\"", screen);
-            Assert.StartsWith("[InboxActivity]", Activity(phone.Send("back")));
+            screen = phone.Send("back");
+            Assert.StartsWith("[InboxActivity] \"Purchase Requisition (2)\"", Activity(screen));
+            Assert.Contains("ExpandableListView lvInboxDetail (2 rows)", screen);
+            Assert.Contains("txtDescription@1 \"Office chairs\"", screen);
             Assert.StartsWith("[MainActivity]", Activity(phone.Send("back")));
         }
 

@@ -168,9 +168,9 @@ namespace WFAndroidMobile.Activities
                     result = true;
                     break;
                 case Resource.Id.mnu_refresh:
-                    Finish();
-                    // Restarts this activity to reload it; result stays false here.
-                    StartActivity(typeof(DocumentActivity));
+                    // Loads the document again and restarts this activity with it; result stays
+                    // false here.
+                    GlobalHelper.RefreshActivity(this, () => ViewModel_WFTransaction.GetTransaction(CurrentUserCredentials, GlobalHelper._currentRoutingID.ToString(), GlobalHelper._currentFormID.ToString()));
                     break;
                 case Resource.Id.mnu_logout:
                     // Clears saved login state and token before showing the login screen, so a

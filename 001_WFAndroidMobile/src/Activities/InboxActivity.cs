@@ -137,8 +137,7 @@ namespace WFAndroidMobile.Activities
                     result = true;
                     break;
                 case Resource.Id.mnu_refresh:
-                    Finish();
-                    StartActivity(typeof(InboxActivity));
+                    GlobalHelper.RefreshActivity(this, () => ViewModel_WFInboxItems.LoadData(CurrentUserCredentials));
                     break;
                 case Resource.Id.mnu_logout:
                     GlobalHelper.SetLoggedIn(this, false);

@@ -199,10 +199,14 @@ namespace WFAndroidMobile.Activities
                     result = true;
                     break;
                 case Resource.Id.refreshMenu:
-                    // Refresh is done by finishing this activity and starting a fresh instance, so
-                    // all fields and cached dialogs are rebuilt.
-                    Finish();
-                    StartActivity(typeof(InboxDetailActivity));
+                    // Refresh loads the process's documents again, then finishes this activity and
+                    // starts a fresh instance, so all fields and cached dialogs are rebuilt; the title
+                    // shows the count loaded.
+                    GlobalHelper.RefreshActivity(this, async () =>
+                    {
+                        await WorkflowBase.ViewModel_WFDocumentHeaders.LoadData(WorkflowBase.CurrentUserCredentials, GlobalHelper._currentProcessID.ToString());
+                        GlobalHelper._currentInboxCount = WorkflowBase.ViewModel_WFDocumentHeaders.DocumentHeaders.Count;
+                    });
                     break;
                 // Any id not handled above is treated as a workflow action if it equals a key in
                 // the transaction's ActionBarList; otherwise it goes to the base handler.

@@ -80,11 +80,10 @@ namespace WFAndroidMobile.Activities
                     StartActivity(intent);
                     result = true;
                     break;
-                // Refresh restarts the activity so the pager and its fragments are recreated with
-                // fresh data; it does not mark the item as handled.
+                // Refresh loads the profile again and restarts the activity so the pager and its
+                // fragments are recreated with it; it does not mark the item as handled.
                 case Resource.Id.refreshMenu:
-                    Finish();
-                    StartActivity(typeof(ProfileActivity));
+                    GlobalHelper.RefreshActivity(this, () => WFCoreLib.WorkflowBase.ViewModel_UserProfile.LoadData(WFCoreLib.WorkflowBase.CurrentUserCredentials));
                     break;
                 default:
                     result = base.OnOptionsItemSelected(item);

@@ -145,10 +145,10 @@ namespace WFAndroidMobile.Activities {
                         break;
                     }
                 case Resource.Id.action_refresh: {
-                        // Refresh restarts the activity so all pages reload. It still returns
-                        // false, which lets the event continue to other handlers.
-                        Finish();
-                        StartActivity(typeof(TimeManagementActivity));
+                        // Refresh loads the time off again and restarts the activity so all pages
+                        // reload. It still returns false, which lets the event continue to other
+                        // handlers.
+                        GlobalHelper.RefreshActivity(this, () => WFCoreLib.WorkflowBase.ViewModel_WFTimeManagement.GetTimeManagement(WFCoreLib.WorkflowBase.CurrentUserCredentials));
                         break;
                     }
                 default: {

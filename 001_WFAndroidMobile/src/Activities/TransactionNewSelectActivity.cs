@@ -205,8 +205,7 @@ namespace WFAndroidMobile.Activities {
                         break;
                     }
                 case Resource.Id.action_refresh: {
-                        base.Finish();
-                        StartActivity(typeof(TransactionNewSelectActivity));
+                        GlobalHelper.RefreshActivity(this, () => WFCoreLib.WorkflowBase.ViewModel_WFTransaction.GetTransactionTypes(WFCoreLib.WorkflowBase.CurrentUserCredentials));
                         break;
                     }
                 case Resource.Id.action_settings: {

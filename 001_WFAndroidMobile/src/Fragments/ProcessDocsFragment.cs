@@ -21,6 +21,7 @@ namespace WFAndroidMobile.Fragments
     {
         private long _ProcessID = 0;
         private long _Documents = 0;
+        private string _title;
         private InboxDetailExpAdapter _adapter;
         private bool _indicatorSet = false;
 
@@ -51,8 +52,10 @@ namespace WFAndroidMobile.Fragments
         {
             base.OnActivityCreated(p0);
 
-            // The adapter has to exist before SetAdapter below, so loading comes first.
-            LoadInboxDetailData();
+            // The adapter has to exist before SetAdapter below, so loading comes first. It is made
+            // once: a pane back from the back stack shows the documents and title it was made with.
+            if (_adapter == null) LoadInboxDetailData();
+            else Activity.Title = _title;
 
             // _indicatorSet is never set true here, so the indicator bounds are recomputed on
             // every activity creation.
@@ -92,6 +95,7 @@ namespace WFAndroidMobile.Fragments
             // before this fragment is attached.
             _ProcessID = GlobalHelper._currentProcessID;
             _Documents = GlobalHelper._currentInboxCount;
+            _title = GlobalHelper._currentProcessName + " (" + _Documents.ToString() + ")";
 
             var credentials = WorkflowBase.CurrentUserCredentials;
 

@@ -472,6 +472,36 @@ namespace WFAndroidMobile.Helpers
         }
 
         #endregion
+        #region Refresh
+
+        /// <summary>
+        /// Refresh: loads what the screen shows from the server again, with the call that loaded it
+        /// when the screen was opened, then finishes the screen and starts it again. A failure is
+        /// shown in the screen's error dialog 999 and the screen stays as it is.
+        /// </summary>
+        public static async void RefreshActivity(Activity activity, Func<System.Threading.Tasks.Task> load)
+        {
+            ShowProgressDialog(activity);
+            try
+            {
+                await load();
+                HideProgressDialog();
+                activity.Finish();
+                activity.StartActivity(activity.GetType());
+            }
+            catch (Exception ex)
+            {
+                HideProgressDialog();
+                _lastErrorMessage = ex.Message;
+                if (ex.InnerException != null)
+                {
+                    _lastErrorMessage += " InnerEx: " + ex.InnerException.Message;
+                }
+                activity.ShowDialog(_error_Dialog);
+            }
+        }
+
+        #endregion
         #region Image Conversion
 
         public static Bitmap GetImagefromString(string Base64)
