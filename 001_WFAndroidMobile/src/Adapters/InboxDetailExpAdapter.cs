@@ -135,7 +135,7 @@ namespace WFAndroidMobile.Adapters
                 layoutActions.SetBackgroundResource(Resource.Drawable.myborder);
                 foreach (brivoNorActionBarList item in brivoNorDocumentHeaderData.ActionBarList)
                 {
-                    // Enquire is never offered as a quick action, so it gets no button or spacer.
+                    // Ad hoc (aAddHoc) is never offered as a quick action, so it gets no button or spacer.
                     if (Convert.ToInt32(item.Key) != (int)RoutingAction.aAddHoc)
                     {
                         ImageView imgAction = new ImageView(_context);

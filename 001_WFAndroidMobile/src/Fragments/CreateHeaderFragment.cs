@@ -404,7 +404,7 @@ namespace WFAndroidMobile.Fragments
             try
             {
                 string sFieldName = "";
-                // Calculated values are read back from row 0 of each Header or FixedData block.
+                // Calculated values are read back from row 0 of each HeaderList or HeaderReport block.
                 // The column name is used as the key, with FieldDesc as the fallback when it is
                 // empty.
                 foreach (brivoNorBlockObject bl in TrxHelper._trx.Form.Blocks.Where(b => b.blockType == BlockAttributes.BlockType.HeaderList

@@ -41,9 +41,9 @@ namespace WFAndroidMobile.Helpers
                     // Validate comments
                     if (string.IsNullOrEmpty(currentTransaction.RoutingData.Comments))
                     {
-                        // Only the first matching rule throws. A Comments action requires comments
-                        // for every ActionID; the others apply only to their own ActionID, for
-                        // example ApprovalComments with ActionID 1.
+                        // Only the first matching rule throws. aForceComment requires comments for
+                        // every ActionID; the others apply only to their own ActionID, for example
+                        // aForceCommentWhenApproving with ActionID 1.
                         if (actions.Contains(RoutingAction.aForceComment))
                         {
                             throw new Exception("Comments must be supplied.");

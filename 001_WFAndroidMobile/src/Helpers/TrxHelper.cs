@@ -1290,7 +1290,7 @@ namespace WFAndroidMobile.Helpers
 
                         foreach (brivoNorAttachmentList att in _trx.AttachmentList)
                         {
-                            // Only attachments in the Added state count. Attachments already
+                            // Only attachments in the Create state count. Attachments already
                             // present with any other state do not satisfy the mandatory-attachment
                             // rule.
                             if (att.ObjectState == (int)brivoNorObjectStates.Create)

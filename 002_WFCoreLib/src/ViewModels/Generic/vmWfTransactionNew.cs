@@ -161,7 +161,7 @@ namespace WFCoreLib.ViewModels.Generic
             if (transaction.AttachmentList != null)
             {
 
-                // Attachments that are neither Unchanged nor New have their content removed before
+                // Attachments that are neither Unchanged nor Create have their content removed before
                 // serializing. This changes the caller's objects.
                 foreach (var item in transaction.AttachmentList.Where(item => item.ObjectState != (int)brivoNorObjectStates.Unchanged && item.ObjectState != (int)brivoNorObjectStates.Create))
                 {
