@@ -87,6 +87,7 @@ namespace Android.App
         }
 
         public Intent Intent => _intent;
+        public bool IsDestroyed => Destroyed;
         public Application Application => Platform.Application;
         public MenuInflater MenuInflater => new MenuInflater(this);
         public string Title { get; set; }
