@@ -67,6 +67,18 @@ namespace WFMobile.Tests
         }
 
         [Fact]
+        public async Task ASignInWithoutRememberLeavesNoPasswordInThePreferences()
+        {
+            await using var server = await ServerHost.StartAsync();
+            using var phone = new Phone();
+
+            Assert.StartsWith("[MainActivity]", Activity(phone.SignIn(server.ApiUrl, "msmith")));
+            var prefs = File.ReadAllText(Directory.GetFiles(Path.Combine(phone.DataDir, "shared_prefs"), "*_preferences.xml").Single());
+            Assert.Contains("<string name=\"LoginUser\">msmith</string>", prefs);
+            Assert.DoesNotContain(">password<", prefs);
+        }
+
+        [Fact]
         public async Task ADemoServerPickedFromTheDemoListSignsInWithItsUser()
         {
             await using var server = await ServerHost.StartAsync();

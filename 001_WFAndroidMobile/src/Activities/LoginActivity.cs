@@ -161,8 +161,9 @@ namespace WFAndroidMobile.Activities
                     StartServiceNtfs();
                 }
             }
-            else
+            else if (!IsDestroyed)
             {
+                // Asks again later while this screen lives, as the permission may still be granted.
                 StartServiceNtfs();
             }
 
@@ -409,7 +410,7 @@ namespace WFAndroidMobile.Activities
                 }
 
                 ShowDialog(GlobalHelper._error_Dialog);
-
+                return;
             }
 
             if (WorkflowBase.CurrentUserCredentials != null)
@@ -465,7 +466,8 @@ namespace WFAndroidMobile.Activities
             var editor = PreferenceManager.GetDefaultSharedPreferences(Application).Edit();
 
             editor.PutString("LoginUser", username);
-            editor.PutString("LoginPass", password);
+            // The password is kept only for a user who asked to be remembered; otherwise it is cleared.
+            editor.PutString("LoginPass", _loginMustRemember ? password : "");
             editor.PutString("RememberUser", _loginMustRemember.ToString());
 
             editor.Commit();
