@@ -117,5 +117,24 @@ namespace WFMobile.Tests
             phone.Send("tap btnInboxLbl");
             Assert.Contains(" - 2031/03/09\"", phone.Send("item lvInbox 1"));
         }
+
+        [Fact]
+        public async Task ANewTransactionPickedAfterBackReplacesTheDetailBesideTheRoleList()
+        {
+            await using var server = await ServerHost.StartAsync();
+            using var phone = Phone.SignedIn(server.ApiUrl, "jdoe", tablet: true);
+            phone.Send("tap btnNewLbl");
+            phone.Send("group lvTransactions 0");
+            phone.Send("tap btnRoleArrow");
+            phone.Send("group lvTransactions 1");
+            phone.Send("tap btnRoleArrow");
+            phone.Send("back");
+
+            phone.Send("group lvTransactions 0");
+            var screen = phone.Send("tap btnRoleArrow");
+            Assert.StartsWith("[TransactionNewSelectActivity] \"Purchase Requisition\"", Activity(screen));
+            Assert.Contains("RelativeLayout trx_new_detail_frag\n    ViewPager pager page 0 of 4: [Form] | Detail | Attachments | Comments", screen);
+            Assert.DoesNotContain("ViewPager pager@1", screen);
+        }
     }
 }

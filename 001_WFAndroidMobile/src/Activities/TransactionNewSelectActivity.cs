@@ -57,17 +57,18 @@ namespace WFAndroidMobile.Activities {
 
                 // A missing detail container means the single-pane layout is in use. There the
                 // list is the only fragment, and picking an item opens TransactionNewActivity
-                // instead.
+                // instead. On a recreate the fragment manager restores the fragments it had, so
+                // they are added on a first create only.
                 if (rl == null) {
                     t.Add(Resource.Id.trx_list_frag, _trxListFrag);
-                    t.Commit();
+                    if (bundle == null) t.Commit();
                 }
                 else {
                     _isSplitScreen = true;
                     _trxFrag = new TransactionNewFragment();
                     t.Add(Resource.Id.trx_list_frag, _trxListFrag);
                     t.Add(Resource.Id.trx_new_detail_frag, _trxFrag);
-                    t.Commit();
+                    if (bundle == null) t.Commit();
                     // Up navigation is enabled only in split screen. The Home case in the options
                     // menu relies on it.
                     base.ActionBar.SetDisplayHomeAsUpEnabled(true);
@@ -127,13 +128,12 @@ namespace WFAndroidMobile.Activities {
 
                     //replace trx fragment
                     AndroidX.Fragment.App.FragmentTransaction ft = SupportFragmentManager.BeginTransaction();
-                    // The old detail fragment is swapped for a new instance so it reads the newly
-                    // loaded transaction. Adding the swap to the back stack lets Back return to
-                    // the previous detail.
-                    ft.Remove(_trxFrag);
+                    // The detail fragment in the container (the one Back may have restored) is
+                    // swapped for a new instance so it reads the newly loaded transaction. Adding
+                    // the swap to the back stack lets Back return to the previous detail.
                     _trxFrag = null;
                     _trxFrag = new TransactionNewFragment();
-                    ft.Add(Resource.Id.trx_new_detail_frag, _trxFrag);
+                    ft.Replace(Resource.Id.trx_new_detail_frag, _trxFrag);
                     ft.AddToBackStack(null);
                     ft.Commit();
                 }
@@ -175,7 +175,7 @@ namespace WFAndroidMobile.Activities {
                 MenuInflater.Inflate(Resource.Menu.global, _menu);
             }
 
-            // Returning true makes the menu visible, unlike TimeManagementActivity.
+            // Returning true makes the menu visible.
             return true;
         }
 
@@ -228,13 +228,13 @@ namespace WFAndroidMobile.Activities {
         }
 
         /// <summary>
-        /// This inflates the actions menu into the existing menu, so items are appended to whatever
-        /// the menu already holds. Any exception is swallowed, so a menu failure never interrupts
-        /// loading a transaction.
+        /// This clears the menu and inflates the actions menu into it again. Any exception is
+        /// swallowed, so a menu failure never interrupts loading a transaction.
         /// </summary>
         private void RecreateMenus11() {
             try {
                 if (_menu != null) {
+                    _menu.Clear();
                     MenuInflater.Inflate(Resource.Menu.actions, _menu);
                     IMenuItem _miActions = _menu.FindItem(Resource.Id.action_actions);
                     if (_trxFrag != null) {
