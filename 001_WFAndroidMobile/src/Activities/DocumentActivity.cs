@@ -24,6 +24,7 @@ namespace WFAndroidMobile.Activities
         public bool _smallscreen;
 
         private int _nextSelectedActivityId = -1;
+        private int _nextActionId = -1;
         private string _adhocUser = "";
 
         /// <summary>
@@ -35,8 +36,7 @@ namespace WFAndroidMobile.Activities
         const int _routingDialog = 853;
 
         /// <summary>
-        /// Built lazily the first time the dialogs are created, then cached for the life of the
-        /// activity.
+        /// Built lazily the first time they are needed, then cached for the life of the activity.
         /// </summary>
         List<string> _nextList;
         List<string> _adhocList;
@@ -55,12 +55,12 @@ namespace WFAndroidMobile.Activities
 
             SetContentView(Resource.Layout.activity_table);
 
-            // The review fragment is added on every create, without checking for one restored by
-            // the fragment manager.
+            // The review fragment is added on a first create only; on a recreate the fragment
+            // manager restores the one it had.
             var trx = SupportFragmentManager.BeginTransaction();
             _frgTrx = new TransactionReviewFragment();
             trx.Add(Resource.Id.container_content, _frgTrx);
-            trx.Commit();
+            if (bundle == null) trx.Commit();
 
             // Title is the document prefix joined to its number, e.g. "INV" and "1042" give
             // "INV1042"; it requires Transaction and RoutingData to be set before this activity
@@ -238,11 +238,11 @@ namespace WFAndroidMobile.Activities
 
         /// <summary>
         /// Action 5 is the ad hoc route: it first asks for a user until one is chosen, then routes.
-        /// With more than one next activity the choice dialog is shown instead of routing.
+        /// With more than one next activity the choice dialog is shown first, then the action routes.
         /// </summary>
         public void OnAction(int ActionId)
         {
-            if(_nextList == null) _nextList = new List<string>();
+            GetNextActivityList();
             if (ActionId == 5 && string.IsNullOrEmpty(_adhocUser))
             {
                  ShowDialog(_adhocDialog);
@@ -250,23 +250,25 @@ namespace WFAndroidMobile.Activities
             }
 
 
-            if (_nextList.Count > 1)
+            if (_nextList.Count > 1 && _nextSelectedActivityId == -1)
             {
+                _nextActionId = ActionId;
                 ShowDialog(_nextActionDialog);
                 return;
             }
           
-            // The chosen user is reset before each route, so the next ad hoc action asks again.
+            // The chosen user and next activity are reset before each route, so the next action asks again.
             _adhocUser = "";
+            _nextSelectedActivityId = -1;
             InboxTrxHelper.RouteTheInboxDocument(this, ActionId, _routingDialog);
         }
 
         private void OnNextActivitySelected(object sender, DialogClickEventArgs e)
         {
-            // The tapped index is used to look up ActionBarList, not NextActivities that filled
-            // the dialog, so both lists must share the same order.
-            _nextSelectedActivityId = ViewModel_WFTransaction.Transaction.ActionBarList[e.Which].Key;
-            OnAction(1);
+            // The tapped index is a position in NextActivities, which filled the dialog; the action
+            // that opened it then routes.
+            _nextSelectedActivityId = ViewModel_WFTransaction.Transaction.NextActivities[e.Which].Key;
+            OnAction(_nextActionId);
         }
 
         private void OnAdHocUserSelected(object sender, DialogClickEventArgs e)

@@ -47,6 +47,7 @@ namespace WFAndroidMobile.Activities
         private const int _nextActionDialog = 414;
 
         private int _nextSelectedActivityId = -1;
+        private int _nextActionId = -1;
         private string _adhocUser = "";
         private List<string> _nextList;
         private List<string> _adhocList;
@@ -70,7 +71,7 @@ namespace WFAndroidMobile.Activities
             {
                 _isSplitScreen = false;
                 ft.Add(Resource.Id.pnlInboxList, _frgInboxList);
-                ft.Commit();
+                if (bundle == null) ft.Commit();
             }
             else
             {
@@ -78,7 +79,7 @@ namespace WFAndroidMobile.Activities
                 _frgTrx = new TransactionReviewFragment();
                 ft.Add(Resource.Id.pnlInboxList, _frgInboxList);
                 ft.Add(Resource.Id.pnlSplitPane, _frgTrx);
-                ft.Commit();
+                if (bundle == null) ft.Commit();
 
                 ActionBar.SetDisplayHomeAsUpEnabled(true);
             }
@@ -261,19 +262,20 @@ namespace WFAndroidMobile.Activities
         /// </summary>
         public void OnAction(int ActionId)
         {
-            // _nextList is only filled by GetNextActivityList when the next-action dialog is
-            // built, so on the first call its count is 0 and the document routes directly.
-            if (_nextList == null)
-                _nextList = new List<string>();
+            GetNextActivityList();
 
             if (ActionId == 5 && string.IsNullOrEmpty(_adhocUser))
                 ShowDialog(_adhocDialog);
-            else if (_nextList.Count > 1)
+            else if (_nextList.Count > 1 && _nextSelectedActivityId == -1)
+            {
+                _nextActionId = ActionId;
                 ShowDialog(_nextActionDialog);
+            }
             else
             {
-                // The chosen user is reset before each route, so the next ad hoc action asks again.
+                // The chosen user and next step are reset before each route, so the next action asks again.
                 _adhocUser = "";
+                _nextSelectedActivityId = -1;
                 InboxTrxHelper.RouteTheInboxDocument(this, ActionId, _routingDialog);
             }
         }
@@ -281,9 +283,9 @@ namespace WFAndroidMobile.Activities
         private void OnNextActivitySelected(object sender, DialogClickEventArgs e)
         {
             // e.Which is a position in the list shown by the dialog, which was built from
-            // NextActivities, but it is used here as an index into ActionBarList.
-            _nextSelectedActivityId = WorkflowBase.ViewModel_WFTransaction.Transaction.ActionBarList[e.Which].Key;
-            OnAction(1);
+            // NextActivities; the action that opened the dialog then routes.
+            _nextSelectedActivityId = WorkflowBase.ViewModel_WFTransaction.Transaction.NextActivities[e.Which].Key;
+            OnAction(_nextActionId);
         }
 
         private void OnAdHocUserSelected(object sender, DialogClickEventArgs e)
@@ -351,8 +353,11 @@ namespace WFAndroidMobile.Activities
                 AndroidX.Fragment.App.FragmentTransaction ft = SupportFragmentManager.BeginTransaction();
                 ft.Remove(_frgTrx);
                 _frgTrx = new TransactionReviewFragment();
-                ft.Add(Resource.Id.pnlSplitPane, _frgTrx);
+                ft.Replace(Resource.Id.pnlSplitPane, _frgTrx);
                 ft.Commit();
+                // The next steps belong to the document now shown, so their list and dialog are built again.
+                _nextList = null;
+                RemoveDialog(_nextActionDialog);
             }
             else
             {
@@ -361,8 +366,8 @@ namespace WFAndroidMobile.Activities
         }
 
         /// <summary>
-        /// Built once and then cached; later changes to the transaction's NextActivities are not
-        /// picked up until the activity is recreated.
+        /// Built once for the document shown and then cached; RefreshData drops it when another
+        /// document is shown.
         /// </summary>
         private string[] GetNextActivityList()
         {
