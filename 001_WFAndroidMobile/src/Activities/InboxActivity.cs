@@ -46,14 +46,15 @@ namespace WFAndroidMobile.Activities
             var trx = SupportFragmentManager.BeginTransaction();
 
             // The processdocs_fragment container exists only in the split layout; its presence
-            // decides between a single pane and a list beside document details.
+            // decides between a single pane and a list beside document details. On a recreate the
+            // fragment manager restores the fragments it had, so they are added on a first create only.
             var linear = FindViewById<RelativeLayout>(Resource.Id.processdocs_fragment);
             if (linear == null)
             {
                 _isSplitScreen = false;
  
                 trx.Add(Resource.Id.container_content, _frgProcess);
-                trx.Commit();
+                if (bundle == null) trx.Commit();
             }
             else
             {
@@ -63,7 +64,7 @@ namespace WFAndroidMobile.Activities
 
                 trx.Add(Resource.Id.container_content, _frgProcess);
                 trx.Add(Resource.Id.processdocs_fragment, _frgProcessDetails);
-                trx.Commit();
+                if (bundle == null) trx.Commit();
             }
         }
 

@@ -52,7 +52,8 @@ namespace WFAndroidMobile.Activities
             var transaction = this.SupportFragmentManager.BeginTransaction();
             var taskview = new TransactionNewFragment();
             transaction.Add(Resource.Id.content, taskview);
-            transaction.Commit();
+            // On a recreate the fragment manager restores the fragment it had.
+            if (bundle == null) transaction.Commit();
         }
         public override bool OnCreateOptionsMenu(IMenu menu)
         {
