@@ -109,8 +109,7 @@ namespace WFAndroidMobile.Activities {
 
             MenuInflater.Inflate(Resource.Menu.global, _menu);
 
-            // Returning false means the inflated menu is not displayed.
-            return false;
+            return true;
         }
 
         public override bool OnOptionsItemSelected(IMenuItem item) {
