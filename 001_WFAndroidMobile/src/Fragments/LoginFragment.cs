@@ -51,9 +51,8 @@ namespace WFAndroidMobile.Fragments
         public override View OnCreateView(LayoutInflater inflator, ViewGroup container, Bundle savedInstanceState)
         {
             ContextThemeWrapper contextThemeWrapper = new ContextThemeWrapper(this.Activity, GlobalThemeHelper.GetThemeId(this.Activity));
-            // CloneInContext returns a new inflater and its result is dropped here, so inflation
-            // below uses the original inflater and its theme.
-            inflator.CloneInContext(contextThemeWrapper);
+            // CloneInContext returns a new inflater, so inflation below uses the chosen theme.
+            inflator = inflator.CloneInContext(contextThemeWrapper);
 
             View view = inflator.Inflate(Resource.Layout.login_layout, container, false);
 

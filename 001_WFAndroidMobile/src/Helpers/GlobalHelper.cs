@@ -61,7 +61,7 @@ namespace WFAndroidMobile.Helpers
             {
                 screen = FormFactor.FORM_FACTOR_TABLET;
             }
-            else if (width > 800 && context.Resources.Configuration.ScreenLayout == Android.Content.Res.ScreenLayout.LongYes)
+            else if (width > 800 && (context.Resources.Configuration.ScreenLayout & Android.Content.Res.ScreenLayout.LongYes) == Android.Content.Res.ScreenLayout.LongYes)
             {
                 screen = FormFactor.FORM_FACTOR_TABLET;
             }
