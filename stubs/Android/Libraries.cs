@@ -48,7 +48,8 @@ namespace Xamarin.Essentials
     public class ReadOnlyFile
     {
         internal readonly string FullPath;
-        public ReadOnlyFile(string fullPath) { FullPath = fullPath; }
+        /// <summary>A file to hand to another app; like the library, it takes no null path.</summary>
+        public ReadOnlyFile(string fullPath) { FullPath = fullPath ?? throw new ArgumentNullException(nameof(fullPath)); }
     }
 
     public class OpenFileRequest
