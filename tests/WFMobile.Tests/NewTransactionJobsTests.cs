@@ -219,6 +219,10 @@ namespace WFMobile.Tests
             var screen = phone.Send("tap btnStopRecording");
             Assert.Contains("ListView lvAttachments (3 rows)", screen);
             Assert.Contains("TextView lblName@2 \"eWF_Recording_", screen);
+            // A recording has no file path set; tapping it hands the recording to a viewer.
+            screen = phone.Send("item lvAttachments 2");
+            Assert.DoesNotContain("FATAL EXCEPTION", screen);
+            Assert.Contains("* intent for another app: android.intent.action.VIEW data=content://eWorkflow.x2013.R2.fileprovider/external/ValsaBex/Attachments/eWF_Recording_", screen);
 
             screen = phone.Send("long lvAttachments 1");
             Assert.Contains("ListView lvAttachments (2 rows)", screen);

@@ -606,10 +606,13 @@ namespace WFAndroidMobile.Fragments
         private async void downloadFile(int ProcessId, int id)
         {
             brivoNorAttachmentList AttachmentItem = _adapter.GetItem(ProcessId, id);
-            await Launcher.OpenAsync(new OpenFileRequest()
+            if (!string.IsNullOrEmpty(AttachmentItem.FilePath))
             {
-                File = new ReadOnlyFile(AttachmentItem.FilePath)
-            });
+                await Launcher.OpenAsync(new OpenFileRequest()
+                {
+                    File = new ReadOnlyFile(AttachmentItem.FilePath)
+                });
+            }
 
             _adapter.AddDownloadIndicator(ProcessId, id);
             _adapter.NotifyDataSetInvalidated();
