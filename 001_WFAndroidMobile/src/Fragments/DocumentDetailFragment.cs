@@ -320,11 +320,12 @@ namespace WFAndroidMobile.Fragments
                     txtTest.SetTextColor(Activity.Resources.GetColorStateList(Resource.Color.black));
                     txtTest.SetSingleLine(false);
 
-                    if (field.FieldType == FieldAttributes.DataType.dtDate)
+                    DateTime dateValue;
+                    if (field.FieldType == FieldAttributes.DataType.dtDate && DateTime.TryParse(stringValue, out dateValue))
                     {
-                        // Convert.ToDateTime throws on an unparsable non-empty value. A null value
-                        // gives DateTime.MinValue.
-                        txtTest.Text = Convert.ToDateTime(stringValue).ToShortDateString();
+                        // A date value that does not parse, an empty one included, is shown as it
+                        // is by the last branch.
+                        txtTest.Text = dateValue.ToShortDateString();
                     }
                     else if (field.FieldType == FieldAttributes.DataType.dtDouble)
                     {

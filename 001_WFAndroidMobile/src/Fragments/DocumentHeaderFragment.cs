@@ -213,9 +213,10 @@ namespace WFAndroidMobile.Fragments
                     txtText.SetTextColor(Activity.Resources.GetColorStateList(Resource.Color.black));
                     txtText.SetSingleLine(false);
                     txtText.SetEms(10);
-                    if (field.FieldType == FieldAttributes.DataType.dtDate)
+                    DateTime dateValue;
+                    if (field.FieldType == FieldAttributes.DataType.dtDate && DateTime.TryParse(value, out dateValue))
                     {
-                        txtText.Text = Convert.ToDateTime(value).ToShortDateString();
+                        txtText.Text = dateValue.ToShortDateString();
                     }
                     else
                     {
