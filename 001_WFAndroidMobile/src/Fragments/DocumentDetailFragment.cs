@@ -278,7 +278,11 @@ namespace WFAndroidMobile.Fragments
 
                             LinearLayout.LayoutParams fieldParam = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent,
                                                                                         ViewGroup.LayoutParams.WrapContent, 0.4f);
-                            llField.AddView(BuildField(block, _field, fieldValue), fieldParam);
+                            View fieldView = BuildField(block, _field, fieldValue);
+                            if (fieldView != null)
+                            {
+                                llField.AddView(fieldView, fieldParam);
+                            }
                         }
                     }
                     llRow.AddView(llField);
@@ -370,7 +374,8 @@ namespace WFAndroidMobile.Fragments
                     return txtLabel;
 
                 default:
-                    // For other control types this returns null, which is then passed to AddView.
+                    // For other control types this returns null, and the field shows its label
+                    // alone.
                     return null;
             }
         }

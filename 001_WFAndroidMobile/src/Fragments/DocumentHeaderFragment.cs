@@ -177,7 +177,11 @@ namespace WFAndroidMobile.Fragments
 
                         LinearLayout.LayoutParams fieldParam = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent,
                                                                                     ViewGroup.LayoutParams.WrapContent, 0.4f);
-                        llField.AddView(BuildField(block, field), fieldParam);
+                        View fieldView = BuildField(block, field);
+                        if (fieldView != null)
+                        {
+                            llField.AddView(fieldView, fieldParam);
+                        }
                         itemCount++;
                         llItems.AddView(llField);
 
