@@ -539,6 +539,10 @@ namespace WFAndroidMobile.Fragments
                     {
                         resultAtt = await WorkflowBase.ViewModel_WFTransaction.GetAttachment(CurrentUserCredentials, ProcessId, id);
                     }
+                    else
+                    {
+                        resultAtt = AttachmentItem;
+                    }
                     if (resultAtt != null)
                     {
                         var bytesData = System.Convert.FromBase64String(resultAtt.Attachment.ToString());
