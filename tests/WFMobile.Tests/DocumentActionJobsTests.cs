@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -41,6 +43,17 @@ namespace WFMobile.Tests
             phone.Send("type txtUser " + user);
             phone.Send("type txtPass password");
             phone.Send("tap btnLogin");
+        }
+
+        /// <summary>
+        /// The offset from UTC (hours) of a time zone where it is mid-afternoon now, and a phone's
+        /// environment in that zone (Etc/GMT-N is N hours ahead of UTC).
+        /// </summary>
+        internal static (int Offset, Dictionary<string, string> Environment) Afternoon()
+        {
+            int offset = (15 - DateTime.UtcNow.Hour + 24) % 24;
+            if (offset > 12) offset -= 24;
+            return (offset, new Dictionary<string, string> { ["TZ"] = "Etc/GMT" + (offset > 0 ? "-" : "+") + Math.Abs(offset) });
         }
 
         [Fact]
@@ -161,6 +174,30 @@ namespace WFMobile.Tests
             Assert.Contains("lblName@1 \"eWF_Camera_1.jpg\"", screen);
             var stored = server.Store.Routings.Single(r => r.RoutingID == 5001).Attachments;
             Assert.Equal("Invoice 42\n", Encoding.UTF8.GetString(Convert.FromBase64String((string)stored[0].Attachment)));
+        }
+
+        [Fact]
+        public async Task AFileAttachedUnderReviewOpensFromItsDataAndKeepsTheHourItWasAttached()
+        {
+            await using var server = await ServerHost.StartAsync();
+            var (offset, environment) = Afternoon();
+            using var phone = new Phone(environment: environment);
+            var file = Path.Combine(phone.DataDir, "invoice.txt");
+            File.WriteAllText(file, "Invoice 42\n");
+            phone.SignIn(server.ApiUrl, "msmith");
+            Open(phone, 0);
+            var hours = new[] { DateTime.UtcNow.AddHours(offset).ToString("yyyy/MM/dd HH"), null };
+            phone.Run("page pager 2", "menu action_attach_file", "pick " + file);
+            hours[1] = DateTime.UtcNow.AddHours(offset).ToString("yyyy/MM/dd HH");
+
+            var screen = phone.Send("item lvAttachments 1");
+
+            var intent = Regex.Match(screen, @"\* intent for another app: android.intent.action.VIEW data=\S+ type=text/plain file=(.+)\n");
+            Assert.True(intent.Success, screen);
+            Assert.Equal("Invoice 42\n", File.ReadAllText(intent.Groups[1].Value));
+            Route(phone, "Invoice added.", "Approve");
+            var attached = server.Store.Routings.Single(r => r.RoutingID == 5001).Attachments.Single(a => a.FileName == "invoice.txt");
+            Assert.Contains(attached.AttachedDate.Substring(0, 13), hours);
         }
     }
 }

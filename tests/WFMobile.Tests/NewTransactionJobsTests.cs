@@ -233,8 +233,10 @@ namespace WFMobile.Tests
         public async Task SubmittingValidatesFirstThenSendsTheDocumentWithRowsAttachmentAndCommentToTheNextUser()
         {
             await using var server = await ServerHost.StartAsync();
-            using (var phone = Phone.SignedIn(server.ApiUrl, "jdoe"))
+            var (offset, environment) = DocumentActionJobsTests.Afternoon();
+            using (var phone = new Phone(environment: environment))
             {
+                phone.SignIn(server.ApiUrl, "jdoe");
                 var file = Path.Combine(phone.DataDir, "quote-acme.txt");
                 File.WriteAllText(file, "Quote from Acme");
                 StartNew(phone, 0);
@@ -247,12 +249,16 @@ namespace WFMobile.Tests
                 FillRow(phone, 0, "2");
                 phone.Send("tap btnSaveDetailUpper");
                 FillRow(phone, 1, "3");
+                var hours = new[] { DateTime.UtcNow.AddHours(offset).ToString("yyyy/MM/dd HH"), null };
                 phone.Run("tap btnSaveDetailUpper", "page pager 2", "menu mnuAttachFile", "pick " + file,
                     "page pager 3", "type txtCreateComment Please approve before Monday");
+                hours[1] = DateTime.UtcNow.AddHours(offset).ToString("yyyy/MM/dd HH");
                 screen = phone.Send("menu Submit");
                 Assert.Contains("-- dialog \"Routing status\"", screen);
                 Assert.Contains("The transaction PR000124 was routed to Mary Smith.", screen);
                 Assert.Contains("[MainActivity]", phone.Send("button neutral"));
+                var attached = server.Store.Routings.SelectMany(r => r.Attachments).Single(a => a.FileName == "quote-acme.txt");
+                Assert.Contains(attached.AttachedDate.Substring(0, 13), hours);
             }
             using (var phone = Phone.SignedIn(server.ApiUrl, "msmith"))
             {

@@ -370,7 +370,7 @@ namespace WFAndroidMobile.Fragments
                 att.ProcessID = WorkflowBase.ViewModel_WFTransaction.Transaction.RoutingData.ProcessID;
                 att.UniqueID = GetRandomUID();
                 att.FileName = filename;
-                att.AttachedDate = System.DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss");
+                att.AttachedDate = System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss");
                 att.Description = "Uploaded from eW mobile";
                 
                 att.Attachment = System.Convert.ToBase64String(imageBytes);
@@ -429,7 +429,7 @@ namespace WFAndroidMobile.Fragments
             att.ProcessID = WorkflowBase.ViewModel_WFTransaction.Transaction.RoutingData.ProcessID;
             att.UniqueID = GetRandomUID();
             att.FileName = ImageFile.Name;
-            att.AttachedDate = System.DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss");
+            att.AttachedDate = System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss");
             att.Description = "Uploaded from eW mobile";
             att.Attachment = System.Convert.ToBase64String(content);
             att.ObjectState = 0;
@@ -462,7 +462,7 @@ namespace WFAndroidMobile.Fragments
             att.ProcessID = WorkflowBase.ViewModel_WFTransaction.Transaction.RoutingData.ProcessID;
             att.UniqueID = GetRandomUID();
             att.FileName = _file.Name;
-            att.AttachedDate = System.DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss");
+            att.AttachedDate = System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss");
             att.Description = "Uploaded from eW mobile";
             att.Attachment = System.Convert.ToBase64String(content);
             att.ObjectState = 0;
@@ -645,7 +645,7 @@ namespace WFAndroidMobile.Fragments
                     att.ProcessID = WorkflowBase.ViewModel_WFTransaction.Transaction.RoutingData.ProcessID;
                     att.UniqueID = GetRandomUID();
                     att.FileName = fileResult.FileName;
-                    att.AttachedDate = System.DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss");
+                    att.AttachedDate = System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss");
                     att.Description = "Uploaded from eW mobile";
                     att.Attachment = System.Convert.ToBase64String(byteData);
                     att.IsAttachment = true;
