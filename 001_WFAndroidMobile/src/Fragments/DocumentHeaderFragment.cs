@@ -57,8 +57,6 @@ namespace WFAndroidMobile.Fragments
         {
             base.OnActivityCreated(savedInstanceState);
             GlobalHelper.ShowProgressDialog(Activity);
-            // LoadBlockData never sets _isLoaded, so each call appends the header blocks again.
-            // BuildBlock then shows the copies.
             if (!_isLoaded)
             {
                 LoadBlockData();
@@ -93,6 +91,7 @@ namespace WFAndroidMobile.Fragments
                     _headerblockList.Add(blk);
                 }
             }
+            _isLoaded = true;
         }
 
         private void SortHeaderBlockList()
