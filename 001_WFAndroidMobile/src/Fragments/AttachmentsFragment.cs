@@ -255,7 +255,7 @@ namespace WFAndroidMobile.Fragments
                 {
                     var contentUri = ContentUris.WithAppendedId(
                             Uri.Parse("content://downloads/public_downloads"), Convert.ToInt64(documentId));
-                    return getDataColumn(Activity, uri, null, null);
+                    return getDataColumn(Activity, contentUri, null, null);
                 }
                 // MediaProvider
                 else if (isMediaDocument(uri))

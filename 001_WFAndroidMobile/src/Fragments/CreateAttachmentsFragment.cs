@@ -293,7 +293,7 @@ namespace WFAndroidMobile.Fragments
                     Android.Net.Uri contentUri = ContentUris.WithAppendedId(
                             Android.Net.Uri.Parse("content://downloads/public_downloads"), Convert.ToInt64(documentId));
 
-                    return getDataColumn(this.Activity, uri, null, null);
+                    return getDataColumn(this.Activity, contentUri, null, null);
                 }
                 else if (isMediaDocument(uri))
                 {
