@@ -249,7 +249,7 @@ namespace WFAndroidMobile.Fragments
                 if (isExternalStorageDocument(uri))
                 {
                     if ("primary".Equals(type.ToLower()))
-                        return Android.OS.Environment.GetExternalStoragePublicDirectory("primary")+"/"+res;
+                        return Android.OS.Environment.ExternalStorageDirectory+"/"+res;
                 }
                 else if (isDownloadsDocument(uri))
                 {

@@ -284,7 +284,7 @@ namespace WFAndroidMobile.Fragments
 
                     if ("primary".Equals(type.ToLower()))
                     {
-                        return Android.OS.Environment.GetExternalStoragePublicDirectory("primary") + "/" + id;
+                        return Android.OS.Environment.ExternalStorageDirectory + "/" + id;
                     }
                 }
                 else if (isDownloadsDocument(uri))
