@@ -364,12 +364,13 @@ namespace WFAndroidMobile.Fragments
             }
             if (imageBytes != null)
             {
-                System.IO.File.WriteAllBytes(WFAndroidMobile.Helpers.IOUtil.StoreLocation(GetFileName(Context,fileUri)), imageBytes);
+                string name = GetFileName(Context, fileUri);
+                System.IO.File.WriteAllBytes(WFAndroidMobile.Helpers.IOUtil.StoreLocation(name), imageBytes);
 
                 brivoNorAttachmentList att = new brivoNorAttachmentList();
                 att.ProcessID = WorkflowBase.ViewModel_WFTransaction.Transaction.RoutingData.ProcessID;
                 att.UniqueID = GetRandomUID();
-                att.FileName = filename;
+                att.FileName = name;
                 att.AttachedDate = System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss");
                 att.Description = "Uploaded from eW mobile";
                 
