@@ -54,8 +54,7 @@ namespace WFAndroidMobile.Fragments
         public override View OnCreateView(LayoutInflater inflator, ViewGroup container, Bundle savedInstanceState)
         {
             Context wrapper = new ContextThemeWrapper(Activity, GlobalThemeHelper.GetThemeId(Activity));
-            inflator.CloneInContext(wrapper);
-            View root = inflator
+            View root = inflator.CloneInContext(wrapper)
                         .Inflate(Resource.Layout.tabtransactiondetails, container, false);
             _llDetailBlocks = root.FindViewById<LinearLayout>(Resource.Id.llDetailBlocks);
             return root;
