@@ -249,13 +249,13 @@ namespace WFAndroidMobile.Fragments
                 if (isExternalStorageDocument(uri))
                 {
                     if ("primary".Equals(type.ToLower()))
-                        return Android.OS.Environment.GetExternalStoragePublicDirectory("primary")+"/"+res;
+                        return Android.OS.Environment.ExternalStorageDirectory+"/"+res;
                 }
                 else if (isDownloadsDocument(uri))
                 {
                     var contentUri = ContentUris.WithAppendedId(
                             Uri.Parse("content://downloads/public_downloads"), Convert.ToInt64(documentId));
-                    return getDataColumn(Activity, uri, null, null);
+                    return getDataColumn(Activity, contentUri, null, null);
                 }
                 // MediaProvider
                 else if (isMediaDocument(uri))
@@ -364,13 +364,14 @@ namespace WFAndroidMobile.Fragments
             }
             if (imageBytes != null)
             {
-                System.IO.File.WriteAllBytes(WFAndroidMobile.Helpers.IOUtil.StoreLocation(GetFileName(Context,fileUri)), imageBytes);
+                string name = GetFileName(Context, fileUri);
+                System.IO.File.WriteAllBytes(WFAndroidMobile.Helpers.IOUtil.StoreLocation(name), imageBytes);
 
                 brivoNorAttachmentList att = new brivoNorAttachmentList();
                 att.ProcessID = WorkflowBase.ViewModel_WFTransaction.Transaction.RoutingData.ProcessID;
                 att.UniqueID = GetRandomUID();
-                att.FileName = filename;
-                att.AttachedDate = System.DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss");
+                att.FileName = name;
+                att.AttachedDate = System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss");
                 att.Description = "Uploaded from eW mobile";
                 
                 att.Attachment = System.Convert.ToBase64String(imageBytes);
@@ -429,7 +430,7 @@ namespace WFAndroidMobile.Fragments
             att.ProcessID = WorkflowBase.ViewModel_WFTransaction.Transaction.RoutingData.ProcessID;
             att.UniqueID = GetRandomUID();
             att.FileName = ImageFile.Name;
-            att.AttachedDate = System.DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss");
+            att.AttachedDate = System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss");
             att.Description = "Uploaded from eW mobile";
             att.Attachment = System.Convert.ToBase64String(content);
             att.ObjectState = 0;
@@ -462,7 +463,7 @@ namespace WFAndroidMobile.Fragments
             att.ProcessID = WorkflowBase.ViewModel_WFTransaction.Transaction.RoutingData.ProcessID;
             att.UniqueID = GetRandomUID();
             att.FileName = _file.Name;
-            att.AttachedDate = System.DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss");
+            att.AttachedDate = System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss");
             att.Description = "Uploaded from eW mobile";
             att.Attachment = System.Convert.ToBase64String(content);
             att.ObjectState = 0;
@@ -538,6 +539,10 @@ namespace WFAndroidMobile.Fragments
                     if (AttachmentItem.Attachment == null)
                     {
                         resultAtt = await WorkflowBase.ViewModel_WFTransaction.GetAttachment(CurrentUserCredentials, ProcessId, id);
+                    }
+                    else
+                    {
+                        resultAtt = AttachmentItem;
                     }
                     if (resultAtt != null)
                     {
@@ -641,7 +646,7 @@ namespace WFAndroidMobile.Fragments
                     att.ProcessID = WorkflowBase.ViewModel_WFTransaction.Transaction.RoutingData.ProcessID;
                     att.UniqueID = GetRandomUID();
                     att.FileName = fileResult.FileName;
-                    att.AttachedDate = System.DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss");
+                    att.AttachedDate = System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss");
                     att.Description = "Uploaded from eW mobile";
                     att.Attachment = System.Convert.ToBase64String(byteData);
                     att.IsAttachment = true;

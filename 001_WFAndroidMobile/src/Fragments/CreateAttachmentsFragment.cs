@@ -284,7 +284,7 @@ namespace WFAndroidMobile.Fragments
 
                     if ("primary".Equals(type.ToLower()))
                     {
-                        return Android.OS.Environment.GetExternalStoragePublicDirectory("primary") + "/" + id;
+                        return Android.OS.Environment.ExternalStorageDirectory + "/" + id;
                     }
                 }
                 else if (isDownloadsDocument(uri))
@@ -293,7 +293,7 @@ namespace WFAndroidMobile.Fragments
                     Android.Net.Uri contentUri = ContentUris.WithAppendedId(
                             Android.Net.Uri.Parse("content://downloads/public_downloads"), Convert.ToInt64(documentId));
 
-                    return getDataColumn(this.Activity, uri, null, null);
+                    return getDataColumn(this.Activity, contentUri, null, null);
                 }
                 else if (isMediaDocument(uri))
                 {
@@ -406,7 +406,7 @@ namespace WFAndroidMobile.Fragments
                         ProcessID = TrxHelper._processID,
                         UniqueID = GetRandomUID(),
                         FileName = name,
-                        AttachedDate = System.DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss"),
+                        AttachedDate = System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"),
                         Description = "Uploaded from eW mobile",
                         Attachment = Convert.ToBase64String(bytes),
                         IsAttachment = true,
@@ -431,7 +431,7 @@ namespace WFAndroidMobile.Fragments
                     ProcessID = TrxHelper._processID,
                     UniqueID = GetRandomUID(),
                     FileName = fileResult.FileName,
-                    AttachedDate = System.DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss"),
+                    AttachedDate = System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"),
                     Description = "Uploaded from eW mobile",
                     Attachment = Convert.ToBase64String(bytes),
                     IsAttachment = true,
@@ -499,7 +499,7 @@ namespace WFAndroidMobile.Fragments
                 ProcessID = TrxHelper._processID,
                 UniqueID = GetRandomUID(),
                 FileName = ImageFile.Name,
-                AttachedDate = System.DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss"),
+                AttachedDate = System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"),
                 Description = "Uploaded from eWf mobile",
                 Attachment = System.Convert.ToBase64String(ImageBytes),
                 ObjectState = (int)DataObjectState.Created,
@@ -541,7 +541,7 @@ namespace WFAndroidMobile.Fragments
                 ProcessID = Convert.ToInt32(TrxHelper._processID),
                 UniqueID = GetRandomUID(),
                 FileName = _file.Name,
-                AttachedDate = System.DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss"),
+                AttachedDate = System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"),
                 Description = "Uploaded from eW mobile",
                 Attachment = System.Convert.ToBase64String(AudioBytes),
                 IsAttachment = true,
@@ -606,10 +606,13 @@ namespace WFAndroidMobile.Fragments
         private async void downloadFile(int ProcessId, int id)
         {
             brivoNorAttachmentList AttachmentItem = _adapter.GetItem(ProcessId, id);
-            await Launcher.OpenAsync(new OpenFileRequest()
+            if (!string.IsNullOrEmpty(AttachmentItem.FilePath))
             {
-                File = new ReadOnlyFile(AttachmentItem.FilePath)
-            });
+                await Launcher.OpenAsync(new OpenFileRequest()
+                {
+                    File = new ReadOnlyFile(AttachmentItem.FilePath)
+                });
+            }
 
             _adapter.AddDownloadIndicator(ProcessId, id);
             _adapter.NotifyDataSetInvalidated();

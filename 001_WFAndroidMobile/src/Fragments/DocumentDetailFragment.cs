@@ -54,8 +54,7 @@ namespace WFAndroidMobile.Fragments
         public override View OnCreateView(LayoutInflater inflator, ViewGroup container, Bundle savedInstanceState)
         {
             Context wrapper = new ContextThemeWrapper(Activity, GlobalThemeHelper.GetThemeId(Activity));
-            inflator.CloneInContext(wrapper);
-            View root = inflator
+            View root = inflator.CloneInContext(wrapper)
                         .Inflate(Resource.Layout.tabtransactiondetails, container, false);
             _llDetailBlocks = root.FindViewById<LinearLayout>(Resource.Id.llDetailBlocks);
             return root;
@@ -278,7 +277,11 @@ namespace WFAndroidMobile.Fragments
 
                             LinearLayout.LayoutParams fieldParam = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent,
                                                                                         ViewGroup.LayoutParams.WrapContent, 0.4f);
-                            llField.AddView(BuildField(block, _field, fieldValue), fieldParam);
+                            View fieldView = BuildField(block, _field, fieldValue);
+                            if (fieldView != null)
+                            {
+                                llField.AddView(fieldView, fieldParam);
+                            }
                         }
                     }
                     llRow.AddView(llField);
@@ -320,11 +323,12 @@ namespace WFAndroidMobile.Fragments
                     txtTest.SetTextColor(Activity.Resources.GetColorStateList(Resource.Color.black));
                     txtTest.SetSingleLine(false);
 
-                    if (field.FieldType == FieldAttributes.DataType.dtDate)
+                    DateTime dateValue;
+                    if (field.FieldType == FieldAttributes.DataType.dtDate && DateTime.TryParse(stringValue, out dateValue))
                     {
-                        // Convert.ToDateTime throws on an unparsable non-empty value. A null value
-                        // gives DateTime.MinValue.
-                        txtTest.Text = Convert.ToDateTime(stringValue).ToShortDateString();
+                        // A date value that does not parse, an empty one included, is shown as it
+                        // is by the last branch.
+                        txtTest.Text = dateValue.ToShortDateString();
                     }
                     else if (field.FieldType == FieldAttributes.DataType.dtDouble)
                     {
@@ -369,7 +373,8 @@ namespace WFAndroidMobile.Fragments
                     return txtLabel;
 
                 default:
-                    // For other control types this returns null, which is then passed to AddView.
+                    // For other control types this returns null, and the field shows its label
+                    // alone.
                     return null;
             }
         }

@@ -46,8 +46,7 @@ namespace WFAndroidMobile.Fragments
         public override View OnCreateView(LayoutInflater inflator, ViewGroup container, Bundle savedInstanceState)
         {
             Context wrapper = new ContextThemeWrapper(Activity, GlobalThemeHelper.GetThemeId(Activity));
-            inflator.CloneInContext(wrapper);
-            View root = inflator
+            View root = inflator.CloneInContext(wrapper)
                         .Inflate(Resource.Layout.tabtrandocumentheader, container, false);
             _llHeaderBlocks = root.FindViewById<LinearLayout>(Resource.Id.llHeaderBlocks);
             return root;
@@ -57,8 +56,6 @@ namespace WFAndroidMobile.Fragments
         {
             base.OnActivityCreated(savedInstanceState);
             GlobalHelper.ShowProgressDialog(Activity);
-            // LoadBlockData never sets _isLoaded, so each call appends the header blocks again.
-            // BuildBlock then shows the copies.
             if (!_isLoaded)
             {
                 LoadBlockData();
@@ -93,6 +90,7 @@ namespace WFAndroidMobile.Fragments
                     _headerblockList.Add(blk);
                 }
             }
+            _isLoaded = true;
         }
 
         private void SortHeaderBlockList()
@@ -177,7 +175,11 @@ namespace WFAndroidMobile.Fragments
 
                         LinearLayout.LayoutParams fieldParam = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent,
                                                                                     ViewGroup.LayoutParams.WrapContent, 0.4f);
-                        llField.AddView(BuildField(block, field), fieldParam);
+                        View fieldView = BuildField(block, field);
+                        if (fieldView != null)
+                        {
+                            llField.AddView(fieldView, fieldParam);
+                        }
                         itemCount++;
                         llItems.AddView(llField);
 
@@ -213,9 +215,10 @@ namespace WFAndroidMobile.Fragments
                     txtText.SetTextColor(Activity.Resources.GetColorStateList(Resource.Color.black));
                     txtText.SetSingleLine(false);
                     txtText.SetEms(10);
-                    if (field.FieldType == FieldAttributes.DataType.dtDate)
+                    DateTime dateValue;
+                    if (field.FieldType == FieldAttributes.DataType.dtDate && DateTime.TryParse(value, out dateValue))
                     {
-                        txtText.Text = Convert.ToDateTime(value).ToShortDateString();
+                        txtText.Text = dateValue.ToShortDateString();
                     }
                     else
                     {
