@@ -43,6 +43,8 @@ namespace WFMobile.Tests
         [InlineData("sqrt([Qty]*[Qty]*[Price]*[Price])", "8")]
         [InlineData("if([Qty]>1,[Price]*10,0)", "40")]
         [InlineData("if([Qty]<1,[Price]*10,0)", "0")]
+        [InlineData("if([Qty]>1,[Price]-10,0)", "-6")]
+        [InlineData("if([Qty]<1,0,-[Price])", "-4")]
         public void NumericFormulasHonourPrecedenceFunctionsAndConditions(string formula, string expected)
         {
             var row = Calculate(Field("Total", FieldAttributes.DataType.dtDouble, formula),

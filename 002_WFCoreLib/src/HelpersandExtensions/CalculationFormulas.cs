@@ -354,12 +354,12 @@ namespace WFCoreLib.HelpersandExtensions
             if (EvaluateCondition(Regex.Split(farrParts[0], pattern)))
             {
                 return double.Parse(farrParts[1],
-                    NumberStyles.AllowDecimalPoint,
+                    NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingSign,
                     CultureInfo.InvariantCulture).ToString();
             }
 
             return double.Parse(farrParts[2],
-                NumberStyles.AllowDecimalPoint,
+                NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingSign,
                 CultureInfo.InvariantCulture).ToString();
         }
 
