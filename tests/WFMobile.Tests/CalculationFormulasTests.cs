@@ -45,6 +45,9 @@ namespace WFMobile.Tests
         [InlineData("if([Qty]<1,[Price]*10,0)", "0")]
         [InlineData("if([Qty]>1,[Price]-10,0)", "-6")]
         [InlineData("if([Qty]<1,0,-[Price])", "-4")]
+        [InlineData("if([Price]>2.5,1,2)", "1")]
+        [InlineData("if([Qty]*[Price]>=8,1,2)", "1")]
+        [InlineData("if([Qty]-[Price]<0,1,2)", "1")]
         public void NumericFormulasHonourPrecedenceFunctionsAndConditions(string formula, string expected)
         {
             var row = Calculate(Field("Total", FieldAttributes.DataType.dtDouble, formula),

@@ -365,19 +365,16 @@ namespace WFCoreLib.HelpersandExtensions
 
         /// <summary>
         /// Expects {left, operator, right}; a condition with no operator has fewer parts and
-        /// throws. Only when both sides are plain digits are they compared as numbers. Otherwise
-        /// they are compared as case-sensitive text, where only "=" can be true.
+        /// throws. When both sides are numbers or arithmetic on numbers, they are evaluated and
+        /// compared as numbers. Otherwise they are compared as case-sensitive text, where only "="
+        /// can be true.
         /// </summary>
         private static bool EvaluateCondition(string[] condition)
         {
             if (DigitsOnly(condition[0]) && DigitsOnly(condition[2]))
             {
-                double first = double.Parse(condition[0],
-                    NumberStyles.AllowDecimalPoint,
-                    CultureInfo.InvariantCulture);
-                double third = double.Parse(condition[2],
-                    NumberStyles.AllowDecimalPoint,
-                    CultureInfo.InvariantCulture);
+                double first = EvaluateExpression(condition[0]);
+                double third = EvaluateExpression(condition[2]);
                 switch (condition[1])
                 {
                     case "=":
@@ -443,14 +440,15 @@ namespace WFCoreLib.HelpersandExtensions
         }
 
         /// <summary>
-        /// Any non-digit, including '.' and '-', fails this check. An empty string passes, and
-        /// parsing it afterwards throws.
+        /// Digits, the decimal point, brackets and the operators + - * ^ % pass this check, so
+        /// "2.5" and "2*4-1" count as numbers. '/' fails it, so a date such as "2024/05/01" still
+        /// compares as text. An empty string passes and evaluates to 0.
         /// </summary>
         private static bool DigitsOnly(string s)
         {
             foreach (char c in s)
             {
-                if (c < '0' || c > '9')
+                if ((c < '0' || c > '9') && ".()+-*^%".IndexOf(c) < 0)
                     return false;
             }
 
