@@ -63,13 +63,15 @@ namespace WFMobile.Tests
             Assert.Equal("0", Calculate(Field("Total", FieldAttributes.DataType.dtDouble, "([Qty]+1"), ("Qty", "2")).getKeyValue("Total"));
         }
 
-        [Fact]
-        public void StringFormulaConcatenatesValuesAndReplacesAnEarlierResult()
+        [Theory]
+        [InlineData("Smith", "Mr Smith")]
+        [InlineData("Clifford", "Mr Clifford")]
+        public void StringFormulaConcatenatesValuesAndReplacesAnEarlierResult(string name, string expected)
         {
             var row = Calculate(Field("Label", FieldAttributes.DataType.dtString, "\"Mr \" + [Name]"),
-                ("Name", "Smith"), ("Label", "old"));
+                ("Name", name), ("Label", "old"));
 
-            Assert.Equal("Mr Smith", row.getKeyValue("Label"));
+            Assert.Equal(expected, row.getKeyValue("Label"));
         }
     }
 }

@@ -458,11 +458,12 @@ namespace WFCoreLib.HelpersandExtensions
         #endregion
         /// <summary>
         /// The "if" test runs first and is case-sensitive, so a conditional is handled the same way
-        /// for every field type.
+        /// for every field type. It reads the formula as written, so a field value containing "if"
+        /// does not make a formula conditional.
         /// </summary>
         private static string CalcFormula(FormulaData formulaData)
         {
-            if (formulaData.calcFormulaReplaced.Contains("if"))
+            if (formulaData.calcFormula.TrimStart().StartsWith("if"))
             {
                 return DoConditionalExpression(formulaData);
             }
