@@ -12,8 +12,13 @@ namespace WFMobile.Tests
             return new BrivoNorFieldObject { FieldCode = code, ColumnName = code, FieldDesc = code, FieldType = type, CalcFormula = formula };
         }
 
-        /// <summary>Stores the values the way TrxHelper.UpdateFieldValue does, then recalculates the block.</summary>
         private static brivoNorBlockRow Calculate(BrivoNorFieldObject calculated, params (string key, string value)[] values)
+        {
+            return Calculate(new[] { calculated }, values);
+        }
+
+        /// <summary>Stores the values the way TrxHelper.UpdateFieldValue does, then recalculates the block.</summary>
+        private static brivoNorBlockRow Calculate(BrivoNorFieldObject[] calculated, params (string key, string value)[] values)
         {
             var block = new brivoNorBlockObject
             {
@@ -22,11 +27,14 @@ namespace WFMobile.Tests
                     Field("Qty", FieldAttributes.DataType.dtDouble),
                     Field("Price", FieldAttributes.DataType.dtDouble),
                     Field("Extra", FieldAttributes.DataType.dtInteger),
-                    Field("Name", FieldAttributes.DataType.dtString),
-                    calculated
+                    Field("Name", FieldAttributes.DataType.dtString)
                 },
                 Rows = new ObservableCollection<brivoNorBlockRow> { new brivoNorBlockRow() }
             };
+            foreach (var field in calculated)
+            {
+                block.Fields.Add(field);
+            }
             var form = new BrivoNorFormObject { Blocks = new ObservableCollection<brivoNorBlockObject> { block } };
             foreach (var (key, value) in values)
             {
@@ -72,6 +80,19 @@ namespace WFMobile.Tests
                 ("Name", name), ("Label", "old"));
 
             Assert.Equal(expected, row.getKeyValue("Label"));
+        }
+
+        [Fact]
+        public void AFormulaThatFailsDoesNotStopTheFormulasAfterIt()
+        {
+            var row = Calculate(new[]
+                {
+                    Field("Flag", FieldAttributes.DataType.dtString, "if([Qty]>1,yes,no)"),
+                    Field("Label", FieldAttributes.DataType.dtString, "\"Mr \" + [Name]")
+                },
+                ("Qty", "2"), ("Name", "Smith"), ("Label", "old"));
+
+            Assert.Equal("Mr Smith", row.getKeyValue("Label"));
         }
     }
 }

@@ -583,7 +583,7 @@ namespace WFCoreLib.HelpersandExtensions
 
             // An exception while collecting stops collection, and the formulas gathered so far are
             // still calculated here. Only dtDouble and dtString results are written; other types
-            // are skipped.
+            // are skipped. A formula that fails to evaluate does not stop the ones after it.
             try
             {
                 foreach (FormulaData lFormulaData in lstFormulaData)
@@ -621,9 +621,17 @@ namespace WFCoreLib.HelpersandExtensions
                     }
                     else if (lFormulaData.FieldType == FieldAttributes.DataType.dtString)
                     {
-                        // A failure here is not caught per field: it leaves the loop, and later
-                        // formulas are not written.
-                        string formulaValue = CalcFormula(lFormulaData);
+                        string formulaValue;
+                        try
+                        {
+                            formulaValue = CalcFormula(lFormulaData);
+                        }
+                        catch (Exception)
+                        {
+                            // Any evaluation failure stores an empty text, and later formulas are
+                            // still written.
+                            formulaValue = "";
+                        }
                         string key;
                         if (String.IsNullOrEmpty(lFormulaData.ColumnName))
                         {
