@@ -34,7 +34,8 @@ namespace WFMobile.Tests
         {
             Assert.True(GenralHelpers.DoMinDateCalcValidation("", "not a date"));
             Assert.True(GenralHelpers.DoMinDateCalcValidation("[today]", Day(0)));
-            Assert.False(GenralHelpers.DoMinDateCalcValidation("today", Day(1)));
+            Assert.True(GenralHelpers.DoMinDateCalcValidation("today", Day(1)));
+            Assert.False(GenralHelpers.DoMinDateCalcValidation("today", Day(-1)));
             Assert.True(GenralHelpers.DoMinDateCalcValidation("today.AddDays(-7)", Day(0)));
             Assert.False(GenralHelpers.DoMinDateCalcValidation("today.AddDays(-7)", Day(-10)));
             Assert.False(GenralHelpers.DoMinDateCalcValidation("today.AddDays(x)", Day(0)));
@@ -43,7 +44,8 @@ namespace WFMobile.Tests
 
             Assert.True(GenralHelpers.DoMaxDateCalcValidation("today.AddDays(30)", Day(10)));
             Assert.False(GenralHelpers.DoMaxDateCalcValidation("today.AddDays(30)", Day(40)));
-            Assert.False(GenralHelpers.DoMaxDateCalcValidation("today", Day(-1)));
+            Assert.True(GenralHelpers.DoMaxDateCalcValidation("today", Day(-1)));
+            Assert.False(GenralHelpers.DoMaxDateCalcValidation("[today]", Day(1)));
             Assert.True(GenralHelpers.DoMaxDateCalcValidation("2026/01/05", "2026/01/04"));
         }
 

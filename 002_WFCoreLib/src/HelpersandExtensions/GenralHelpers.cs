@@ -304,9 +304,9 @@ namespace WFCoreLib.HelpersandExtensions
                         var operatar = MinValue.ToLower().Replace("[today]", "").Replace("today", "").Trim();
                         if (string.IsNullOrEmpty(operatar))
                         {
-                            // A bare "today" means the value must fall on the current local date.
-                            // The time of day is ignored by comparing yyyy-MM-dd strings.
-                            if (mindate.ToString("yyyy-MM-dd") != DateTime.Now.ToString("yyyy-MM-dd"))
+                            // A bare "today" means the value must fall on or after the current
+                            // local date. The time of day is ignored by comparing the dates alone.
+                            if (mindate.Date < DateTime.Now.Date)
                                 return false;
                         }
                         else if (operatar.ToLower().Contains(".adddays("))
@@ -362,9 +362,9 @@ namespace WFCoreLib.HelpersandExtensions
                         var operatar = MaxValue.ToLower().Replace("[today]", "").Replace("today", "").Trim();
                         if (string.IsNullOrEmpty(operatar))
                         {
-                            // A bare "today" again requires the value to fall on the current local
-                            // date, not just on or before it.
-                            if (mindate.ToString("yyyy-MM-dd") != DateTime.Now.ToString("yyyy-MM-dd"))
+                            // A bare "today" requires the value to fall on or before the current
+                            // local date.
+                            if (mindate.Date > DateTime.Now.Date)
                                 return false;
                         }
                         else if (operatar.ToLower().Contains(".adddays("))
