@@ -67,7 +67,7 @@ namespace WFCoreLib.HelpersandExtensions
                             ser = new XmlSerializer(typeof(ObservableCollection<brivoNorDocumentHeader>));
                             break;
                         case StorageType.SearchCache:
-                            ser = new XmlSerializer(typeof(List<List<brivoNorDocumentHeader>>));
+                            ser = new XmlSerializer(typeof(List<brivoNorOfflineDataCache>));
                             break;
                         case StorageType.BaseUrl:
                             ser = new XmlSerializer(typeof(dmWFURLSetting));
@@ -267,8 +267,8 @@ namespace WFCoreLib.HelpersandExtensions
         }
 
         /// <summary>
-        /// This reads as List of brivoNorOfflineDataCache, while WriteIsolatedStorage uses List of List
-        /// of brivoNorDocumentHeader for SearchCache. Any mismatch surfaces as null.
+        /// This reads as List of brivoNorOfflineDataCache, the type WriteIsolatedStorage uses for
+        /// SearchCache. A missing or unreadable file surfaces as null.
         /// </summary>
         public static List<brivoNorOfflineDataCache> GetSearchCache(StorageType Key)
         {
