@@ -28,7 +28,7 @@ namespace WFCoreLib.ViewModels
         {
             _SearchText = searchText.ToLower(); // setting the lower case version of the text
 
-            Container.Clear(); // clear container
+            Container?.Clear(); // clear container
 
             Container = IsolatedStorage.GetSearchCache(IsolatedStorage.StorageType.SearchCache); // get all objects in cache
             // With no cache, SearchData and its notification are left as they were.
