@@ -212,13 +212,12 @@ namespace WFCoreLib.ViewModels.Generic
 
             List<sortObject> _unsortedList = new List<sortObject>();
             {
-                // uniqueItemCounter counts matching cells, not rows, and is later used as an index
-                // into FinderObject. It lines up with row positions only when every row has
-                // exactly one sortColumn cell.
+                // uniqueItemCounter counts matching cells, not rows; each cell keeps the position
+                // of its row in FinderObject, and that position picks the row after sorting.
                 int uniqueItemCounter = 0;
                 foreach (brivoNorFinderObject rowObject in FinderObject)
                 {
-                    int indexOfRow = filteredRows.IndexOf(rowObject);
+                    int indexOfRow = FinderObject.IndexOf(rowObject);
 
                     foreach (KeyValuePair<string, string> cell in rowObject.properties.Where(item => item.Key.ToString() == sortColumn))
                     {
@@ -252,7 +251,7 @@ namespace WFCoreLib.ViewModels.Generic
 
             foreach (sortObject sortedRow in _sortedList)
             {
-                filteredRows.Add(FinderObject[sortedRow.uniqueNumber]);
+                filteredRows.Add(FinderObject[sortedRow.rowNumber]);
 
             }
 
