@@ -226,13 +226,14 @@ namespace WFCoreLib.ViewModels.Generic
                 justColumn = new List<sortObject>(_testing.Where(item => item.key == sortColumn).OrderByDescending(item => item.value));
             }
             
-            // The k-th entry in sorted order is written into row k. Every cell of its source row
-            // is copied there from the snapshot, then the sort cell itself. Example: with values B
-            // in row 0 and A in row 1, ascending order gives row 0 the cells of row 1.
+            // The k-th entry in sorted order is written into the k-th row that holds sortColumn,
+            // so rows without it stay as they are. Every cell of its source row is copied there
+            // from the snapshot, then the sort cell itself. Example: with values B in row 0 and A
+            // in row 1, ascending order gives row 0 the cells of row 1.
             foreach (sortObject item in justColumn)
             {
                 // count is reused here as the target row index.
-                count = justColumn.IndexOf(item);
+                count = _testing.Where(things => things.key == sortColumn).ElementAt(justColumn.IndexOf(item)).rowNumber;
                 foreach(var row in _testing.Where(things => things.rowNumber == item.rowNumber))
                 {
                     Transaction.Form.Blocks[blockNumber].Rows[count].replaceKeyValue(row.key, row.value);
