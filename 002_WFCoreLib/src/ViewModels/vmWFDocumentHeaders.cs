@@ -78,7 +78,7 @@ namespace WFCoreLib.ViewModels
                 }
                 DocumentHeaderSummary = Newtonsoft.Json.JsonConvert.DeserializeObject<ObservableCollection<brivoNorDocumentHeaderData>>(response);
                 IsDataLoaded = true;
-                NotifyPropertyChanged("DocumentHeaders");
+                NotifyPropertyChanged("DocumentHeaderSummary");
                 return DocumentHeaderSummary;
             }
             catch (Exception ex)
