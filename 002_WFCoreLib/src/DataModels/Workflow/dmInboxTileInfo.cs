@@ -6,7 +6,7 @@ namespace WFCoreLib.DataModels.Workflow
     /// One inbox tile: a process name and its item count. The setters raise a notification even
     /// when the value is unchanged.
     /// </summary>
-    public class dmInboxTileInfo
+    public class dmInboxTileInfo : INotifyPropertyChanged
     {
         public event PropertyChangedEventHandler PropertyChanged;
 
