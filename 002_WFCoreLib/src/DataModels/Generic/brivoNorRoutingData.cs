@@ -111,7 +111,7 @@ namespace WFCoreLib.DataModels.Generic {
             get { return _prevactivityid; }
             set {
                 _prevactivityid = value;  
-                NotifyPropertyChanged("PrevActivityID");
+                NotifyPropertyChanged("prevactivityid");
             }       
         }
 

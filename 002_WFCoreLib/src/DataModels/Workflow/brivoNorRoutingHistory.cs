@@ -36,7 +36,7 @@ namespace WFCoreLib.DataModels.Workflow
             set
             {
                 _routedDate = value;
-                NotifyPropertyChanged("RoutedT");
+                NotifyPropertyChanged("RoutedDate");
             }
         }
 
