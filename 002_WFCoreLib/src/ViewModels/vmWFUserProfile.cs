@@ -122,8 +122,9 @@ namespace WFCoreLib.ViewModels
         }
 
         /// <summary>
-        /// Sends the profile to the server. Only the response body decides the result: "OK" when it
-        /// is empty, the body text otherwise, and null on an exception.
+        /// Sends the profile to the server. The result is "OK" when the server accepts it with an
+        /// empty body, the body text otherwise (empty when a rejection carries none), and null on
+        /// an exception.
         /// </summary>
         public async Task<string> PutUserProfile(brivoNorUserCredentials UserCredentials, brivoNorUser UserProfile)
         {
@@ -143,7 +144,7 @@ namespace WFCoreLib.ViewModels
                 string result = await putMessageResult.Content.ReadAsStringAsync();
 
                 //tag result will be empty if successful
-                if (result == "")
+                if (result == "" && putMessageResult.IsSuccessStatusCode)
                 {
                     // The UserProfile parameter hides the property, so the property itself is not
                     // reassigned here.
