@@ -85,7 +85,8 @@ namespace WFCoreLib.ViewModels.Generic
         {
             if (DocumentUpdate.AttachmentList != null)
             {
-                foreach (var item in DocumentUpdate.AttachmentList.Where(item => item.ObjectState != (int)brivoNorObjectStates.Unchanged || item.ObjectState != (int)brivoNorObjectStates.Delete))
+                // Unchanged and deleted attachments go without content; new ones keep theirs.
+                foreach (var item in DocumentUpdate.AttachmentList.Where(item => item.ObjectState == (int)brivoNorObjectStates.Unchanged || item.ObjectState == (int)brivoNorObjectStates.Delete))
                 {
                     item.Attachment = null;
                 }
