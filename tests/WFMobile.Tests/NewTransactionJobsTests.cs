@@ -1,7 +1,13 @@
 using System;
+using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using WFCoreLib;
+using WFCoreLib.DataModels.Generic;
+using WFCoreLib.DataModels.Workflow;
+using WFCoreLib.ViewModels;
+using WFCoreLib.ViewModels.Generic;
 using Xunit;
 
 namespace WFMobile.Tests
@@ -260,6 +266,54 @@ namespace WFMobile.Tests
                     Assert.Contains('"' + value + '"', screen);
                 Assert.Contains("TextView lblName \"quote-acme.txt\"", phone.Send("page pager 2"));
                 Assert.Contains("TextView txtActionedFor \"Please approve before Monday\"", phone.Send("page pager 3"));
+            }
+        }
+
+        /// <summary>
+        /// Issue 26: a body over the server's size limit (set low here; the stand-in's is 100 MB) goes
+        /// through the core's PutTransaction directly, as no phone run reaches the limit.
+        /// </summary>
+        [Fact]
+        public async Task ATransactionOverTheSizeLimitIsNotPostedInUnlinkedPartsAndAStoppedUploadGivesItBack()
+        {
+            await using var server = await ServerHost.StartAsync();
+            WorkflowBase.BaseURL = server.ApiUrl;
+            var user = await new vmWFUserProfile().AuthenticateUser(new brivoNorUserCredentials { username = "jdoe", password = "password" });
+            var created = await new vmWFTransaction().CreateTransaction(user, "1", "10", "Requester", "101");
+            var content = Convert.ToBase64String(new byte[300 * 1024]);
+            brivoNorTransactionNew Transaction() => new brivoNorTransactionNew
+            {
+                RoutingData = created.RoutingData,
+                Form = created.Form,
+                SaveAction = 4,
+                AttachmentList = new ObservableCollection<brivoNorAttachmentList>
+                {
+                    new brivoNorAttachmentList { FileName = "a.bin", Attachment = content, ObjectState = 0 },
+                    new brivoNorAttachmentList { FileName = "b.bin", Attachment = content, ObjectState = 0 }
+                }
+            };
+            created.RoutingData.Comments = "Please approve";
+            var documents = server.Store.Routings.Count;
+            try
+            {
+                // Each attachment alone fits 600 KB, the whole body does not: a new document is refused.
+                WorkflowBase.ContentSizeLimit = 600;
+                var status = await new vmWFTransactionNew().PutTransaction(user, Transaction(), "");
+                Assert.Equal("Upload size limit of 600 KB exceeded", status.Message);
+                Assert.Equal(documents, server.Store.Routings.Count);
+
+                // An attachment too large alone stops the split upload of a document in the inbox.
+                WorkflowBase.ContentSizeLimit = 300;
+                var transaction = Transaction();
+                var attachments = transaction.AttachmentList;
+                status = await new vmWFTransactionNew().PutTransaction(user, transaction, "5004");
+                Assert.StartsWith("Attachment a.bin, size of ", status.Message);
+                Assert.Same(attachments, transaction.AttachmentList);
+                Assert.Equal((4, "Please approve"), (transaction.SaveAction, transaction.RoutingData.Comments));
+            }
+            finally
+            {
+                WorkflowBase.ContentSizeLimit = 0;
             }
         }
     }

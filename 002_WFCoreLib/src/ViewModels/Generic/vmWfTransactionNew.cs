@@ -178,10 +178,14 @@ namespace WFCoreLib.ViewModels.Generic
             if (WorkflowBase.ContentSizeLimit == 0) { WorkflowBase.ContentSizeLimit = await getContentSizeLimit(user); }
             var size = json.Length / 1024;
 
-            if (size > WorkflowBase.ContentSizeLimit)
+            // Only a document that already has a RoutingID can take its attachments in separate
+            // requests; a new one would be posted as a new document each time, so it stops at the
+            // size check below.
+            if (size > WorkflowBase.ContentSizeLimit && !string.IsNullOrWhiteSpace(RoutingID))
             {
                 var _comments = transaction.RoutingData.Comments;
                 var _save = transaction.SaveAction;
+                var _attachments = transaction.AttachmentList;
                 ObservableCollection<brivoNorAttachmentList> _brivoNorAttachmentList = new ObservableCollection<brivoNorAttachmentList>();
                 // _transaction is the caller's object, not a copy. Changes made in the loop apply
                 // to transaction and are undone after it.
@@ -210,11 +214,17 @@ namespace WFCoreLib.ViewModels.Generic
                         // An attachment too large on its own stops the loop; the attachments
                         // before it have already been sent.
                         _brivoNorRoutingStatus.Message = "Attachment " + attatchment.FileName + ", size of " + size.ToString() + " not allowed. Must be less that " + WorkflowBase.ContentSizeLimit;
-                        return _brivoNorRoutingStatus;
                     }
                     // A non-null Message, from the server or from a failed request, stops further
-                    // uploads.
-                    if (!(_brivoNorRoutingStatus.Message == null)) { return _brivoNorRoutingStatus; };
+                    // uploads and gives the caller's transaction its attachments, comment and
+                    // SaveAction back.
+                    if (!(_brivoNorRoutingStatus.Message == null))
+                    {
+                        transaction.AttachmentList = _attachments;
+                        transaction.RoutingData.Comments = _comments;
+                        transaction.SaveAction = _save;
+                        return _brivoNorRoutingStatus;
+                    }
                 }
                 // All attachments went separately, so the final request carries none.
                 transaction.AttachmentList.Clear();
@@ -272,10 +282,12 @@ namespace WFCoreLib.ViewModels.Generic
         /// <summary>
         /// Replaces each row object in the serialized body with the row's key-value properties, so
         /// arbitrary row keys become plain JSON properties. Blocks and rows are matched by position
-        /// with transaction.Form.
+        /// with transaction.Form. A transaction without a form or blocks has no rows, and its body
+        /// is returned as it came.
         /// </summary>
         public async Task<string> CreateBlockRowData(string body, brivoNorTransactionNew transaction)
         {
+            if (transaction.Form?.Blocks == null) return body;
             var newJson = JObject.Parse(body);
             foreach (var block in transaction.Form.Blocks)
             {
