@@ -354,30 +354,27 @@ namespace WFCoreLib.HelpersandExtensions
             if (EvaluateCondition(Regex.Split(farrParts[0], pattern)))
             {
                 return double.Parse(farrParts[1],
-                    NumberStyles.AllowDecimalPoint,
+                    NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingSign,
                     CultureInfo.InvariantCulture).ToString();
             }
 
             return double.Parse(farrParts[2],
-                NumberStyles.AllowDecimalPoint,
+                NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingSign,
                 CultureInfo.InvariantCulture).ToString();
         }
 
         /// <summary>
         /// Expects {left, operator, right}; a condition with no operator has fewer parts and
-        /// throws. Only when both sides are plain digits are they compared as numbers. Otherwise
-        /// they are compared as case-sensitive text, where only "=" can be true.
+        /// throws. When both sides are numbers or arithmetic on numbers, they are evaluated and
+        /// compared as numbers. Otherwise they are compared as case-sensitive text, where only "="
+        /// can be true.
         /// </summary>
         private static bool EvaluateCondition(string[] condition)
         {
             if (DigitsOnly(condition[0]) && DigitsOnly(condition[2]))
             {
-                double first = double.Parse(condition[0],
-                    NumberStyles.AllowDecimalPoint,
-                    CultureInfo.InvariantCulture);
-                double third = double.Parse(condition[2],
-                    NumberStyles.AllowDecimalPoint,
-                    CultureInfo.InvariantCulture);
+                double first = EvaluateExpression(condition[0]);
+                double third = EvaluateExpression(condition[2]);
                 switch (condition[1])
                 {
                     case "=":
@@ -443,14 +440,15 @@ namespace WFCoreLib.HelpersandExtensions
         }
 
         /// <summary>
-        /// Any non-digit, including '.' and '-', fails this check. An empty string passes, and
-        /// parsing it afterwards throws.
+        /// Digits, the decimal point, brackets and the operators + - * ^ % pass this check, so
+        /// "2.5" and "2*4-1" count as numbers. '/' fails it, so a date such as "2024/05/01" still
+        /// compares as text. An empty string passes and evaluates to 0.
         /// </summary>
         private static bool DigitsOnly(string s)
         {
             foreach (char c in s)
             {
-                if (c < '0' || c > '9')
+                if ((c < '0' || c > '9') && ".()+-*^%".IndexOf(c) < 0)
                     return false;
             }
 
@@ -460,11 +458,12 @@ namespace WFCoreLib.HelpersandExtensions
         #endregion
         /// <summary>
         /// The "if" test runs first and is case-sensitive, so a conditional is handled the same way
-        /// for every field type.
+        /// for every field type. It reads the formula as written, so a field value containing "if"
+        /// does not make a formula conditional.
         /// </summary>
         private static string CalcFormula(FormulaData formulaData)
         {
-            if (formulaData.calcFormulaReplaced.Contains("if"))
+            if (formulaData.calcFormula.TrimStart().StartsWith("if"))
             {
                 return DoConditionalExpression(formulaData);
             }
@@ -584,7 +583,7 @@ namespace WFCoreLib.HelpersandExtensions
 
             // An exception while collecting stops collection, and the formulas gathered so far are
             // still calculated here. Only dtDouble and dtString results are written; other types
-            // are skipped.
+            // are skipped. A formula that fails to evaluate does not stop the ones after it.
             try
             {
                 foreach (FormulaData lFormulaData in lstFormulaData)
@@ -622,9 +621,17 @@ namespace WFCoreLib.HelpersandExtensions
                     }
                     else if (lFormulaData.FieldType == FieldAttributes.DataType.dtString)
                     {
-                        // A failure here is not caught per field: it leaves the loop, and later
-                        // formulas are not written.
-                        string formulaValue = CalcFormula(lFormulaData);
+                        string formulaValue;
+                        try
+                        {
+                            formulaValue = CalcFormula(lFormulaData);
+                        }
+                        catch (Exception)
+                        {
+                            // Any evaluation failure stores an empty text, and later formulas are
+                            // still written.
+                            formulaValue = "";
+                        }
                         string key;
                         if (String.IsNullOrEmpty(lFormulaData.ColumnName))
                         {
