@@ -21,7 +21,7 @@ namespace WFAndroidMobile.Adapters
         private Context _context;
         /// <summary>
         /// This list is public and is replaced by FilterResults. The base ArrayAdapter keeps the
-        /// original list, so the base Count may differ from _values.
+        /// original list, so Count is read from _values.
         /// </summary>
         public List<WFCoreLib.DataModels.Generic.brivoNorFinderObject> _values;
 
@@ -121,6 +121,11 @@ namespace WFAndroidMobile.Adapters
         public override View GetDropDownView(int position, View convertView, ViewGroup parent)
         {          
             return GetView(position, convertView, parent);
+        }
+
+        public override int Count
+        {
+            get { return this._values.Count; }
         }
 
         /// <summary>
