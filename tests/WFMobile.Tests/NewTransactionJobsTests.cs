@@ -98,8 +98,9 @@ namespace WFMobile.Tests
             screen = phone.Send("type txtLvFinderFilter globex");
             Assert.Contains("ListView lvFinderList (1 rows)", screen);
             Assert.Contains("TextView lblKey2 \"VendorName: Globex Corp\"", screen);
+            Assert.Contains("ListView lvFinderList (3 rows)", phone.Send("type txtLvFinderFilter"));
 
-            screen = phone.Send("item lvFinderList 0");
+            screen = phone.Send("item lvFinderList 1");
             Assert.DoesNotContain("-- popup --", screen);
             Assert.Contains("EditText #802 \"V002\"", screen);
             Assert.Contains("EditText #803 \"Globex Corp\" (disabled)", screen);

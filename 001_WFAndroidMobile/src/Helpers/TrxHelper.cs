@@ -1132,31 +1132,28 @@ namespace WFAndroidMobile.Helpers
 
         private static void txtFilter_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if (((TextView)sender).Text != "")
+            // Each keystroke filters the full list in _finder.Finder, not the last filtered
+            // result. So deleting characters widens the results again, and an empty filter
+            // text shows the whole list.
+            List<brivoNorFinderObject> list = new List<brivoNorFinderObject>(_finder.Finder);
+
+            if (list != null && list.Count > 0)
             {
-                // Each keystroke filters the full list in _finder.Finder, not the last filtered
-                // result. So deleting characters widens the results again. When the filter text is
-                // empty nothing is rebuilt and the last adapter stays in place.
-                List<brivoNorFinderObject> list = new List<brivoNorFinderObject>(_finder.Finder);
+                vmWfFinderObject finderSearch = new vmWfFinderObject();
 
-                if (list != null && list.Count > 0)
-                {
-                    vmWfFinderObject finderSearch = new vmWfFinderObject();
+                string searchKey = ((TextView)sender).Text;
 
-                    string searchKey = ((TextView)sender).Text;
+                ObservableCollection<brivoNorFinderObject> searchList = new ObservableCollection<brivoNorFinderObject>(list);
+                List<brivoNorFinderObject> filteredList = new List<brivoNorFinderObject>(finderSearch.SearchFinderObject(searchList, searchKey));
 
-                    ObservableCollection<brivoNorFinderObject> searchList = new ObservableCollection<brivoNorFinderObject>(list);
-                    List<brivoNorFinderObject> filteredList = new List<brivoNorFinderObject>(finderSearch.SearchFinderObject(searchList, searchKey));
+                // The filtered adapter replaces _finderAdapter, so the item-click handler
+                // reads positions from this list from now on.
+                _finderAdapter = new FinderArrayAdapter(_finderContext, filteredList);
 
-                    // The filtered adapter replaces _finderAdapter, so the item-click handler
-                    // reads positions from this list from now on.
-                    _finderAdapter = new FinderArrayAdapter(_finderContext, filteredList);
+                ListView lvFinderList = _finderPopup.ContentView.FindViewById<ListView>(Resource.Id.lvFinderList);
 
-                    ListView lvFinderList = _finderPopup.ContentView.FindViewById<ListView>(Resource.Id.lvFinderList);
+                lvFinderList.SetAdapter(_finderAdapter);
 
-                    lvFinderList.SetAdapter(_finderAdapter);
-
-                }
             }
         }
 
