@@ -198,7 +198,7 @@ namespace WFMobile.Tests
 
             Assert.Contains("[MainActivity]", phone.Send("back"));
             screen = StartNew(phone, 1);
-            Assert.Contains("EditText #825 (disabled)", screen);
+            Assert.Contains("EditText #825 \"0\" (disabled)", screen);
             Assert.Contains("EditText #825 \"24\" (disabled)", phone.Send("type #823 3"));
             Assert.Contains("EditText #825 \"40\" (disabled)", phone.Send("type #823 5"));
         }

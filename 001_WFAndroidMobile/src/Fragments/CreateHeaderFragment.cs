@@ -180,11 +180,6 @@ namespace WFAndroidMobile.Fragments
 
             }
 
-            // The field is first stored with its raw default, then overwritten with the value from
-            // GetInitialFieldValue for row 0. Whatever that second call returns is what the
-            // control displays.
-            TrxHelper.UpdateFieldValue(field.FieldID, field.DefaultValue);
-
             var newclr = Activity.Resources.GetColorStateList(Resource.Color.blue_gray);
 
             if (field.IsRequired)

@@ -404,7 +404,8 @@ namespace WFAndroidMobile.Helpers
                 }
             }
 
-            if (!string.IsNullOrEmpty(currentValue) && !string.IsNullOrEmpty(field.DefaultValue))
+            // A field with no stored value gets its default; a stored value is kept.
+            if (string.IsNullOrEmpty(currentValue) && !string.IsNullOrEmpty(field.DefaultValue))
             {
                 // Tokens are matched case-insensitively anywhere in the default. The first token
                 // found decides the result, and the rest of the default text is dropped.
@@ -433,7 +434,7 @@ namespace WFAndroidMobile.Helpers
 
             }
 
-            return result;
+            return string.IsNullOrEmpty(currentValue) ? result : currentValue;
         }
 
         public static bool UpdateFieldValue(int fieldID, string strValue)
