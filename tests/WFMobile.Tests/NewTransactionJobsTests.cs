@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace WFMobile.Tests
@@ -20,6 +21,10 @@ namespace WFMobile.Tests
         /// <summary>In the Detail tab: Add, the item finder's row, the quantity; the popup stays open.</summary>
         static string FillRow(Phone phone, int item, string quantity) =>
             phone.Run("menu detailActionAdd", "tap #4059", "item lvFinderList " + item, "type #4061 " + quantity);
+
+        /// <summary>The field with that code in the server's forms, to change before a New fetches its template.</summary>
+        static JObject Field(ServerHost server, string code) =>
+            server.Store.Forms.SelectMany(f => f["Blocks"]).SelectMany(b => b["Fields"]).Cast<JObject>().Single(f => (string)f["FieldCode"] == code);
 
         /// <summary>Home → Inbox → the process → the document with that description → its pager.</summary>
         static string OpenFromInbox(Phone phone, int process, string description)
@@ -164,6 +169,31 @@ namespace WFMobile.Tests
             Assert.Contains("was routed to Mary Smith.", phone.Send("menu Submit"));
             var row = server.Store.Routings.Single(r => r.DocDesc == "Laptops").Data["1002"].Single();
             Assert.Equal(("2", "2400"), ((string)row["OQORDERED"], (string)row["EXTENDED"]));
+        }
+
+        [Fact]
+        public async Task DefaultsFillNewRowsAndAFinderDefaultFillsTheRelatedFieldsOfItsOwnRowOnly()
+        {
+            await using var server = await ServerHost.StartAsync();
+            Field(server, "HDR_VENDOR")["DefaultValue"] = "V001";
+            Field(server, "DTL_ITEM")["DefaultValue"] = "I-101";
+            Field(server, "DTL_QTY")["DefaultValue"] = "1";
+            using var phone = Phone.SignedIn(server.ApiUrl, "jdoe");
+            Assert.Contains("EditText #802 \"V001\"", StartNew(phone, 0));
+
+            var screen = phone.Run("type #801 Docks", "page pager 1", "menu detailActionAdd");
+            Assert.Contains("EditText #4059 \"I-101\"", screen);
+            Assert.Contains("EditText #4061 \"1\"", screen);
+            phone.Run("tap #4059", "item lvFinderList 0", "tap btnSaveDetailUpper");
+            screen = phone.Run("menu detailActionAdd", "tap btnSaveDetailUpper");
+            Assert.Contains("TextView txtvFieldValue@1 \"Laptop 14 inch\"", screen);
+            Assert.Contains("TextView txtvFieldValue@3 \"1200.00\"", screen);
+            Assert.Contains("TextView txtvFieldValue@6 \"Docking station\"", screen);
+            Assert.Contains("TextView txtvFieldValue@8 \"180.00\"", screen);
+
+            Assert.Contains("was routed to Mary Smith.", phone.Send("menu Submit"));
+            var header = server.Store.Routings.Single(r => r.DocDesc == "Docks").Data["1001"].Single();
+            Assert.Equal(("Acme Supplies", "USD"), ((string)header["VDNAME"], (string)header["CURRENCY"]));
         }
 
         [Fact]

@@ -605,7 +605,7 @@ namespace WFAndroidMobile.Helpers
             return false;
         }
 
-        public static void UpdateRelationalValues()
+        public static void UpdateRelationalValues(int rowNumber)
         {
 
             foreach (brivoNorBlockObject block in _trx.Form.Blocks)
@@ -621,13 +621,10 @@ namespace WFAndroidMobile.Helpers
                             {
                                 // The relationship field is compared after trimming both sides. A
                                 // matching field is filled from the selected item's
-                                // RelationGetValue property on every row of its block.
+                                // RelationGetValue property on the row of the finder field.
                                 if (string.IsNullOrEmpty(field.RelationshipField) == false && field.RelationshipField.Trim() == _finderFieldCode.Trim())
                                 {
-                                    for (int i = 0; i < block.Rows.Count(); i++)
-                                    {
-                                        UpdateFieldValue(field.FieldID, _finderSelectedItem.properties[field.RelationGetValue], i);
-                                    }
+                                    UpdateFieldValue(field.FieldID, _finderSelectedItem.properties[field.RelationGetValue], rowNumber);
                                 }
                             }
                         }
@@ -1009,7 +1006,9 @@ namespace WFAndroidMobile.Helpers
                         // the first hit.
                         if (obj.properties.FirstOrDefault().Value == initialValue)
                         {
-                            UpdateRelationalValues();
+                            _finderSelectedItem = obj;
+                            _finderFieldCode = GetFieldByID(fieldID).FieldCode;
+                            UpdateRelationalValues(rowNum);
                             break;
                         }
 
