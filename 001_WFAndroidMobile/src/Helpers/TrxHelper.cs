@@ -909,8 +909,8 @@ namespace WFAndroidMobile.Helpers
                 }
 
                 // Each field's message is trimmed and concatenated. An empty result means the row
-                // passed.
-                sResult.Append(ValidateInput(field, block.Rows[row].properties[colname].ToString()).Trim());
+                // passed. A field never written, or a block without rows, is checked as empty.
+                sResult.Append(ValidateInput(field, block.Rows.Count > row ? block.Rows[row].getKeyValue(colname) : "").Trim());
             }
 
             return sResult.ToString();
