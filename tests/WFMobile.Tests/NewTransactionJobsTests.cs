@@ -197,6 +197,26 @@ namespace WFMobile.Tests
         }
 
         [Fact]
+        public async Task HiddenFormFieldsNeitherStopASubmitNorKeepTheCalculatedFieldStale()
+        {
+            await using var server = await ServerHost.StartAsync();
+            Field(server, "LV_REASON")["IsHidden"] = true;
+            Field(server, "LV_HOURS").AddBeforeSelf(new JObject
+            {
+                ["FieldID"] = 26, ["FieldCode"] = "LV_MINUTES", ["FieldOrder"] = 25, ["BlockID"] = 2001, ["ColumnName"] = "MINUTES",
+                ["FieldDesc"] = "Minutes", ["FieldDescLoc"] = "Minutes", ["FieldType"] = 6, ["CtlType"] = 6, ["PhoneField"] = true, ["TabletField"] = true,
+                ["IsHidden"] = true, ["IsReadOnly"] = true, ["CalcFormula"] = "[LV_DAYS] * 480"
+            });
+            using var phone = Phone.SignedIn(server.ApiUrl, "jdoe");
+            StartNew(phone, 1);
+            var to = DateTime.Today.AddDays(2);
+            phone.Run("tap #822", $"date {to.Year} {to.Month} {to.Day}");
+
+            Assert.Contains("EditText #825 \"24\" (disabled)", phone.Send("type #823 3"));
+            Assert.Contains("was routed to Mary Smith.", phone.Send("menu Submit"));
+        }
+
+        [Fact]
         public async Task ARowWithAnEmptyRequiredFieldOrANonNumberKeepsThePopupWithTheCodesMessage()
         {
             await using var server = await ServerHost.StartAsync();

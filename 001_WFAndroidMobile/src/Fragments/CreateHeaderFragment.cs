@@ -413,10 +413,13 @@ namespace WFAndroidMobile.Fragments
                             sFieldName = field.FieldDesc;
                         }
 
-                        // If a calculated field has no view in this layout, FindViewById returns
-                        // null. The resulting exception is swallowed below, and the fields that
-                        // follow it are not refreshed.
-                        _llHeaderBlocks.FindViewById<EditText>(_baseId + field.FieldID).Text = bl.Rows[0].getKeyValue(sFieldName);
+                        // A calculated field with no view in this layout (a hidden field) is
+                        // skipped, and the fields that follow it are still refreshed.
+                        EditText txtCalculated = _llHeaderBlocks.FindViewById<EditText>(_baseId + field.FieldID);
+                        if (txtCalculated != null)
+                        {
+                            txtCalculated.Text = bl.Rows[0].getKeyValue(sFieldName);
+                        }
                     }
                 }
 
