@@ -172,6 +172,35 @@ namespace WFMobile.Tests
         }
 
         [Fact]
+        public async Task ARowsPopupShowsAndSavesOnlyThatRowsValuesAndAnOptionalDateMayStayEmpty()
+        {
+            await using var server = await ServerHost.StartAsync();
+            Field(server, "DTL_TOTAL").AddAfterSelf(new JObject
+            {
+                ["FieldID"] = 16, ["FieldCode"] = "DTL_NEEDBY", ["FieldOrder"] = 16, ["BlockID"] = 1002, ["ColumnName"] = "NEEDBY",
+                ["FieldDesc"] = "Needed by", ["FieldDescLoc"] = "Needed by", ["FieldType"] = 3, ["CtlType"] = 4, ["PhoneField"] = true, ["TabletField"] = true
+            });
+            using var phone = Phone.SignedIn(server.ApiUrl, "jdoe");
+            StartNew(phone, 0);
+            phone.Run("tap #802", "item lvFinderList 0", "page pager 1");
+            FillRow(phone, 0, "2");
+            var screen = phone.Send("tap btnSaveDetailUpper");
+            Assert.DoesNotContain("-- dialog", screen);
+            Assert.Contains("TextView txtvFieldValue@1 \"Laptop 14 inch\"", screen);
+
+            // A new row saved untouched gets nothing from the last row's popup.
+            Assert.Contains("The field Quantity is required but has no value.", phone.Run("menu detailActionAdd", "tap btnSaveDetailUpper"));
+            phone.Run("button neutral", "tap #4059", "item lvFinderList 1", "type #4061 3", "tap #4064");
+            Assert.Contains("EditText #4064 \"2031/03/07\"", phone.Send("date 2031 3 7"));
+            phone.Send("tap btnSaveDetailUpper");
+
+            // The first row, opened in the same popup, shows its own empty date.
+            screen = phone.Send("tap TextView");
+            Assert.Contains("EditText #4059 \"I-100\"", screen);
+            Assert.Contains("EditText #4064 hint=\"Enter Date\"", screen);
+        }
+
+        [Fact]
         public async Task DefaultsFillNewRowsAndAFinderDefaultFillsTheRelatedFieldsOfItsOwnRowOnly()
         {
             await using var server = await ServerHost.StartAsync();

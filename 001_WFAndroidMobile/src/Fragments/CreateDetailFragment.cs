@@ -382,26 +382,23 @@ namespace WFAndroidMobile.Fragments
                         strVal = row.getKeyValue(field.ColumnName);
                     }
 
-                    // Empty values leave the control as it was, but they are still written to
-                    // TrxHelper below, so the stored value ends up empty.
-                    if (!string.IsNullOrEmpty(strVal))
+                    // Empty values clear the control too, so no text is left from the row the
+                    // popup showed before.
+                    if (field.CtlType == FieldAttributes.ControlType.ctCheckBox)
                     {
-                        if (field.CtlType == FieldAttributes.ControlType.ctCheckBox)
+                        Android.Widget.Switch control = view.FindViewById<Android.Widget.Switch>(_baseId + field.FieldID);
+                        bool bVal = false;
+                        // A value that is not "True" or "False" unchecks the switch.
+                        if (!bool.TryParse(strVal, out bVal))
                         {
-                            Android.Widget.Switch control = view.FindViewById<Android.Widget.Switch>(_baseId + field.FieldID);
-                            bool bVal = false;
-                            // A value that is not "True" or "False" unchecks the switch.
-                            if (!bool.TryParse(strVal, out bVal))
-                            {
-                                bVal = false;
-                            }
-                            control.Checked = bVal;
+                            bVal = false;
                         }
-                        else
-                        {
-                            TextView control = view.FindViewById<EditText>(_baseId + field.FieldID);
-                            control.Text = strVal;
-                        }
+                        control.Checked = bVal;
+                    }
+                    else
+                    {
+                        TextView control = view.FindViewById<EditText>(_baseId + field.FieldID);
+                        control.Text = strVal;
                     }
                     // setting values in TrxHelper
                     TrxHelper.UpdateFieldValue(field.FieldID, strVal, _rowID);
@@ -435,8 +432,8 @@ namespace WFAndroidMobile.Fragments
                         lbl.SetTextColor(Activity.Resources.GetColorStateList(Resource.Color.goblue));
                         lbl.SetSingleLine(false);
                         // Date values are parsed with the current culture and shown as a short
-                        // date; an empty value throws here and becomes null.
-                        if (field.FieldType == FieldAttributes.DataType.dtDate)
+                        // date; an empty value is shown empty.
+                        if (field.FieldType == FieldAttributes.DataType.dtDate && !string.IsNullOrEmpty(stringValue))
                         {
                             lbl.Text = Convert.ToDateTime(stringValue).ToShortDateString();
                         }
@@ -823,6 +820,7 @@ namespace WFAndroidMobile.Fragments
                     {
                         GlobalHelper.ShowProgressDialog(Activity);
                         _inputIsDirty = false;
+                        _currentFocusedControl = null;
                         // Shown centred and offset 16 pixels down, anchored to the card list's
                         // window.
                         _detailCapPopup.ShowAtLocation(_llDetailBlocks, GravityFlags.Center, 0, 16);
