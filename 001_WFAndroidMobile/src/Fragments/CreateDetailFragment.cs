@@ -359,11 +359,10 @@ namespace WFAndroidMobile.Fragments
                 brivoNorBlockRow row = block.Rows.ElementAt(_rowID);
 
                 // The controls are looked up by _baseId + FieldID inside the existing popup, so
-                // the popup must already have been built by BuildInputRow. A freshly created
-                // PopupWindow has no content view to search.
+                // a popup not built yet is built here by BuildInputRow.
                 if (_detailCapPopup == null)
                 {
-                    _detailCapPopup = new PopupWindow();
+                    BuildInputRow();
                 }
                 
                 View view = _detailCapPopup.ContentView;
