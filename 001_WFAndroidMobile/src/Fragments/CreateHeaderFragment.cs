@@ -322,9 +322,9 @@ namespace WFAndroidMobile.Fragments
                     swBooleanField.TextOn = GetString(Resource.String.DataControlYes);
                     swBooleanField.TextOff = GetString(Resource.String.DataControlNo);
                     bool boolVal = false;
-                    // The switch's checked state comes from the field's default value and not from
-                    // valueField. Text that cannot be parsed, or an empty default, leaves the
-                    // switch off.
+                    // The switch starts from the field's default value; valueField below then
+                    // sets it. Text that cannot be parsed, or an empty value, leaves the switch
+                    // off.
                     if (!string.IsNullOrEmpty(field.DefaultValue))
                     {
                         bool.TryParse(field.DefaultValue, out boolVal);
@@ -354,8 +354,8 @@ namespace WFAndroidMobile.Fragments
 
                     }
 
-                    // The stored starting value sets Selected and not Checked.
-                    swBooleanField.Selected = boolStartingValue;
+                    // The stored starting value, or else the default, is what the switch shows.
+                    swBooleanField.Checked = boolStartingValue;
 
                     // The handler is attached after Checked is set, so the initial state does not
                     // trigger an update.
