@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
 using WFCoreLib;
 using WFCoreLib.DataModels.Generic;
 using WFCoreLib.DataModels.Workflow;
@@ -26,6 +27,10 @@ namespace WFMobile.Tests
         /// <summary>In the Detail tab: Add, the item finder's row, the quantity; the popup stays open.</summary>
         static string FillRow(Phone phone, int item, string quantity) =>
             phone.Run("menu detailActionAdd", "tap #4059", "item lvFinderList " + item, "type #4061 " + quantity);
+
+        /// <summary>The field with that code in the server's forms, to change before a New fetches its template.</summary>
+        static JObject Field(ServerHost server, string code) =>
+            server.Store.Forms.SelectMany(f => f["Blocks"]).SelectMany(b => b["Fields"]).Cast<JObject>().Single(f => (string)f["FieldCode"] == code);
 
         /// <summary>Home → Inbox → the process → the document with that description → its pager.</summary>
         static string OpenFromInbox(Phone phone, int process, string description)
@@ -104,8 +109,9 @@ namespace WFMobile.Tests
             screen = phone.Send("type txtLvFinderFilter globex");
             Assert.Contains("ListView lvFinderList (1 rows)", screen);
             Assert.Contains("TextView lblKey2 \"VendorName: Globex Corp\"", screen);
+            Assert.Contains("ListView lvFinderList (3 rows)", phone.Send("type txtLvFinderFilter"));
 
-            screen = phone.Send("item lvFinderList 0");
+            screen = phone.Send("item lvFinderList 1");
             Assert.DoesNotContain("-- popup --", screen);
             Assert.Contains("EditText #802 \"V002\"", screen);
             Assert.Contains("EditText #803 \"Globex Corp\" (disabled)", screen);
@@ -172,6 +178,80 @@ namespace WFMobile.Tests
         }
 
         [Fact]
+        public async Task ARowsPopupShowsAndSavesOnlyThatRowsValuesAndAnOptionalDateMayStayEmpty()
+        {
+            await using var server = await ServerHost.StartAsync();
+            Field(server, "DTL_TOTAL").AddAfterSelf(new JObject
+            {
+                ["FieldID"] = 16, ["FieldCode"] = "DTL_NEEDBY", ["FieldOrder"] = 16, ["BlockID"] = 1002, ["ColumnName"] = "NEEDBY",
+                ["FieldDesc"] = "Needed by", ["FieldDescLoc"] = "Needed by", ["FieldType"] = 3, ["CtlType"] = 4, ["PhoneField"] = true, ["TabletField"] = true
+            });
+            using var phone = Phone.SignedIn(server.ApiUrl, "jdoe");
+            StartNew(phone, 0);
+            phone.Run("tap #802", "item lvFinderList 0", "page pager 1");
+            FillRow(phone, 0, "2");
+            var screen = phone.Send("tap btnSaveDetailUpper");
+            Assert.DoesNotContain("-- dialog", screen);
+            Assert.Contains("TextView txtvFieldValue@1 \"Laptop 14 inch\"", screen);
+
+            // A new row saved untouched gets nothing from the last row's popup.
+            Assert.Contains("The field Quantity is required but has no value.", phone.Run("menu detailActionAdd", "tap btnSaveDetailUpper"));
+            phone.Run("button neutral", "tap #4059", "item lvFinderList 1", "type #4061 3", "tap #4064");
+            Assert.Contains("EditText #4064 \"2031/03/07\"", phone.Send("date 2031 3 7"));
+            phone.Send("tap btnSaveDetailUpper");
+
+            // The first row, opened in the same popup, shows its own empty date.
+            screen = phone.Send("tap TextView");
+            Assert.Contains("EditText #4059 \"I-100\"", screen);
+            Assert.Contains("EditText #4064 hint=\"Enter Date\"", screen);
+        }
+
+        [Fact]
+        public async Task DefaultsFillNewRowsAndAFinderDefaultFillsTheRelatedFieldsOfItsOwnRowOnly()
+        {
+            await using var server = await ServerHost.StartAsync();
+            Field(server, "HDR_VENDOR")["DefaultValue"] = "V001";
+            Field(server, "DTL_ITEM")["DefaultValue"] = "I-101";
+            Field(server, "DTL_QTY")["DefaultValue"] = "1";
+            using var phone = Phone.SignedIn(server.ApiUrl, "jdoe");
+            Assert.Contains("EditText #802 \"V001\"", StartNew(phone, 0));
+
+            var screen = phone.Run("type #801 Docks", "page pager 1", "menu detailActionAdd");
+            Assert.Contains("EditText #4059 \"I-101\"", screen);
+            Assert.Contains("EditText #4061 \"1\"", screen);
+            phone.Run("tap #4059", "item lvFinderList 0", "tap btnSaveDetailUpper");
+            screen = phone.Run("menu detailActionAdd", "tap btnSaveDetailUpper");
+            Assert.Contains("TextView txtvFieldValue@1 \"Laptop 14 inch\"", screen);
+            Assert.Contains("TextView txtvFieldValue@3 \"1200.00\"", screen);
+            Assert.Contains("TextView txtvFieldValue@6 \"Docking station\"", screen);
+            Assert.Contains("TextView txtvFieldValue@8 \"180.00\"", screen);
+
+            Assert.Contains("was routed to Mary Smith.", phone.Send("menu Submit"));
+            var header = server.Store.Routings.Single(r => r.DocDesc == "Docks").Data["1001"].Single();
+            Assert.Equal(("Acme Supplies", "USD"), ((string)header["VDNAME"], (string)header["CURRENCY"]));
+        }
+
+        [Fact]
+        public async Task HiddenFormFieldsNeitherStopASubmitNorKeepTheCalculatedFieldStale()
+        {
+            await using var server = await ServerHost.StartAsync();
+            Field(server, "LV_REASON")["IsHidden"] = true;
+            Field(server, "LV_HOURS").AddBeforeSelf(new JObject
+            {
+                ["FieldID"] = 26, ["FieldCode"] = "LV_MINUTES", ["FieldOrder"] = 25, ["BlockID"] = 2001, ["ColumnName"] = "MINUTES",
+                ["FieldDesc"] = "Minutes", ["FieldDescLoc"] = "Minutes", ["FieldType"] = 6, ["CtlType"] = 6, ["PhoneField"] = true, ["TabletField"] = true,
+                ["IsHidden"] = true, ["IsReadOnly"] = true, ["CalcFormula"] = "[LV_DAYS] * 480"
+            });
+            using var phone = Phone.SignedIn(server.ApiUrl, "jdoe");
+            StartNew(phone, 1);
+            var to = DateTime.Today.AddDays(2);
+            phone.Run("tap #822", $"date {to.Year} {to.Month} {to.Day}");
+
+            Assert.Contains("EditText #825 \"24\" (disabled)", phone.Send("type #823 3"));
+            Assert.Contains("was routed to Mary Smith.", phone.Send("menu Submit"));
+        }
+
+        [Fact]
         public async Task ARowWithAnEmptyRequiredFieldOrANonNumberKeepsThePopupWithTheCodesMessage()
         {
             await using var server = await ServerHost.StartAsync();
@@ -203,7 +283,7 @@ namespace WFMobile.Tests
 
             Assert.Contains("[MainActivity]", phone.Send("back"));
             screen = StartNew(phone, 1);
-            Assert.Contains("EditText #825 (disabled)", screen);
+            Assert.Contains("EditText #825 \"0\" (disabled)", screen);
             Assert.Contains("EditText #825 \"24\" (disabled)", phone.Send("type #823 3"));
             Assert.Contains("EditText #825 \"40\" (disabled)", phone.Send("type #823 5"));
         }

@@ -180,11 +180,6 @@ namespace WFAndroidMobile.Fragments
 
             }
 
-            // The field is first stored with its raw default, then overwritten with the value from
-            // GetInitialFieldValue for row 0. Whatever that second call returns is what the
-            // control displays.
-            TrxHelper.UpdateFieldValue(field.FieldID, field.DefaultValue);
-
             var newclr = Activity.Resources.GetColorStateList(Resource.Color.blue_gray);
 
             if (field.IsRequired)
@@ -327,9 +322,9 @@ namespace WFAndroidMobile.Fragments
                     swBooleanField.TextOn = GetString(Resource.String.DataControlYes);
                     swBooleanField.TextOff = GetString(Resource.String.DataControlNo);
                     bool boolVal = false;
-                    // The switch's checked state comes from the field's default value and not from
-                    // valueField. Text that cannot be parsed, or an empty default, leaves the
-                    // switch off.
+                    // The switch starts from the field's default value; valueField below then
+                    // sets it. Text that cannot be parsed, or an empty value, leaves the switch
+                    // off.
                     if (!string.IsNullOrEmpty(field.DefaultValue))
                     {
                         bool.TryParse(field.DefaultValue, out boolVal);
@@ -359,8 +354,8 @@ namespace WFAndroidMobile.Fragments
 
                     }
 
-                    // The stored starting value sets Selected and not Checked.
-                    swBooleanField.Selected = boolStartingValue;
+                    // The stored starting value, or else the default, is what the switch shows.
+                    swBooleanField.Checked = boolStartingValue;
 
                     // The handler is attached after Checked is set, so the initial state does not
                     // trigger an update.
@@ -418,10 +413,13 @@ namespace WFAndroidMobile.Fragments
                             sFieldName = field.FieldDesc;
                         }
 
-                        // If a calculated field has no view in this layout, FindViewById returns
-                        // null. The resulting exception is swallowed below, and the fields that
-                        // follow it are not refreshed.
-                        _llHeaderBlocks.FindViewById<EditText>(_baseId + field.FieldID).Text = bl.Rows[0].getKeyValue(sFieldName);
+                        // A calculated field with no view in this layout (a hidden field) is
+                        // skipped, and the fields that follow it are still refreshed.
+                        EditText txtCalculated = _llHeaderBlocks.FindViewById<EditText>(_baseId + field.FieldID);
+                        if (txtCalculated != null)
+                        {
+                            txtCalculated.Text = bl.Rows[0].getKeyValue(sFieldName);
+                        }
                     }
                 }
 

@@ -404,7 +404,8 @@ namespace WFAndroidMobile.Helpers
                 }
             }
 
-            if (!string.IsNullOrEmpty(currentValue) && !string.IsNullOrEmpty(field.DefaultValue))
+            // A field with no stored value gets its default; a stored value is kept.
+            if (string.IsNullOrEmpty(currentValue) && !string.IsNullOrEmpty(field.DefaultValue))
             {
                 // Tokens are matched case-insensitively anywhere in the default. The first token
                 // found decides the result, and the rest of the default text is dropped.
@@ -433,7 +434,7 @@ namespace WFAndroidMobile.Helpers
 
             }
 
-            return result;
+            return string.IsNullOrEmpty(currentValue) ? result : currentValue;
         }
 
         public static bool UpdateFieldValue(int fieldID, string strValue)
@@ -604,7 +605,7 @@ namespace WFAndroidMobile.Helpers
             return false;
         }
 
-        public static void UpdateRelationalValues()
+        public static void UpdateRelationalValues(int rowNumber)
         {
 
             foreach (brivoNorBlockObject block in _trx.Form.Blocks)
@@ -620,13 +621,10 @@ namespace WFAndroidMobile.Helpers
                             {
                                 // The relationship field is compared after trimming both sides. A
                                 // matching field is filled from the selected item's
-                                // RelationGetValue property on every row of its block.
+                                // RelationGetValue property on the row of the finder field.
                                 if (string.IsNullOrEmpty(field.RelationshipField) == false && field.RelationshipField.Trim() == _finderFieldCode.Trim())
                                 {
-                                    for (int i = 0; i < block.Rows.Count(); i++)
-                                    {
-                                        UpdateFieldValue(field.FieldID, _finderSelectedItem.properties[field.RelationGetValue], i);
-                                    }
+                                    UpdateFieldValue(field.FieldID, _finderSelectedItem.properties[field.RelationGetValue], rowNumber);
                                 }
                             }
                         }
@@ -911,8 +909,8 @@ namespace WFAndroidMobile.Helpers
                 }
 
                 // Each field's message is trimmed and concatenated. An empty result means the row
-                // passed.
-                sResult.Append(ValidateInput(field, block.Rows[row].properties[colname].ToString()).Trim());
+                // passed. A field never written, or a block without rows, is checked as empty.
+                sResult.Append(ValidateInput(field, block.Rows.Count > row ? block.Rows[row].getKeyValue(colname) : "").Trim());
             }
 
             return sResult.ToString();
@@ -1008,7 +1006,9 @@ namespace WFAndroidMobile.Helpers
                         // the first hit.
                         if (obj.properties.FirstOrDefault().Value == initialValue)
                         {
-                            UpdateRelationalValues();
+                            _finderSelectedItem = obj;
+                            _finderFieldCode = GetFieldByID(fieldID).FieldCode;
+                            UpdateRelationalValues(rowNum);
                             break;
                         }
 
@@ -1132,31 +1132,28 @@ namespace WFAndroidMobile.Helpers
 
         private static void txtFilter_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if (((TextView)sender).Text != "")
+            // Each keystroke filters the full list in _finder.Finder, not the last filtered
+            // result. So deleting characters widens the results again, and an empty filter
+            // text shows the whole list.
+            List<brivoNorFinderObject> list = new List<brivoNorFinderObject>(_finder.Finder);
+
+            if (list != null && list.Count > 0)
             {
-                // Each keystroke filters the full list in _finder.Finder, not the last filtered
-                // result. So deleting characters widens the results again. When the filter text is
-                // empty nothing is rebuilt and the last adapter stays in place.
-                List<brivoNorFinderObject> list = new List<brivoNorFinderObject>(_finder.Finder);
+                vmWfFinderObject finderSearch = new vmWfFinderObject();
 
-                if (list != null && list.Count > 0)
-                {
-                    vmWfFinderObject finderSearch = new vmWfFinderObject();
+                string searchKey = ((TextView)sender).Text;
 
-                    string searchKey = ((TextView)sender).Text;
+                ObservableCollection<brivoNorFinderObject> searchList = new ObservableCollection<brivoNorFinderObject>(list);
+                List<brivoNorFinderObject> filteredList = new List<brivoNorFinderObject>(finderSearch.SearchFinderObject(searchList, searchKey));
 
-                    ObservableCollection<brivoNorFinderObject> searchList = new ObservableCollection<brivoNorFinderObject>(list);
-                    List<brivoNorFinderObject> filteredList = new List<brivoNorFinderObject>(finderSearch.SearchFinderObject(searchList, searchKey));
+                // The filtered adapter replaces _finderAdapter, so the item-click handler
+                // reads positions from this list from now on.
+                _finderAdapter = new FinderArrayAdapter(_finderContext, filteredList);
 
-                    // The filtered adapter replaces _finderAdapter, so the item-click handler
-                    // reads positions from this list from now on.
-                    _finderAdapter = new FinderArrayAdapter(_finderContext, filteredList);
+                ListView lvFinderList = _finderPopup.ContentView.FindViewById<ListView>(Resource.Id.lvFinderList);
 
-                    ListView lvFinderList = _finderPopup.ContentView.FindViewById<ListView>(Resource.Id.lvFinderList);
+                lvFinderList.SetAdapter(_finderAdapter);
 
-                    lvFinderList.SetAdapter(_finderAdapter);
-
-                }
             }
         }
 
