@@ -103,6 +103,12 @@ namespace Android.App
             LayoutInflater.From(this).Inflate(layoutResID, Window, true);
         }
 
+        public void SetContentView(View view)
+        {
+            Window.RemoveAllViews();
+            Window.AddView(view);
+        }
+
         public T FindViewById<T>(int id) where T : View => Window.FindViewById<T>(id);
 
         public override void StartActivity(Intent intent) => StartForResult(intent, -1, null);
