@@ -38,5 +38,18 @@ namespace WFMobile.Tests
             Assert.DoesNotContain("-- dialog", screen);
             Assert.Contains("Button btnLogin", screen);
         }
+
+        [Fact]
+        public void TheDetailEntryPopupStartsWithItsHeadingAndButtonAndTheButtonOpensThePopup()
+        {
+            using var phone = new Phone();
+
+            var screen = phone.Send("start DetailEntryPopup");
+            Assert.DoesNotContain("FATAL", screen);
+            Assert.Contains("[DetailEntryPopup]", screen);
+            Assert.Contains("  TextView \"Blah!!!\"\n  Button \"Click Me\"\n", screen);
+
+            Assert.Contains("-- popup --", phone.Send("tap Button"));
+        }
     }
 }

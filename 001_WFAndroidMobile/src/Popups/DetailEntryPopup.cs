@@ -50,10 +50,11 @@ namespace WFAndroidMobile.Popups
 
             _popupBackground.AddView(_heading, _mainLayout);
             _popupBackground.AddView(_scroller, _mainLayout);
-            _popupBackground.AddView(_heading, _mainLayout);
+            _popupBackground.AddView(_tempButton, _mainLayout);
             // _background is the anchor that ShowAtLocation uses, so it has to be built before any
-            // click.
+            // click, and it is the screen's content, which puts the anchor in the window.
             _background.AddView(_popupBackground, _mainLayout);
+            SetContentView(_background);
         }
 
         private void _tempButton_Click(object sender, EventArgs e)
@@ -64,7 +65,7 @@ namespace WFAndroidMobile.Popups
                 // then moves it to x 50, y 50 and resizes it to 300 by 200.
                 _entryPopup.ShowAtLocation(_background, Android.Views.GravityFlags.Center, 10, 10);
                 _entryPopup.Update(50, 50, 300, 200);
-                _entryClicked = true;
+                _entryClicked = false;
             }
             else
             {
