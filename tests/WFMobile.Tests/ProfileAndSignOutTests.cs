@@ -51,6 +51,28 @@ namespace WFMobile.Tests
         }
 
         [Fact]
+        public async Task SavingTheProfileWhenTheServerCannotBeReachedSaysItWasNotSaved()
+        {
+            Phone phone;
+            var server = await ServerHost.StartAsync();
+            try
+            {
+                phone = Phone.SignedIn(server.ApiUrl, "msmith", false, "tap btnProfileLbl", "type txtDept Operations");
+            }
+            finally
+            {
+                await server.DisposeAsync();
+            }
+            using (phone)
+            {
+                var screen = phone.Send("menu mnuSave");
+                Assert.Contains("* toast: The profile could not be saved.", screen);
+                Assert.DoesNotContain("-- progress", screen);
+                Assert.StartsWith("[ProfileActivity]", Activity(screen));
+            }
+        }
+
+        [Fact]
         public async Task SigningOutFromEachScreensMenuEndsOnTheSignInScreenWithTheStackClearedAndTheRememberedUserForgotten()
         {
             await using var server = await ServerHost.StartAsync();

@@ -147,8 +147,8 @@ namespace WFAndroidMobile.Fragments
         }
 
         /// <summary>
-        /// async void: the caller returns before the save completes and exceptions here are not
-        /// observed by the menu handler.
+        /// async void: the caller returns before the save completes, so failures are caught here
+        /// and shown in a toast, since the host activity has no error dialog.
         /// </summary>
         private async void SaveData()
         {
@@ -160,37 +160,49 @@ namespace WFAndroidMobile.Fragments
 
             GlobalHelper.ShowProgressDialog(_activity);
 
-            if (user == null)
+            try
             {
-                // Falls back to the shared profile object, so edits below change that object in
-                // place.
-                user = WorkflowBase.ViewModel_UserProfile.UserProfile;
+                if (user == null)
+                {
+                    // Falls back to the shared profile object, so edits below change that object in
+                    // place.
+                    user = WorkflowBase.ViewModel_UserProfile.UserProfile;
+                }
+
+                user.FullName = lblContactName.Text;
+                user.Email = txtEmail.Text;
+                user.Phone1 = txtPhone1.Text;
+                user.Phone2 = txtPhone2.Text;
+                user.Extension = txtlExtension.Text;
+                user.FaxNumber = txtFax.Text;
+                user.Department = txtDept.Text;
+                user.Location = txtLocation.Text;
+
+                if (boolImageUpdated == true)
+                {
+                    // Assumes the drawable is a BitmapDrawable, which holds after SetImageBitmap; the
+                    // picked image is encoded back to the string form used by Picture.
+                    var result = GlobalHelper.GetStringFromImage(((Android.Graphics.Drawables.BitmapDrawable)imgContact.Drawable).Bitmap);
+                    user.Picture = result;
+                }
+
+                var credentials = WorkflowBase.CurrentUserCredentials;
+
+                // The service answers "OK" once saved, the server's text when it refuses and null
+                // when the call fails.
+                var result1 = await WorkflowBase.ViewModel_UserProfile.PutUserProfile(credentials, user);
+                if (result1 != "OK")
+                {
+                    throw new System.Exception(result1 ?? "The profile could not be saved.");
+                }
+
+                GlobalHelper.HideProgressDialog();
             }
-
-            user.FullName = lblContactName.Text;
-            user.Email = txtEmail.Text;
-            user.Phone1 = txtPhone1.Text;
-            user.Phone2 = txtPhone2.Text;
-            user.Extension = txtlExtension.Text;
-            user.FaxNumber = txtFax.Text;
-            user.Department = txtDept.Text;
-            user.Location = txtLocation.Text;
-
-            if (boolImageUpdated == true)
+            catch (System.Exception ex)
             {
-                // Assumes the drawable is a BitmapDrawable, which holds after SetImageBitmap; the
-                // picked image is encoded back to the string form used by Picture.
-                var result = GlobalHelper.GetStringFromImage(((Android.Graphics.Drawables.BitmapDrawable)imgContact.Drawable).Bitmap);
-                user.Picture = result;
+                GlobalHelper.HideProgressDialog();
+                Toast.MakeText(_activity, ex.Message, ToastLength.Long).Show();
             }
-
-            var credentials = WorkflowBase.CurrentUserCredentials;
-
-            // The dialog is hidden only after the server call returns; if it throws, the dialog
-            // stays up.
-            var result1 = await WorkflowBase.ViewModel_UserProfile.PutUserProfile(credentials, user);
-
-            GlobalHelper.HideProgressDialog();
 
         }
 
