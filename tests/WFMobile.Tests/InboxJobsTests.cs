@@ -119,6 +119,19 @@ namespace WFMobile.Tests
         }
 
         [Fact]
+        public async Task AnAttachmentNamedWithoutAnExtensionIsHandedToAViewerToo()
+        {
+            await using var server = await ServerHost.StartAsync();
+            server.Store.Routings.Single(r => r.RoutingID == 5001).Attachments[0].FileName = "quote";
+            using var phone = OpenFirstDocument(server.ApiUrl, "msmith");
+            phone.Send("page pager 2");
+
+            var screen = phone.Send("item lvAttachments 0");
+
+            Assert.Matches(@"\* intent for another app: android.intent.action.VIEW data=content://eWorkflow.x2013.R2.fileprovider/\S+/quote .*file=.+/quote\n", screen);
+        }
+
+        [Fact]
         public async Task TappingAnApproversPictureDialsTheirPhone()
         {
             await using var server = await ServerHost.StartAsync();

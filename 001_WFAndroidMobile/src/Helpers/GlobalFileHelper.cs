@@ -72,7 +72,7 @@ namespace WFAndroidMobile.Helpers
 
             newIntent.SetAction(Intent.ActionView);
             
-            string mimeType = myMime.GetMimeTypeFromExtension(fileExt(file.ToString()).Substring(1));
+            string mimeType = myMime.GetMimeTypeFromExtension(fileExt(file.ToString())?.Substring(1));
             newIntent.SetDataAndType(uri, mimeType);
             newIntent.AddFlags(ActivityFlags.ClearWhenTaskReset | ActivityFlags.NewTask);
 
