@@ -111,12 +111,12 @@ namespace WFAndroidMobile.Adapters
         /// </summary>
         public void AddDownloadIndicator(int ProcessId, int id)
         {            
-            // The guard checks only the first key. If "0|id" is already there from another
-            // process, Add throws.
+            // The guard checks only the first key. "0|id" may already be there from another
+            // process, or be that key when ProcessId is 0, so it is set rather than added.
             if (!DownloadingItems.ContainsKey(ProcessId.ToString() + "|" + id.ToString()))
             {
                 DownloadingItems.Add(ProcessId.ToString() + "|" + id.ToString(), "Downloading");
-                DownloadingItems.Add("0|" + id.ToString(), "Downloading");
+                DownloadingItems["0|" + id.ToString()] = "Downloading";
             }
         }
 
