@@ -90,8 +90,8 @@ namespace WFAndroidMobile.Adapters
         }
 
         /// <summary>
-        /// async void: an exception rethrown here cannot be caught by the caller and goes to the
-        /// synchronization context instead.
+        /// async void: nothing can catch an exception thrown from here, so a failure is shown in
+        /// the hosting activity's error dialog 999 instead.
         /// </summary>
         private async void LoadRoutingHistory()
         {
@@ -102,9 +102,8 @@ namespace WFAndroidMobile.Adapters
             }
             catch (Exception ex)
             {
-                var message = ex.Message;
-                // Rethrowing with "throw ex" resets the stack trace.
-                throw ex;
+                GlobalHelper._lastErrorMessage = ex.Message;
+                ((Activity)_context).ShowDialog(999);
             }
         }
 
