@@ -48,8 +48,8 @@ namespace WFAndroidMobile.Adapters
         }
 
         /// <summary>
-        /// Builds the one child row for a document. The labels and values are rebound on every
-        /// call, but the action buttons are added only when the view is first inflated.
+        /// Builds the one child row for a document. The labels, values and action buttons are
+        /// rebound on every call.
         /// </summary>
         public override View GetChildView(int groupPosition, int childPosition, bool isLastChild, View convertView, ViewGroup parent)
         {
@@ -128,72 +128,71 @@ namespace WFAndroidMobile.Adapters
                 txtInfo3Value.Text = brivoNorDocumentHeaderData.Info3Value;
             }
 
-            // Buttons are created only for a freshly inflated view. A recycled view keeps the
-            // buttons, and the routing ids in their tags, of whatever document it showed before.
-            if (convertView == null)
+            // The strip is emptied and its buttons built again on every call, so a recycled view
+            // never keeps the buttons, and the routing ids in their tags, of the document it
+            // showed before.
+            layoutActions.RemoveAllViews();
+            layoutActions.SetBackgroundResource(Resource.Drawable.myborder);
+            foreach (brivoNorActionBarList item in brivoNorDocumentHeaderData.ActionBarList)
             {
-                layoutActions.SetBackgroundResource(Resource.Drawable.myborder);
-                foreach (brivoNorActionBarList item in brivoNorDocumentHeaderData.ActionBarList)
+                // Ad hoc (aAddHoc) is never offered as a quick action, so it gets no button or spacer.
+                if (Convert.ToInt32(item.Key) != (int)RoutingAction.aAddHoc)
                 {
-                    // Ad hoc (aAddHoc) is never offered as a quick action, so it gets no button or spacer.
-                    if (Convert.ToInt32(item.Key) != (int)RoutingAction.aAddHoc)
+                    ImageView imgAction = new ImageView(_context);
+                    // The tag carries "RoutingID;ActionKey", for example "1042;3".
+                    // RoutingAction_Click splits it on ';' and expects exactly two parts.
+                    imgAction.Tag = brivoNorDocumentHeaderData.RoutingID + ";" + item.Key;
+
+                    var px = GlobalHelper.ConvertPixelsToDp(50);
+                    imgAction.SetMinimumWidth(px);
+                    imgAction.SetMinimumHeight(px);
+                    imgAction.SetMaxWidth(px);
+                    imgAction.SetMinimumHeight(px);
+                    imgAction.SetScaleType(ImageView.ScaleType.FitXy);
+
+                    RoutingAction action;
+                    // Keys that do not parse as a RoutingAction still get a clickable button,
+                    // only without a background image.
+                    if (Enum.TryParse(item.Key.ToString(), out action))
                     {
-                        ImageView imgAction = new ImageView(_context);
-                        // The tag carries "RoutingID;ActionKey", for example "1042;3".
-                        // RoutingAction_Click splits it on ';' and expects exactly two parts.
-                        imgAction.Tag = brivoNorDocumentHeaderData.RoutingID + ";" + item.Key;
-
-                        var px = GlobalHelper.ConvertPixelsToDp(50);
-                        imgAction.SetMinimumWidth(px);
-                        imgAction.SetMinimumHeight(px);
-                        imgAction.SetMaxWidth(px);
-                        imgAction.SetMinimumHeight(px);
-                        imgAction.SetScaleType(ImageView.ScaleType.FitXy);
-
-                        RoutingAction action;
-                        // Keys that do not parse as a RoutingAction still get a clickable button,
-                        // only without a background image.
-                        if (Enum.TryParse(item.Key.ToString(), out action))
+                        switch (action)
                         {
-                            switch (action)
-                            {
-                                case RoutingAction.aApprove:
-                                case RoutingAction.aStart:
-                                    imgAction.SetBackgroundResource(Resource.Drawable.btn_action_approve);
-                                    break;
-                                case RoutingAction.aReply:
-                                    imgAction.SetBackgroundResource(Resource.Drawable.btn_action_question);
-                                    break;
-                                case RoutingAction.aReturnOriginator:
-                                    imgAction.SetBackgroundResource(Resource.Drawable.btn_action_return);
-                                    break;
-                                case RoutingAction.aDiscard:
-                                case RoutingAction.aEnd:
-                                    imgAction.SetBackgroundResource(Resource.Drawable.btn_action_reject);
-                                    break;
-                                case RoutingAction.aHold:
-                                    imgAction.SetBackgroundResource(Resource.Drawable.btn_action_save);
-                                    break;
-                                default:
-                                    Console.WriteLine(action.ToString());
-                                    break;
-                            }
-                        };
+                            case RoutingAction.aApprove:
+                            case RoutingAction.aStart:
+                                imgAction.SetBackgroundResource(Resource.Drawable.btn_action_approve);
+                                break;
+                            case RoutingAction.aReply:
+                                imgAction.SetBackgroundResource(Resource.Drawable.btn_action_question);
+                                break;
+                            case RoutingAction.aReturnOriginator:
+                                imgAction.SetBackgroundResource(Resource.Drawable.btn_action_return);
+                                break;
+                            case RoutingAction.aDiscard:
+                            case RoutingAction.aEnd:
+                                imgAction.SetBackgroundResource(Resource.Drawable.btn_action_reject);
+                                break;
+                            case RoutingAction.aHold:
+                                imgAction.SetBackgroundResource(Resource.Drawable.btn_action_save);
+                                break;
+                            default:
+                                Console.WriteLine(action.ToString());
+                                break;
+                        }
+                    };
 
-                        imgAction.Click += RoutingAction_Click;
-                        layoutActions.AddView(imgAction);
+                    imgAction.Click += RoutingAction_Click;
+                    layoutActions.AddView(imgAction);
 
 
-                        // An empty image of the same size follows each action button as a gap, so
-                        // n actions add 2n views.
-                        ImageView imgSpace = new ImageView(_context);
-                        imgSpace.SetMinimumWidth(px);
-                        imgSpace.SetMinimumHeight(px);
-                        imgSpace.SetMaxWidth(px);
-                        imgSpace.SetMinimumHeight(px);
-                        imgSpace.SetScaleType(ImageView.ScaleType.FitXy);
-                        layoutActions.AddView(imgSpace);
-                    }
+                    // An empty image of the same size follows each action button as a gap, so
+                    // n actions add 2n views.
+                    ImageView imgSpace = new ImageView(_context);
+                    imgSpace.SetMinimumWidth(px);
+                    imgSpace.SetMinimumHeight(px);
+                    imgSpace.SetMaxWidth(px);
+                    imgSpace.SetMinimumHeight(px);
+                    imgSpace.SetScaleType(ImageView.ScaleType.FitXy);
+                    layoutActions.AddView(imgSpace);
                 }
             }
 
