@@ -41,39 +41,47 @@ namespace WFAndroidMobile.Adapters
             txtActionedFor.Text = StripHTML(brivoNorDocumentHeaderData.Comments);
             txtActionedBy.Text = "Actioned by " + brivoNorDocumentHeaderData.UserFullName + " " + brivoNorDocumentHeaderData.RoutedDate.ToString("d");
 
-            // The dial handler is attached only on first inflation. It captures this row's phone
-            // number, so a recycled view keeps dialing the first user it was bound to.
-            if (convertView == null)
+            // This row's phone number goes in the photo's tag on every call, and the dial handler,
+            // attached only on first inflation, reads it there, so a recycled view dials the user
+            // it now shows. A user without a number leaves the tag empty.
+            imgUserPhoto.Tag = null;
+            if (GlobalHelper._historyImageList.ContainsKey(brivoNorDocumentHeaderData.UserID))
             {
-                if (GlobalHelper._historyImageList.ContainsKey(brivoNorDocumentHeaderData.UserID))
+                // The phone list is indexed by the same key that was checked in the image
+                // list, so both lists must contain the same user ids.
+                var phone = GlobalHelper._historyPhoneList[brivoNorDocumentHeaderData.UserID];
+                if (!string.IsNullOrEmpty(phone))
                 {
-                    // The phone list is indexed by the same key that was checked in the image
-                    // list, so both lists must contain the same user ids.
-                    var phone = GlobalHelper._historyPhoneList[brivoNorDocumentHeaderData.UserID];
-                    if (!string.IsNullOrEmpty(phone))
-                    {
-                        imgUserPhoto.Click += (obj, args) =>
-                        {
-                            try
-                            {
-                                Intent intent = new Intent(Intent.ActionDial);
-                                intent.SetData(Android.Net.Uri.Parse("tel:" + phone));
-                                // NewTask is required because _context is the application context,
-                                // not an activity.
-                                intent.SetFlags(ActivityFlags.NewTask);
-                                _context.StartActivity(intent);
-                            }
-                            catch (System.Exception)
-                            {
-
-                            }
-                        };
-                    }
+                    imgUserPhoto.Tag = phone;
                 }
             }
+            if (convertView == null)
+            {
+                imgUserPhoto.Click += (obj, args) =>
+                {
+                    if (imgUserPhoto.Tag == null)
+                    {
+                        return;
+                    }
+                    try
+                    {
+                        Intent intent = new Intent(Intent.ActionDial);
+                        intent.SetData(Android.Net.Uri.Parse("tel:" + imgUserPhoto.Tag.ToString()));
+                        // NewTask is required because _context is the application context,
+                        // not an activity.
+                        intent.SetFlags(ActivityFlags.NewTask);
+                        _context.StartActivity(intent);
+                    }
+                    catch (System.Exception)
+                    {
 
-            // The photo is set only when one decodes. Otherwise a recycled view keeps the previous
-            // user's photo.
+                    }
+                };
+            }
+
+            // The previous photo is cleared first, and a photo is set only when one decodes, so a
+            // recycled view never keeps the previous user's photo.
+            imgUserPhoto.SetImageBitmap(null);
             if (GlobalHelper._historyImageList.ContainsKey(brivoNorDocumentHeaderData.UserID))
             {
                 Bitmap bitmap = GlobalHelper.GetImagefromString(GlobalHelper._historyImageList[brivoNorDocumentHeaderData.UserID]);
