@@ -120,17 +120,21 @@ namespace WFAndroidMobile.Adapters
 
 
                 Button btnInboxArrow = (Button)View.FindViewById(Resource.Id.btnRoleArrow);
-                // The click handler is attached only when the row is first inflated; a recycled
-                // row keeps its first handler, which captured the group and child positions of
-                // that first binding.
+                // The positions go in the tag as "group;child" on every call, so the one click
+                // handler, attached when the row is first inflated, still starts the process and
+                // role that a recycled row now shows.
+                btnInboxArrow.Tag = groupPosition + ";" + childPosition;
                 if ((convertView == null))
                 {
                     btnInboxArrow.Click += (obj, args) =>
                     {
+                       string[] positions = ((Button)obj).Tag.ToString().Split(';');
+                       int groupIndex = Int32.Parse(positions[0]);
+                       int childIndex = Int32.Parse(positions[1]);
                        // Exact type comparison, not "is", so a subclass of either activity gets no
                        // handler action; only these two hosts are routed to ShowNewTrx.
-                       if (_context.GetType() == typeof(TransactionNewSelectActivity)) ((TransactionNewSelectActivity)_context).ShowNewTrx(_values[groupPosition], childPosition);
-                       else if (_context.GetType() == typeof(MainActivity)) ((MainActivity)_context).ShowNewTrx(_values[groupPosition], childPosition);
+                       if (_context.GetType() == typeof(TransactionNewSelectActivity)) ((TransactionNewSelectActivity)_context).ShowNewTrx(_values[groupIndex], childIndex);
+                       else if (_context.GetType() == typeof(MainActivity)) ((MainActivity)_context).ShowNewTrx(_values[groupIndex], childIndex);
                    };
                 }
             }
