@@ -32,6 +32,12 @@ namespace WFAndroidMobile.Adapters
 
         private List<brivoNorTimeManagementGet> _calendarEventList = null;
 
+        /// <summary>
+        /// The click handler each day button has now, so a recycled button loses the one of the
+        /// day it showed before.
+        /// </summary>
+        private Dictionary<View, EventHandler> _dayClicks = new Dictionary<View, EventHandler>();
+
         private int _month;
         private int _year;
         private int _daysInMonth;
@@ -184,6 +190,10 @@ namespace WFAndroidMobile.Adapters
             }
 
             Button btnDay = view.FindViewById<Button>(Resource.Id.btn_day);
+            if (_dayClicks.Remove(btnDay, out EventHandler dayClick))
+            {
+                btnDay.Click -= dayClick;
+            }
             btnDay.Text = calendarSettings.Day.ToString();
             // Tag format is "day-MonthName-year", for example "5-March-2024". Month is converted
             // back to 0-based for the name lookup.
@@ -243,9 +253,9 @@ namespace WFAndroidMobile.Adapters
                     btnDay.SetBackgroundResource(Resource.Color.wf_app_color2);
                 }
                 
-                // The handler is added each time GetView runs on this button. A recycled view
-                // keeps its earlier handlers, so one tap can fire several.
-                btnDay.Click += (object obj, EventArgs args) =>
+                // The handler is kept with the button, so the next GetView on a recycled view
+                // takes it off before binding another day.
+                dayClick = (object obj, EventArgs args) =>
                 {
                     StringBuilder sb = new StringBuilder();
 
@@ -263,6 +273,8 @@ namespace WFAndroidMobile.Adapters
                     //Show event details on App
                     ((Activity)_context).ShowDialog(_eventDialog);
                 };
+                btnDay.Click += dayClick;
+                _dayClicks[btnDay] = dayClick;
             }
 
             return view;
