@@ -59,6 +59,45 @@ namespace WFMobile.Tests
             Assert.DoesNotContain("-- dialog", phone.Send("button neutral"));
         }
 
+        /// <summary>Taps the calendar from this month to the given one and returns the screen.</summary>
+        static string MoveTo(Phone phone, DateTime month)
+        {
+            var today = DateTime.Today;
+            int steps = (month.Year - today.Year) * 12 + month.Month - today.Month;
+            var screen = phone.Screen;
+            for (int i = 0; i < Math.Abs(steps); i++)
+                screen = phone.Send(steps > 0 ? "tap imgBtnNextMonth" : "tap imgBtnPreviousMonth");
+            return screen;
+        }
+
+        [Fact]
+        public async Task MarchOfALeapYearIsLedByFebruarysLastDaysAndTodayIsMarkedOnlyInItsOwnYear()
+        {
+            await using var server = await ServerHost.StartAsync();
+            using var phone = Phone.SignedIn(server.ApiUrl, "msmith");
+            var today = DateTime.Today;
+            var thisMonth = new DateTime(today.Year, today.Month, 1);
+            // The nearest March of a leap year that does not start on a Sunday, so it has leading days.
+            var march = Enumerable.Range(0, 60).SelectMany(n => new[] { thisMonth.AddMonths(n), thisMonth.AddMonths(-n) })
+                .First(m => m.Month == 3 && DateTime.IsLeapYear(m.Year) && m.DayOfWeek != DayOfWeek.Sunday);
+
+            phone.Send("tap btnTimeManLbl");
+            var screen = MoveTo(phone, march);
+            Assert.Contains(Label(march), screen);
+            int leading = (int)march.DayOfWeek;
+            for (int i = 0; i < leading; i++)
+                Assert.Matches($@"\[{i}\] ""{30 - leading + i}"" \(text gray", screen);
+            Assert.Contains($"[{leading}] \"1\" ", screen);
+
+            phone.Send("back");
+            phone.Send("tap btnTimeManLbl");
+            screen = MoveTo(phone, thisMonth.AddMonths(12));
+            var sameDay = today.AddYears(1);
+            Assert.Contains(Label(sameDay), screen);
+            if (sameDay.Day == today.Day)
+                Assert.DoesNotContain("text red", Marking(screen, sameDay));
+        }
+
         [Fact]
         public async Task ANewRequestIsSentTheFormResetAndTheEntryIsInTheCalendarWhenOpenedAgain()
         {

@@ -337,10 +337,15 @@ namespace WFAndroidMobile.Adapters
             int currentWeekDay = cal.Get(CalendarField.DayOfWeek) - 1;
             trailingSpaces = currentWeekDay;
 
-            // This is the leap-year check for the shown year, and it applies only to February.
+            // These are the leap-year checks for the shown year: February gets its 29th day,
             if (cal.IsLeapYear(cal.Get(CalendarField.Year)) && asMonth == 1)
             {
                 ++_daysInMonth;
+            }
+            // and March's filler from the previous month counts back from 29 February.
+            if (cal.IsLeapYear(cal.Get(CalendarField.Year)) && prevMonth == 1)
+            {
+                ++daysInPrevMonth;
             }
 
             CalendarDay day = null;
@@ -366,9 +371,9 @@ namespace WFAndroidMobile.Adapters
             {
                 currentWeekDay = new GregorianCalendar(year, asMonth, j).Get(CalendarField.DayOfWeek) - 1;
 
-                // Only the day and month are compared, so the same date in another year is also
+                // The day, month and year are compared, so the same date in another year is not
                 // marked Today.
-                if (j == getCurrentDayOfMonth() && asMonth + 1 == getCurrentMonth())
+                if (j == getCurrentDayOfMonth() && asMonth + 1 == getCurrentMonth() && year == DateTime.Now.Year)
                 {
                     day = new CalendarDay();
                     day.Day = j;
