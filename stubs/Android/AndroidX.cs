@@ -116,6 +116,7 @@ namespace AndroidX.Fragment.App
         public virtual void OnActivityCreated(Bundle savedInstanceState) { }
         public virtual void OnResume() { }
         public virtual void OnPause() { }
+        public virtual void OnDestroyView() { }
         public virtual void OnSaveInstanceState(Bundle outState) { }
         public virtual void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater) { }
         public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
@@ -143,6 +144,7 @@ namespace AndroidX.Fragment.App
                 if (State == ResumedState) OnPause();
                 if (State == ViewCreated && RootView != null)
                 {
+                    OnDestroyView();
                     RootView.Parent?.RemoveView(RootView);
                     RootView = null;
                 }
