@@ -34,6 +34,11 @@ namespace WFAndroidMobile.Fragments
         private ImageButton _btnProfileMain;
         private TextView _lblGreeting;
 
+        /// <summary>
+        /// The inbox counter's handler on the model, kept so that OnDestroyView can remove it.
+        /// </summary>
+        private System.ComponentModel.PropertyChangedEventHandler _inboxCountChanged;
+
         #region Life Cycle
 
         public override void OnCreate(Bundle savedInstanceState)
@@ -102,6 +107,14 @@ namespace WFAndroidMobile.Fragments
             // fill in as their loads finish.
             UpdateGreeting();
             UpdateInboxCounter();
+        }
+
+        public override void OnDestroyView()
+        {
+            // The counter's handler goes with the view it fills, so the model keeps no old
+            // fragment alive and runs no stale handler.
+            ViewModel_WFInboxItems.PropertyChanged -= _inboxCountChanged;
+            base.OnDestroyView();
         }
 
         #endregion
@@ -295,9 +308,9 @@ namespace WFAndroidMobile.Fragments
             try
             {
                 _pgbInboxCount.Visibility = ViewStates.Visible;
-                // A new handler is added each time this runs and none is ever removed, so each
-                // view creation adds one more listener.
-                ViewModel_WFInboxItems.PropertyChanged += (obj, args) =>
+                // A handler is added each time this runs, once per view, and OnDestroyView
+                // removes it with the view.
+                _inboxCountChanged = (obj, args) =>
                 {
                     if (args.PropertyName == "InboxTileItems")
                     {
@@ -316,6 +329,7 @@ namespace WFAndroidMobile.Fragments
                         GlobalHelper.HideProgressDialog();
                     }
                 };
+                ViewModel_WFInboxItems.PropertyChanged += _inboxCountChanged;
                 brivoNorUserCredentials creds = WorkflowBase.CurrentUserCredentials;
                 await ViewModel_WFInboxItems.LoadData(creds);
             }
