@@ -48,12 +48,11 @@ namespace WFAndroidMobile.Fragments
 
         public override View OnCreateView(LayoutInflater inflator, ViewGroup container, Bundle saveInstance)
         {
-            // The cloned inflater is discarded, so main_layout is inflated with the original
-            // inflater.
+            // main_layout is inflated with an inflater cloned in the chosen theme.
             ContextThemeWrapper contextThemeWrapper = new ContextThemeWrapper(this.Activity, GlobalThemeHelper.GetThemeId(this.Activity));
-            inflator.CloneInContext(contextThemeWrapper);
+            LayoutInflater localInflater = inflator.CloneInContext(contextThemeWrapper);
 
-            View view = inflator.Inflate(Resource.Layout.main_layout, container, false);
+            View view = localInflater.Inflate(Resource.Layout.main_layout, container, false);
 
             // Settings button, both Image and Text.
             Button settingsButton = (Button)view.FindViewById(Resource.Id.btnSettingsLbl);
