@@ -32,7 +32,7 @@ namespace WFAndroidMobile.Fragments
             imgBtnPreviousMonth.Click += btnPrevMonth_Click;
             imgBtnNextMonth.Click += btnNextMonth_Click;
 
-            FragmentTransaction trx = FragmentManager.BeginTransaction();
+            FragmentTransaction trx = ChildFragmentManager.BeginTransaction();
             _frgCalendar = new CalendarMonthFragment();
             trx.Replace(Resource.Id.frmCalendarMonth, _frgCalendar);
             trx.Commit();
