@@ -22,8 +22,8 @@ namespace WFAndroidMobile.Fragments
         public override View OnCreateView(LayoutInflater inflator, ViewGroup container, Bundle savedInstanceState)
         {
             Android.Content.Context ctw = new Android.Views.ContextThemeWrapper(Activity, Helpers.GlobalThemeHelper.GetThemeId(Activity));
-            inflator.CloneInContext(ctw);
-            View view = inflator.Inflate(Resource.Layout.fragment_calendar, container, false);
+            LayoutInflater localInflater = inflator.CloneInContext(ctw);
+            View view = localInflater.Inflate(Resource.Layout.fragment_calendar, container, false);
 
             ImageButton imgBtnPreviousMonth = view.FindViewById<ImageButton>(Resource.Id.imgBtnPreviousMonth);
             ImageButton imgBtnNextMonth = view.FindViewById<ImageButton>(Resource.Id.imgBtnNextMonth);
