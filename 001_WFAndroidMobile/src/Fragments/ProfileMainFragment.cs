@@ -188,12 +188,12 @@ namespace WFAndroidMobile.Fragments
 
                 var credentials = WorkflowBase.CurrentUserCredentials;
 
-                // The service answers "OK" once saved, the server's text when it refuses and null
-                // when the call fails.
+                // The service answers "OK" once saved, the server's text (which may be empty) when
+                // it refuses and null when the call fails.
                 var result1 = await WorkflowBase.ViewModel_UserProfile.PutUserProfile(credentials, user);
                 if (result1 != "OK")
                 {
-                    throw new System.Exception(result1 ?? "The profile could not be saved.");
+                    throw new System.Exception(string.IsNullOrEmpty(result1) ? "The profile could not be saved." : result1);
                 }
 
                 GlobalHelper.HideProgressDialog();
