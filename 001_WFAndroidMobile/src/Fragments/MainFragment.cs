@@ -34,6 +34,11 @@ namespace WFAndroidMobile.Fragments
         private ImageButton _btnProfileMain;
         private TextView _lblGreeting;
 
+        /// <summary>
+        /// The inbox counter's handler on the model, kept so that OnDestroyView can remove it.
+        /// </summary>
+        private System.ComponentModel.PropertyChangedEventHandler _inboxCountChanged;
+
         #region Life Cycle
 
         public override void OnCreate(Bundle savedInstanceState)
@@ -43,12 +48,11 @@ namespace WFAndroidMobile.Fragments
 
         public override View OnCreateView(LayoutInflater inflator, ViewGroup container, Bundle saveInstance)
         {
-            // The cloned inflater is discarded, so main_layout is inflated with the original
-            // inflater.
+            // main_layout is inflated with an inflater cloned in the chosen theme.
             ContextThemeWrapper contextThemeWrapper = new ContextThemeWrapper(this.Activity, GlobalThemeHelper.GetThemeId(this.Activity));
-            inflator.CloneInContext(contextThemeWrapper);
+            LayoutInflater localInflater = inflator.CloneInContext(contextThemeWrapper);
 
-            View view = inflator.Inflate(Resource.Layout.main_layout, container, false);
+            View view = localInflater.Inflate(Resource.Layout.main_layout, container, false);
 
             // Settings button, both Image and Text.
             Button settingsButton = (Button)view.FindViewById(Resource.Id.btnSettingsLbl);
@@ -102,6 +106,14 @@ namespace WFAndroidMobile.Fragments
             // fill in as their loads finish.
             UpdateGreeting();
             UpdateInboxCounter();
+        }
+
+        public override void OnDestroyView()
+        {
+            // The counter's handler goes with the view it fills, so the model keeps no old
+            // fragment alive and runs no stale handler.
+            ViewModel_WFInboxItems.PropertyChanged -= _inboxCountChanged;
+            base.OnDestroyView();
         }
 
         #endregion
@@ -295,9 +307,9 @@ namespace WFAndroidMobile.Fragments
             try
             {
                 _pgbInboxCount.Visibility = ViewStates.Visible;
-                // A new handler is added each time this runs and none is ever removed, so each
-                // view creation adds one more listener.
-                ViewModel_WFInboxItems.PropertyChanged += (obj, args) =>
+                // A handler is added each time this runs, once per view, and OnDestroyView
+                // removes it with the view.
+                _inboxCountChanged = (obj, args) =>
                 {
                     if (args.PropertyName == "InboxTileItems")
                     {
@@ -316,6 +328,7 @@ namespace WFAndroidMobile.Fragments
                         GlobalHelper.HideProgressDialog();
                     }
                 };
+                ViewModel_WFInboxItems.PropertyChanged += _inboxCountChanged;
                 brivoNorUserCredentials creds = WorkflowBase.CurrentUserCredentials;
                 await ViewModel_WFInboxItems.LoadData(creds);
             }
