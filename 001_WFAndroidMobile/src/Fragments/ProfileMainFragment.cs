@@ -147,8 +147,7 @@ namespace WFAndroidMobile.Fragments
         }
 
         /// <summary>
-        /// async void: the caller returns before the save completes, so failures are caught here
-        /// and shown in a toast, since the host activity has no error dialog.
+        /// async void: the caller returns before the save completes, so the result is shown here.
         /// </summary>
         private async void SaveData()
         {
@@ -160,50 +159,44 @@ namespace WFAndroidMobile.Fragments
 
             GlobalHelper.ShowProgressDialog(_activity);
 
-            try
+            if (user == null)
             {
-                if (user == null)
-                {
-                    // Falls back to the shared profile object, so edits below change that object in
-                    // place.
-                    user = WorkflowBase.ViewModel_UserProfile.UserProfile;
-                }
-
-                user.FullName = lblContactName.Text;
-                user.Email = txtEmail.Text;
-                user.Phone1 = txtPhone1.Text;
-                user.Phone2 = txtPhone2.Text;
-                user.Extension = txtlExtension.Text;
-                user.FaxNumber = txtFax.Text;
-                user.Department = txtDept.Text;
-                user.Location = txtLocation.Text;
-
-                if (boolImageUpdated == true)
-                {
-                    // Assumes the drawable is a BitmapDrawable, which holds after SetImageBitmap; the
-                    // picked image is encoded back to the string form used by Picture.
-                    var result = GlobalHelper.GetStringFromImage(((Android.Graphics.Drawables.BitmapDrawable)imgContact.Drawable).Bitmap);
-                    user.Picture = result;
-                }
-
-                var credentials = WorkflowBase.CurrentUserCredentials;
-
-                // The service answers "OK" once saved, the server's text (which may be empty) when
-                // it refuses and null when the call fails.
-                var result1 = await WorkflowBase.ViewModel_UserProfile.PutUserProfile(credentials, user);
-                if (result1 != "OK")
-                {
-                    throw new System.Exception(string.IsNullOrEmpty(result1) ? "The profile could not be saved." : result1);
-                }
-
-                GlobalHelper.HideProgressDialog();
-            }
-            catch (System.Exception ex)
-            {
-                GlobalHelper.HideProgressDialog();
-                Toast.MakeText(_activity, ex.Message, ToastLength.Long).Show();
+                // Falls back to the shared profile object, so edits below change that object in
+                // place.
+                user = WorkflowBase.ViewModel_UserProfile.UserProfile;
             }
 
+            user.FullName = lblContactName.Text;
+            user.Email = txtEmail.Text;
+            user.Phone1 = txtPhone1.Text;
+            user.Phone2 = txtPhone2.Text;
+            user.Extension = txtlExtension.Text;
+            user.FaxNumber = txtFax.Text;
+            user.Department = txtDept.Text;
+            user.Location = txtLocation.Text;
+
+            if (boolImageUpdated == true)
+            {
+                // Assumes the drawable is a BitmapDrawable, which holds after SetImageBitmap; the
+                // picked image is encoded back to the string form used by Picture.
+                var result = GlobalHelper.GetStringFromImage(((Android.Graphics.Drawables.BitmapDrawable)imgContact.Drawable).Bitmap);
+                user.Picture = result;
+            }
+
+            var credentials = WorkflowBase.CurrentUserCredentials;
+
+            // PutUserProfile catches its own failures: it answers "OK" once saved, the server's
+            // text (which may be empty) when it refuses and null when the call fails.
+            var result1 = await WorkflowBase.ViewModel_UserProfile.PutUserProfile(credentials, user);
+
+            GlobalHelper.HideProgressDialog();
+
+            // The host activity has no error dialog, so a save that did not go through says so in
+            // a toast.
+            if (result1 != "OK")
+            {
+                Toast.MakeText(_activity, string.IsNullOrEmpty(result1) ? "The profile could not be saved." : result1, ToastLength.Long).Show();
+            }
         }
 
     }
