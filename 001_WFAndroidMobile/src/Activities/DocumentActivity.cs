@@ -28,8 +28,8 @@ namespace WFAndroidMobile.Activities
         private string _adhocUser = "";
 
         /// <summary>
-        /// Dialog ids must stay distinct from each other and from 999, which OnCreateDialog
-        /// reserves for the error dialog.
+        /// Dialog ids must stay distinct from each other and from GlobalHelper._error_Dialog, which
+        /// OnCreateDialog reserves for the error dialog.
         /// </summary>
         const int _nextActionDialog = 414;
         const int _adhocDialog = 595;
@@ -83,11 +83,11 @@ namespace WFAndroidMobile.Activities
 
         protected override Dialog OnCreateDialog(int id)
         {
-            AlertDialog.Builder builder = new AlertDialog.Builder(this as Context);
+            AlertDialog.Builder builder = new AlertDialog.Builder(this);
 
             switch (id)
             {
-                case 999:
+                case GlobalHelper._error_Dialog:
                     return builder.SetTitle(Resource.String.Development_Note).SetMessage(GlobalHelper._lastErrorMessage).SetCancelable(false).SetNeutralButton(Resource.String.OkButton, ReturnToPrevScreen).Create();
                 case _routingDialog:
                     // Cannot be dismissed without OK, which sends the user back to MainActivity.
@@ -197,7 +197,7 @@ namespace WFAndroidMobile.Activities
                         {
                             // Matches the tapped id against action keys; a match runs OnAction,
                             // anything else is handled by the base class.
-                            if (Convert.ToInt32(values[i].Key.ToString()) == item.ItemId)
+                            if (values[i].Key == item.ItemId)
                             {
                                 OnAction(item.ItemId);
                                 result = true;
@@ -230,20 +230,20 @@ namespace WFAndroidMobile.Activities
                     subMenu1.Clear();
                     var values = ViewModel_WFTransaction.Transaction.ActionBarList.ToList();
 
-                    foreach (var menu in values)
-                        subMenu1.Add(0, menu.Key, 0, menu.Value);
+                    foreach (var action in values)
+                        subMenu1.Add(0, action.Key, 0, action.Value);
                 }
             }
         }
 
         /// <summary>
-        /// Action 5 is the ad hoc route: it first asks for a user until one is chosen, then routes.
+        /// The ad hoc action first asks for a user until one is chosen, then routes.
         /// With more than one next activity the choice dialog is shown first, then the action routes.
         /// </summary>
         public void OnAction(int ActionId)
         {
             GetNextActivityList();
-            if (ActionId == 5 && string.IsNullOrEmpty(_adhocUser))
+            if (ActionId == (int)RoutingAction.aAddHoc && string.IsNullOrEmpty(_adhocUser))
             {
                  ShowDialog(_adhocDialog);
                  return;
@@ -284,7 +284,7 @@ namespace WFAndroidMobile.Activities
                 ViewModel_WFTransaction.Transaction.RoutingData.AdhocUserID = _adhocUser;
             }
 
-            OnAction(5);            // Which if 5=Adhoc
+            OnAction((int)RoutingAction.aAddHoc);
         }
 
 
@@ -317,8 +317,8 @@ namespace WFAndroidMobile.Activities
 
         private void ReturnToPrevScreen(object sender, DialogClickEventArgs e)
         {
-            // Clears the error text so the next 999 dialog starts empty.
-            this.RemoveDialog(999);
+            // Clears the error text so the next error dialog starts empty.
+            this.RemoveDialog(GlobalHelper._error_Dialog);
             GlobalHelper._lastErrorMessage = "";
         }
 

@@ -48,8 +48,8 @@ namespace WFAndroidMobile.Activities
             // The processdocs_fragment container exists only in the split layout; its presence
             // decides between a single pane and a list beside document details. On a recreate the
             // fragment manager restores the fragments it had, so they are added on a first create only.
-            var linear = FindViewById<RelativeLayout>(Resource.Id.processdocs_fragment);
-            if (linear == null)
+            var detailsPane = FindViewById<RelativeLayout>(Resource.Id.processdocs_fragment);
+            if (detailsPane == null)
             {
                 _isSplitScreen = false;
  
@@ -91,14 +91,14 @@ namespace WFAndroidMobile.Activities
 
         protected override Dialog OnCreateDialog(int id)
         {
-            AlertDialog.Builder builder = new AlertDialog.Builder(this as Context);
+            AlertDialog.Builder builder = new AlertDialog.Builder(this);
 
             switch (id)
             {
                 case _routingDialog:
                     return builder.SetTitle(Resource.String.RoutingStatus).SetMessage(GlobalHelper._currentRoutingStatus).SetCancelable(false).SetNeutralButton(Resource.String.OkButton, RestartActivity).Create();
 
-                case 999:
+                case GlobalHelper._error_Dialog:
                     return builder.SetTitle(Resource.String.Development_Note).SetMessage(GlobalHelper._lastErrorMessage).SetCancelable(false).SetNeutralButton(Resource.String.OkButton, ReturnToPrevScreen).Create();
             }
 
@@ -161,21 +161,21 @@ namespace WFAndroidMobile.Activities
         private void ReturnToPrevScreen(object sender, EventArgs e)
         {
             GlobalHelper._lastErrorMessage = "";
-            this.RemoveDialog(999);
+            this.RemoveDialog(GlobalHelper._error_Dialog);
         }
 
 
         /// <summary>
-        /// async void: failures are caught here and shown in dialog 999. The current process id,
+        /// async void: failures are caught here and shown in the error dialog. The current process id,
         /// name and count are stored globally before loading, for the following screens.
         /// </summary>
-        public async void OnLoadProcessDetails(long processId, string Process, long documentCount)
+        public async void OnLoadProcessDetails(long processId, string processName, long documentCount)
         {
             try
             {
                 GlobalHelper.ShowProgressDialog(this);
                 GlobalHelper._currentProcessID = processId;
-                GlobalHelper._currentProcessName = Process;
+                GlobalHelper._currentProcessName = processName;
                 GlobalHelper._currentInboxCount = documentCount;
 
                brivoNorUserCredentials _credentials = ViewModel_UserProfile.UserCredentials;
@@ -189,7 +189,7 @@ namespace WFAndroidMobile.Activities
                     _frgProcessDetails = null;
 
                     // Split-screen title shows the process with its count, e.g. "Invoices (12)".
-                    Title = Process + " (" + documentCount.ToString() + ")";
+                    Title = processName + " (" + documentCount.ToString() + ")";
 
                     var trx = SupportFragmentManager.BeginTransaction();
                     _frgProcessDetails = new ProcessDocsFragment();
@@ -208,7 +208,7 @@ namespace WFAndroidMobile.Activities
                 // exception text.
                 GlobalHelper._lastErrorMessage = GlobalHelper._lastErrorMessage + ": " + ex.Message;
                 if (ex.InnerException != null) GlobalHelper._lastErrorMessage = GlobalHelper._lastErrorMessage + " InnerEx: " + ex.InnerException.Message;
-                this.ShowDialog(999);
+                this.ShowDialog(GlobalHelper._error_Dialog);
             }
 
             // Runs on both success and failure; hiding an already hidden dialog after the catch

@@ -40,7 +40,7 @@ namespace WFAndroidMobile.Activities
 
         /// <summary>
         /// Dialog ids passed to ShowDialog and matched in OnCreateDialog; they must stay distinct
-        /// from each other and from 999, which is the error dialog.
+        /// from each other and from GlobalHelper._error_Dialog, which is the error dialog.
         /// </summary>
         private const int _adhocDialog = 595;
         private const int _routingDialog = 853;
@@ -98,12 +98,12 @@ namespace WFAndroidMobile.Activities
             {
                 // Error dialog; closing it clears the last error message through
                 // ReturnToPrevScreen.
-                case 999:
+                case GlobalHelper._error_Dialog:
                     return builder.SetTitle(Resource.String.ErrorOccurred)
                         .SetMessage(GlobalHelper._lastErrorMessage)
                         .SetCancelable(false)
                         .SetNeutralButton(Resource.String.OK,
-                            new EventHandler<DialogClickEventArgs>(ReturnToPrevScreen))
+                            ReturnToPrevScreen)
                         .Create();
                 // After routing, OK goes back to MainActivity rather than just closing the dialog.
                 case _routingDialog:
@@ -111,23 +111,23 @@ namespace WFAndroidMobile.Activities
                         .SetMessage(GlobalHelper._currentRoutingStatus)
                         .SetCancelable(false)
                         .SetNeutralButton(Resource.String.OK,
-                            new EventHandler<DialogClickEventArgs>(RestartActivity))
+                            RestartActivity)
                         .Create();
                 case _adhocDialog:
                     return builder
                         .SetTitle(Resource.String.AdHocRouting)
-                        .SetItems(GetAdhocUserList(), new EventHandler<DialogClickEventArgs>(OnAdHocUserSelected))
+                        .SetItems(GetAdhocUserList(), OnAdHocUserSelected)
                         .SetCancelable(true)
                         .SetNeutralButton(Resource.String.OK,
-                            new EventHandler<DialogClickEventArgs>(ReturnToPrevScreen))
+                            ReturnToPrevScreen)
                         .Create();
                 case _nextActionDialog:
                     return builder
                         .SetTitle(Resource.String.NextActivity)
-                        .SetItems(GetNextActivityList(), new EventHandler<DialogClickEventArgs>(OnNextActivitySelected))
+                        .SetItems(GetNextActivityList(), OnNextActivitySelected)
                         .SetCancelable(true)
                         .SetNeutralButton(Resource.String.OK,
-                            new EventHandler<DialogClickEventArgs>(ReturnToPrevScreen))
+                            ReturnToPrevScreen)
                         .Create();
                 default:
                     break;
@@ -156,9 +156,9 @@ namespace WFAndroidMobile.Activities
                 {
                     ISubMenu subMenu = item.SubMenu;
                     subMenu.Clear();
-                    foreach (var txtActionbarKey in WorkflowBase.ViewModel_WFTransaction.Transaction.ActionBarList.ToList())
+                    foreach (var action in WorkflowBase.ViewModel_WFTransaction.Transaction.ActionBarList.ToList())
                     {
-                        subMenu.Add(0, txtActionbarKey.Key, 0, txtActionbarKey.Value);
+                        subMenu.Add(0, action.Key, 0, action.Value);
                     }                
                 }
             }
@@ -215,12 +215,12 @@ namespace WFAndroidMobile.Activities
                     bool isClicked = false;
                     if (WorkflowBase.ViewModel_WFTransaction.Transaction != null)
                     {
-                        List<brivoNorActionBarList> listB = WorkflowBase.ViewModel_WFTransaction.Transaction.ActionBarList.ToList();
-                        for (int x = 0; x < listB.Count; x++)
+                        List<brivoNorActionBarList> actions = WorkflowBase.ViewModel_WFTransaction.Transaction.ActionBarList.ToList();
+                        for (int x = 0; x < actions.Count; x++)
                         {
                             // The loop does not stop at a match, so duplicate keys would run
                             // OnAction once per duplicate.
-                            if (Convert.ToInt32(listB[x].Key.ToString()) == item.ItemId)
+                            if (actions[x].Key == item.ItemId)
                             {
                                 OnAction(item.ItemId);
                                 result = true;
@@ -248,23 +248,23 @@ namespace WFAndroidMobile.Activities
                 {
                     ISubMenu subMenu = item.SubMenu;
                     subMenu.Clear();
-                    foreach (var txtActionbarKey in WorkflowBase.ViewModel_WFTransaction.Transaction.ActionBarList.ToList())
+                    foreach (var action in WorkflowBase.ViewModel_WFTransaction.Transaction.ActionBarList.ToList())
                     {
-                        subMenu.Add(0, txtActionbarKey.Key, 0, txtActionbarKey.Value);
+                        subMenu.Add(0, action.Key, 0, action.Value);
                     }
                 }
             }
         }
 
         /// <summary>
-        /// Action 5 opens the ad hoc recipient picker until a user is chosen. Any other action opens
+        /// The ad hoc action opens the recipient picker until a user is chosen. Any other action opens
         /// the next-step picker when there is more than one next step, and routes directly otherwise.
         /// </summary>
         public void OnAction(int ActionId)
         {
             GetNextActivityList();
 
-            if (ActionId == 5 && string.IsNullOrEmpty(_adhocUser))
+            if (ActionId == (int)RoutingAction.aAddHoc && string.IsNullOrEmpty(_adhocUser))
                 ShowDialog(_adhocDialog);
             else if (_nextList.Count > 1 && _nextSelectedActivityId == -1)
             {
@@ -295,7 +295,7 @@ namespace WFAndroidMobile.Activities
             brivoNorUser user = WorkflowBase.ViewModel_WFTransaction.Users.FirstOrDefault(u => _adhocList[e.Which] == $"{u.Fname} {u.Sname}");
             if (user != null)
                 WorkflowBase.ViewModel_WFTransaction.Transaction.RoutingData.AdhocUserID = _adhocUser = user.UserID;
-            OnAction(5);
+            OnAction((int)RoutingAction.aAddHoc);
         }
 
         /// <summary>
@@ -316,7 +316,7 @@ namespace WFAndroidMobile.Activities
 
         private void ReturnToPrevScreen(object sender, DialogClickEventArgs e)
         {
-            RemoveDialog(999);
+            RemoveDialog(GlobalHelper._error_Dialog);
             GlobalHelper._lastErrorMessage = "";
         }
 

@@ -26,7 +26,6 @@ using AlertDialog = Android.App.AlertDialog;
 using Button = Android.Widget.Button;
 using DialogInterface = Android.Content.DialogInterface;
 using FragmentTransaction = AndroidX.Fragment.App.FragmentTransaction;
-using WFCoreLib.DataModels.Connection;
 using Newtonsoft.Json;
 using WFCoreLib.HelpersandExtensions;
 
@@ -203,7 +202,7 @@ namespace WFAndroidMobile.Activities
                     return alert.SetTitle(Resource.String.inform)
                         .SetMessage(GlobalHelper._lastWarningMessage)
                         .SetCancelable(false)
-                        .SetNeutralButton(Resource.String.OK, NavigateToLoginActivity)
+                        .SetNeutralButton(Resource.String.OK, NavigateToMainActivity)
                         .Create();
 
                 default:
@@ -288,7 +287,7 @@ namespace WFAndroidMobile.Activities
 
                 if (ex.InnerException != null)
                 {
-                    GlobalHelper._lastErrorMessage = (GlobalHelper._lastErrorMessage + (" InnerEx: " + ex.InnerException.Message));
+                    GlobalHelper._lastErrorMessage = GlobalHelper._lastErrorMessage + " InnerEx: " + ex.InnerException.Message;
                 }
 
                 ShowDialog(GlobalHelper._error_Dialog);
@@ -341,7 +340,7 @@ namespace WFAndroidMobile.Activities
 
                 if (ex.InnerException != null)
                 {
-                    GlobalHelper._lastErrorMessage = (GlobalHelper._lastErrorMessage + (" InnerEx: " + ex.InnerException.Message));
+                    GlobalHelper._lastErrorMessage = GlobalHelper._lastErrorMessage + " InnerEx: " + ex.InnerException.Message;
                 }
 
                 ShowDialog(GlobalHelper._error_Dialog);
@@ -381,7 +380,7 @@ namespace WFAndroidMobile.Activities
             _multiServerList = null;
         }
 
-        void NavigateToLoginActivity(object sender, Android.Content.DialogClickEventArgs e)
+        void NavigateToMainActivity(object sender, Android.Content.DialogClickEventArgs e)
         {
             GlobalHelper._lastWarningMessage = "";
             RemoveDialog(_versionValidationDialog);
@@ -403,10 +402,10 @@ namespace WFAndroidMobile.Activities
                 GlobalHelper.HideProgressDialog();
 
                 GlobalHelper._lastErrorMessage = Resources.GetString(Resource.String.errorLoginNothingReturned);
-                GlobalHelper._lastErrorMessage = (GlobalHelper._lastErrorMessage + (": " + ex.Message));
+                GlobalHelper._lastErrorMessage = GlobalHelper._lastErrorMessage + ": " + ex.Message;
                 if (ex.InnerException != null)
                 {
-                    GlobalHelper._lastErrorMessage = (GlobalHelper._lastErrorMessage + (" InnerEx: " + ex.InnerException.Message));
+                    GlobalHelper._lastErrorMessage = GlobalHelper._lastErrorMessage + " InnerEx: " + ex.InnerException.Message;
                 }
 
                 ShowDialog(GlobalHelper._error_Dialog);
@@ -543,7 +542,7 @@ namespace WFAndroidMobile.Activities
 
                 if (e.InnerException != null)
                 {
-                    GlobalHelper._lastErrorMessage = (GlobalHelper._lastErrorMessage + (" InnerEx: " + e.InnerException.Message));
+                    GlobalHelper._lastErrorMessage = GlobalHelper._lastErrorMessage + " InnerEx: " + e.InnerException.Message;
                 }
 
                 ShowDialog(GlobalHelper._error_Dialog);

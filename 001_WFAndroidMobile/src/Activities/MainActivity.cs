@@ -60,14 +60,14 @@ namespace WFAndroidMobile.Activities
 			fragTransaction.Commit();
 		}
 
-		public async void OnLoadProcessDetails(long processId, string Process, long documentCount)
+		public async void OnLoadProcessDetails(long processId, string processName, long documentCount)
 		{
 			try
 			{
 				GlobalHelper.ShowProgressDialog(this);
 
 				GlobalHelper._currentProcessID = processId;
-				GlobalHelper._currentProcessName = Process;
+				GlobalHelper._currentProcessName = processName;
 				GlobalHelper._currentInboxCount = documentCount;
 
 				brivoNorUserCredentials usercreds = WorkflowBase.ViewModel_UserProfile.UserCredentials;
@@ -81,10 +81,10 @@ namespace WFAndroidMobile.Activities
 			{
 				GlobalHelper.HideProgressDialog();
 
-				GlobalHelper._lastErrorMessage = (GlobalHelper._lastErrorMessage + (": " + ex.Message));
+				GlobalHelper._lastErrorMessage = GlobalHelper._lastErrorMessage + ": " + ex.Message;
 				if (ex.InnerException != null)
 				{
-					GlobalHelper._lastErrorMessage = (GlobalHelper._lastErrorMessage + (" InnerEx: " + ex.InnerException.Message));
+					GlobalHelper._lastErrorMessage = GlobalHelper._lastErrorMessage + " InnerEx: " + ex.InnerException.Message;
 				}
 
 				ShowDialog(GlobalHelper._error_Dialog);
@@ -157,7 +157,7 @@ namespace WFAndroidMobile.Activities
 
 				if (ex.InnerException != null)
 				{
-					GlobalHelper._lastErrorMessage = (GlobalHelper._lastErrorMessage + (" InnerEx: " + ex.InnerException.Message));
+					GlobalHelper._lastErrorMessage = GlobalHelper._lastErrorMessage + " InnerEx: " + ex.InnerException.Message;
 				}
 
 				ShowDialog(GlobalHelper._error_Dialog);

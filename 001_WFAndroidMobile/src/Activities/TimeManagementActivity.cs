@@ -15,7 +15,7 @@ namespace WFAndroidMobile.Activities {
 
     /// <summary>
     /// Hosts the paged time-management screen. Errors go through the shared last-error message and
-    /// the DATE_DIALOG id, and the event dialog text goes through _eventMessage.
+    /// the GlobalHelper._error_Dialog id, and the event dialog text goes through _eventMessage.
     /// </summary>
     [Activity(Label = "Time Management")]
     public class TimeManagementActivity : FragmentActivity {
@@ -23,7 +23,6 @@ namespace WFAndroidMobile.Activities {
         private TimeManagementPagerAdapter mSectionsPagerAdapter;
         private ViewPager mViewPager;
         public const int _eventDialog = 9002;
-        private const int DATE_DIALOG = 999;
         public string _eventMessage = "";
 
         private IMenu _menu;
@@ -61,7 +60,7 @@ namespace WFAndroidMobile.Activities {
                 if (ex.InnerException != null) {
                     GlobalHelper._lastErrorMessage += " InnerEx: " + ex.InnerException.Message;
                 }
-                this.ShowDialog(DATE_DIALOG);
+                this.ShowDialog(GlobalHelper._error_Dialog);
             }
         }
 
@@ -74,7 +73,7 @@ namespace WFAndroidMobile.Activities {
             AlertDialog.Builder dialogBuilder = new AlertDialog.Builder(this);
 
             switch (id) {
-                case DATE_DIALOG: {
+                case GlobalHelper._error_Dialog: {
                         return dialogBuilder.SetTitle(Resource.String.error)
                         .SetMessage(GlobalHelper._lastErrorMessage)
                         .SetCancelable(false)
@@ -100,7 +99,7 @@ namespace WFAndroidMobile.Activities {
         }
 
         private void ClearErrorDialog(object sender, DialogClickEventArgs e) {
-            this.RemoveDialog(DATE_DIALOG);
+            this.RemoveDialog(GlobalHelper._error_Dialog);
             GlobalHelper._lastErrorMessage = "";
         }
 

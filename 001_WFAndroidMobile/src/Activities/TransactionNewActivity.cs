@@ -22,7 +22,6 @@ using Plugin.CurrentActivity;
 using Timer = System.Threading.Timer;
 using Xamarin.Essentials;
 using System.Diagnostics;
-using WFCoreLib.Services;
 using System.Windows.Input;
 using Debug = System.Diagnostics.Debug;
 
@@ -84,7 +83,7 @@ namespace WFAndroidMobile.Activities
             bool retVal = false;
             switch (item.ItemId)
             {
-                case 16908332 /*Resource.Id.home*/:
+                case Android.Resource.Id.Home:
                     Finish();
                     StartActivity(typeof(MainActivity));
                     retVal = true;
@@ -118,7 +117,7 @@ namespace WFAndroidMobile.Activities
                     StartActivity(typeof(TransactionNewActivity));
                     break;
                 default:
-                    bool OnActionButton = false;
+                    bool handled = false;
                     // Ids below 15 are taken as routing action keys from TrxHelper._actions, so
                     // action keys must stay under 15 to be routed. Other ids fall through to the
                     // base handler.
@@ -128,10 +127,10 @@ namespace WFAndroidMobile.Activities
                         {
                             OnAction(item.ItemId);
                             retVal = true;
-                            OnActionButton = true;
+                            handled = true;
                         }
                     }
-                    if (OnActionButton == false)
+                    if (handled == false)
                     {
                         retVal = base.OnOptionsItemSelected(item);
                     }
@@ -180,7 +179,7 @@ namespace WFAndroidMobile.Activities
                 {
                     GlobalHelper._lastErrorMessage = GlobalHelper._lastErrorMessage + " InnerEx: " + ex.InnerException.Message;
                 }
-                ShowDialog(999);
+                ShowDialog(GlobalHelper._error_Dialog);
             }
         }
 
@@ -210,7 +209,7 @@ namespace WFAndroidMobile.Activities
                           .SetNeutralButton(Resource.String.button_ok, RestartActivity)
                           .Create();
             }
-            else if (id == 999)
+            else if (id == GlobalHelper._error_Dialog)
             {
                 return builder.SetTitle(Resource.String.transaction_errortitle)
                           .SetMessage(LastErrorMessage)
@@ -234,9 +233,9 @@ namespace WFAndroidMobile.Activities
 
         private void ClearErrorDialog(object sender, DialogClickEventArgs e)
         {
-            // Removing the cached error dialog makes the next ShowDialog(999) rebuild it with the
+            // Removing the cached error dialog makes the next ShowDialog rebuild it with the
             // newest message instead of showing the old one.
-            RemoveDialog(999);
+            RemoveDialog(GlobalHelper._error_Dialog);
             GlobalHelper._lastErrorMessage = "";
         }
 

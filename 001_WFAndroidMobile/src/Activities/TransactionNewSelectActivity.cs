@@ -28,7 +28,6 @@ namespace WFAndroidMobile.Activities {
         private const int _nextActionDialog = 414;
         private const int _adhocDialog = 595;
         private const int _routingDialog = 853;
-        private const int DATE_DIALOG = 999;
 
         /// <summary>
         /// This is set only when the detail container exists. It decides which menu is inflated.
@@ -81,7 +80,7 @@ namespace WFAndroidMobile.Activities {
                 if (ex.InnerException != null) {
                     GlobalHelper._lastErrorMessage += " InnerEx: " + ex.InnerException.Message;
                 }
-                this.ShowDialog(DATE_DIALOG);
+                this.ShowDialog(GlobalHelper._error_Dialog);
             }
         }
 
@@ -144,7 +143,7 @@ namespace WFAndroidMobile.Activities {
                 if (ex.InnerException != null) {
                     GlobalHelper._lastErrorMessage += " InnerEx: " + ex.InnerException.Message;
                 }
-                this.ShowDialog(DATE_DIALOG);
+                this.ShowDialog(GlobalHelper._error_Dialog);
             }
             // This runs on both paths. On failure the catch already hid the dialog, so here it is
             // hidden a second time.
@@ -270,7 +269,7 @@ namespace WFAndroidMobile.Activities {
                         .SetNeutralButton(Resource.String.btn_ok, RestartActivity)
                         .Create();
                     }
-                case DATE_DIALOG: {
+                case GlobalHelper._error_Dialog: {
                         return dialogBuilder.SetTitle(Resource.String.error)
                         .SetMessage(message)
                         .SetCancelable(false)
@@ -293,7 +292,7 @@ namespace WFAndroidMobile.Activities {
         }
 
         private void ClearErrorDialog(object sender, DialogClickEventArgs e) {
-            this.RemoveDialog(DATE_DIALOG);
+            this.RemoveDialog(GlobalHelper._error_Dialog);
             GlobalHelper._lastErrorMessage = "";
         }
 
