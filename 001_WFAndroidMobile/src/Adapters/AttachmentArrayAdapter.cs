@@ -45,9 +45,9 @@ namespace WFAndroidMobile.Adapters
 
             if (convertView == null)
             {
-                LayoutInflater LayoutInflater = (LayoutInflater)_context.GetSystemService(Context.LayoutInflaterService);
+                LayoutInflater inflater = (LayoutInflater)_context.GetSystemService(Context.LayoutInflaterService);
                 var contextThemeWrapper = new ContextThemeWrapper(_context, Helpers.GlobalThemeHelper.GetThemeId(_context));
-                var localInflater = LayoutInflater.CloneInContext(contextThemeWrapper);
+                var localInflater = inflater.CloneInContext(contextThemeWrapper);
                 view = localInflater.Inflate(Resource.Layout.ListItem_Attachment, parent, false);
 
             }

@@ -21,7 +21,7 @@ namespace WFAndroidMobile.Adapters
     public class CalendarMonthDetailAdapter : BaseAdapter
     {
         private Context _context;
-        private List<CalendarDay> _calendarSettingsList = null;
+        private List<CalendarDay> _calendarDays = null;
         private string[] _weekdays = new string[]{"Sun", "Mon", "Tue", "Wed", "Thu", "Fri", "Sat"};
         private string[] _months = new string[]{"January", "February", "March", "April", "May", "June", "July", "August", "September", "October", "November", "December"};
 
@@ -59,13 +59,13 @@ namespace WFAndroidMobile.Adapters
         /// month is 1-based. The event list is copied once here, so later changes to the collection
         /// do not show until a new adapter is built.
         /// </summary>
-        public CalendarMonthDetailAdapter(Context _context, int month, int year)
+        public CalendarMonthDetailAdapter(Context context, int month, int year)
         {
-            this._context = _context;
+            this._context = context;
             this._month = month;
             this._year = year;
 
-            _calendarSettingsList = new List<CalendarDay>();
+            _calendarDays = new List<CalendarDay>();
 
             _calendarEventList = WFCoreLib.WorkflowBase.ViewModel_WFTimeManagement.TimeManagementCollection.ToList();
 
@@ -87,7 +87,7 @@ namespace WFAndroidMobile.Adapters
 
         public override int Count
         {
-            get { return _calendarSettingsList.Count; }
+            get { return _calendarDays.Count; }
         }
 
         public bool getShowOnlyCurrentMonth()
@@ -119,12 +119,12 @@ namespace WFAndroidMobile.Adapters
                 view = localInflater.Inflate(Resource.Layout.ListItem_CalendarDay, parent, false);
             }
 
-            CalendarDay calendarSettings = _calendarSettingsList[position];
+            CalendarDay calendarDay = _calendarDays[position];
 
-            string weekDay = getWeekDayAsString(calendarSettings.WeekDay);
+            string weekDay = getWeekDayAsString(calendarDay.WeekDay);
 
             // Parses a "yyyy-M-d" string built from the cell, which gives midnight of that day.
-            DateTime _date = (DateTime.Parse(calendarSettings.Year.ToString() + "-" + calendarSettings.Month.ToString() + "-" + calendarSettings.Day.ToString()));
+            DateTime _date = (DateTime.Parse(calendarDay.Year.ToString() + "-" + calendarDay.Month.ToString() + "-" + calendarDay.Day.ToString()));
 
             bool IsWeekend = false;
             if (weekDay.ToLower() == "sat" || weekDay.ToLower() == "sun")
@@ -194,14 +194,14 @@ namespace WFAndroidMobile.Adapters
             {
                 btnDay.Click -= dayClick;
             }
-            btnDay.Text = calendarSettings.Day.ToString();
+            btnDay.Text = calendarDay.Day.ToString();
             // Tag format is "day-MonthName-year", for example "5-March-2024". Month is converted
             // back to 0-based for the name lookup.
-            btnDay.Tag = calendarSettings.Day.ToString() + "-" + getMonthAsString(int.Parse(calendarSettings.Month.ToString()) - 1) + "-" + calendarSettings.Year.ToString();
+            btnDay.Tag = calendarDay.Day.ToString() + "-" + getMonthAsString(calendarDay.Month - 1) + "-" + calendarDay.Year.ToString();
 
             // The colour blocks run in order and an event overrides any earlier styling for that
             // cell.
-            if (calendarSettings.DayType == CalendarDayType.LeadingDay || calendarSettings.DayType == CalendarDayType.TrailingDay)
+            if (calendarDay.DayType == CalendarDayType.LeadingDay || calendarDay.DayType == CalendarDayType.TrailingDay)
             {
                 if (_showOnlyCurrentMonth)
                 {
@@ -214,7 +214,7 @@ namespace WFAndroidMobile.Adapters
                     btnDay.SetBackgroundResource(Resource.Color.lightgray);
                 }
             }
-            if (calendarSettings.DayType == CalendarDayType.NormalDay)
+            if (calendarDay.DayType == CalendarDayType.NormalDay)
             {
                 if (IsWeekend)
                 {
@@ -227,7 +227,7 @@ namespace WFAndroidMobile.Adapters
                     btnDay.SetBackgroundResource(Resource.Color.white);
                 }
             }
-            if (calendarSettings.DayType == CalendarDayType.Today)
+            if (calendarDay.DayType == CalendarDayType.Today)
             {
                 if (IsWeekend)
                 {
@@ -355,16 +355,16 @@ namespace WFAndroidMobile.Adapters
                 // The previous month's last days are built in the current month's calendar, and
                 // the Java calendar rolls them back across the month boundary. For a 30-day prior
                 // month and 3 blanks, the days are 28, 29 and 30.
-                currentWeekDay = new GregorianCalendar(year, asMonth, daysInPrevMonth - trailingSpaces + ((CalendarMonthDetailAdapter._dayOffSet)) + i).Get(CalendarField.DayOfWeek) - 1;
+                currentWeekDay = new GregorianCalendar(year, asMonth, daysInPrevMonth - trailingSpaces + _dayOffSet + i).Get(CalendarField.DayOfWeek) - 1;
 
                 day = new CalendarDay();
-                day.Day = daysInPrevMonth - trailingSpaces + ((CalendarMonthDetailAdapter._dayOffSet)) + i;
+                day.Day = daysInPrevMonth - trailingSpaces + _dayOffSet + i;
                 day.Month = prevMonth + 1;
                 day.Year = prevYear;
                 day.WeekDay = currentWeekDay;
                 day.DayType = CalendarDayType.TrailingDay;
 
-                _calendarSettingsList.Add(day);
+                _calendarDays.Add(day);
             }
 
             for (int j = 1; j <= _daysInMonth; j++)
@@ -382,7 +382,7 @@ namespace WFAndroidMobile.Adapters
                     day.WeekDay = currentWeekDay;
                     day.DayType = CalendarDayType.Today;
 
-                    _calendarSettingsList.Add(day);
+                    _calendarDays.Add(day);
                 }
                 else
                 {
@@ -393,14 +393,14 @@ namespace WFAndroidMobile.Adapters
                     day.WeekDay = currentWeekDay;
                     day.DayType = CalendarDayType.NormalDay;
 
-                    _calendarSettingsList.Add(day);
+                    _calendarDays.Add(day);
                 }
             }
 
             // The bound is re-read as cells are added, and it is the count modulo 7 rather than
             // the gap to 7. For example, 33 cells add cells while i < 33%7 grows, not the 2 needed
             // to fill the row.
-            for (int i = 0; i < (_calendarSettingsList.Count % 7); i++)
+            for (int i = 0; i < (_calendarDays.Count % 7); i++)
             {
                 // The weekday comes from the current month's date i+1, not from the next month's.
                 currentWeekDay = new GregorianCalendar(year, asMonth, i + 1).Get(CalendarField.DayOfWeek) - 1;
@@ -412,7 +412,7 @@ namespace WFAndroidMobile.Adapters
                 day.WeekDay = currentWeekDay;
                 day.DayType = CalendarDayType.LeadingDay;
 
-                _calendarSettingsList.Add(day);
+                _calendarDays.Add(day);
             }
         }
 

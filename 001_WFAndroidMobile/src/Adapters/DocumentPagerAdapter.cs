@@ -11,7 +11,6 @@ using AndroidX.ViewPager.Widget;
 using WFAndroidMobile.Fragments;
 using WFAndroidMobile.Helpers;
 using WFCoreLib.DataModels.Workflow;
-using WFCoreLib.ViewModels.Workflow;
 using static WFCoreLib.WorkflowBase;
 using Fragment = AndroidX.Fragment.App.Fragment;
 
@@ -91,7 +90,7 @@ namespace WFAndroidMobile.Adapters
 
         /// <summary>
         /// async void: nothing can catch an exception thrown from here, so a failure is shown in
-        /// the hosting activity's error dialog 999 instead.
+        /// the hosting activity's error dialog instead.
         /// </summary>
         private async void LoadRoutingHistory()
         {
@@ -103,7 +102,7 @@ namespace WFAndroidMobile.Adapters
             catch (Exception ex)
             {
                 GlobalHelper._lastErrorMessage = ex.Message;
-                ((Activity)_context).ShowDialog(999);
+                ((Activity)_context).ShowDialog(GlobalHelper._error_Dialog);
             }
         }
 

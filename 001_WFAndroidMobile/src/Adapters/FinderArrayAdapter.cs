@@ -43,8 +43,8 @@ namespace WFAndroidMobile.Adapters
             {
                 if (convertView == null)
                 {
-                    LayoutInflater LayoutInflater = (LayoutInflater)_context.GetSystemService(Context.LayoutInflaterService);
-                    var localInflater = LayoutInflater.CloneInContext(new ContextThemeWrapper(_context, Helpers.GlobalThemeHelper.GetThemeId(_context)));
+                    LayoutInflater inflater = (LayoutInflater)_context.GetSystemService(Context.LayoutInflaterService);
+                    var localInflater = inflater.CloneInContext(new ContextThemeWrapper(_context, Helpers.GlobalThemeHelper.GetThemeId(_context)));
                     view = localInflater.Inflate(Resource.Layout.ListItem_Finder, parent, false);
                 }
                 else

@@ -29,8 +29,8 @@ namespace WFAndroidMobile.Adapters
             View view = null;
             if (convertView == null)
             {
-                LayoutInflater LayoutInflater = (LayoutInflater)_context.GetSystemService(Context.LayoutInflaterService);
-                var localInflater = LayoutInflater.CloneInContext(new ContextThemeWrapper(_context, Helpers.GlobalThemeHelper.GetThemeId(_context)));
+                LayoutInflater inflater = (LayoutInflater)_context.GetSystemService(Context.LayoutInflaterService);
+                var localInflater = inflater.CloneInContext(new ContextThemeWrapper(_context, Helpers.GlobalThemeHelper.GetThemeId(_context)));
                 view = localInflater.Inflate(Resource.Layout.ListItem_InboxCount, parent, false);
             }
             else
@@ -68,9 +68,8 @@ namespace WFAndroidMobile.Adapters
         /// </summary>
         public override View GetDropDownView(int position, View convertView, ViewGroup parent)
         {
-            LayoutInflater LayoutInflater = (LayoutInflater)_context.GetSystemService(Context.LayoutInflaterService);
-            View view = convertView ?? LayoutInflater.Inflate(Resource.Layout.ListItem_InboxCount, parent, false);
-            LayoutInflater = null;
+            LayoutInflater inflater = (LayoutInflater)_context.GetSystemService(Context.LayoutInflaterService);
+            View view = convertView ?? inflater.Inflate(Resource.Layout.ListItem_InboxCount, parent, false);
 
             TextView lblProcessName = view.FindViewById<TextView>(Resource.Id.lblProcessName);
             TextView lblHighCount = view.FindViewById<TextView>(Resource.Id.lblHighCount);

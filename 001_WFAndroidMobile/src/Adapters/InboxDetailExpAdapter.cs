@@ -75,57 +75,57 @@ namespace WFAndroidMobile.Adapters
             Button btnDisplay = convertedView.FindViewById<Button>(Resource.Id.btnDisplay);
             LinearLayout layoutActions = convertedView.FindViewById<LinearLayout>(Resource.Id.layoutActions);
 
-            brivoNorDocumentHeaderData brivoNorDocumentHeaderData = _values[groupPosition];
+            brivoNorDocumentHeaderData documentHeader = _values[groupPosition];
 
             // Null or empty fields are written as empty text so that a recycled view never keeps
             // text from another document.
-            if (string.IsNullOrEmpty(brivoNorDocumentHeaderData.Info1Label))
+            if (string.IsNullOrEmpty(documentHeader.Info1Label))
             {
                 txtInfo1Label.Text = "";
             }
             else
             {
-                txtInfo1Label.Text = brivoNorDocumentHeaderData.Info1Label;
+                txtInfo1Label.Text = documentHeader.Info1Label;
             }
-            if (string.IsNullOrEmpty(brivoNorDocumentHeaderData.Info1Value))
+            if (string.IsNullOrEmpty(documentHeader.Info1Value))
             {
                 txtInfo1Value.Text = "";
             }
             else
             {
-                txtInfo1Value.Text = brivoNorDocumentHeaderData.Info1Value;
+                txtInfo1Value.Text = documentHeader.Info1Value;
             }
-            if (string.IsNullOrEmpty(brivoNorDocumentHeaderData.Info2Label))
+            if (string.IsNullOrEmpty(documentHeader.Info2Label))
             {
                 txtInfo2Label.Text = "";
             }
             else
             {
-                txtInfo2Label.Text = brivoNorDocumentHeaderData.Info2Label;
+                txtInfo2Label.Text = documentHeader.Info2Label;
             }
-            if (string.IsNullOrEmpty(brivoNorDocumentHeaderData.Info2Value))
+            if (string.IsNullOrEmpty(documentHeader.Info2Value))
             {
                 txtInfo2Value.Text = "";
             }
             else
             {
-                txtInfo2Value.Text = brivoNorDocumentHeaderData.Info2Value;
+                txtInfo2Value.Text = documentHeader.Info2Value;
             }
-            if (string.IsNullOrEmpty(brivoNorDocumentHeaderData.Info3Label))
+            if (string.IsNullOrEmpty(documentHeader.Info3Label))
             {
                 txtInfo3Label.Text = "";
             }
             else
             {
-                txtInfo3Label.Text = brivoNorDocumentHeaderData.Info3Label;
+                txtInfo3Label.Text = documentHeader.Info3Label;
             }
-            if (string.IsNullOrEmpty(brivoNorDocumentHeaderData.Info3Value))
+            if (string.IsNullOrEmpty(documentHeader.Info3Value))
             {
                 txtInfo3Value.Text = "";
             }
             else
             {
-                txtInfo3Value.Text = brivoNorDocumentHeaderData.Info3Value;
+                txtInfo3Value.Text = documentHeader.Info3Value;
             }
 
             // The strip is emptied and its buttons built again on every call, so a recycled view
@@ -133,15 +133,15 @@ namespace WFAndroidMobile.Adapters
             // showed before.
             layoutActions.RemoveAllViews();
             layoutActions.SetBackgroundResource(Resource.Drawable.myborder);
-            foreach (brivoNorActionBarList item in brivoNorDocumentHeaderData.ActionBarList)
+            foreach (brivoNorActionBarList item in documentHeader.ActionBarList)
             {
                 // Ad hoc (aAddHoc) is never offered as a quick action, so it gets no button or spacer.
-                if (Convert.ToInt32(item.Key) != (int)RoutingAction.aAddHoc)
+                if (item.Key != (int)RoutingAction.aAddHoc)
                 {
                     ImageView imgAction = new ImageView(_context);
                     // The tag carries "RoutingID;ActionKey", for example "1042;3".
                     // RoutingAction_Click splits it on ';' and expects exactly two parts.
-                    imgAction.Tag = brivoNorDocumentHeaderData.RoutingID + ";" + item.Key;
+                    imgAction.Tag = documentHeader.RoutingID + ";" + item.Key;
 
                     var px = GlobalHelper.ConvertPixelsToDp(50);
                     imgAction.SetMinimumWidth(px);
@@ -178,7 +178,7 @@ namespace WFAndroidMobile.Adapters
                                 Console.WriteLine(action.ToString());
                                 break;
                         }
-                    };
+                    }
 
                     imgAction.Click += RoutingAction_Click;
                     layoutActions.AddView(imgAction);
@@ -202,7 +202,7 @@ namespace WFAndroidMobile.Adapters
         /// <summary>
         /// Routes the document straight from the summary with a fixed comment, an empty form and no
         /// attachments. It then reloads the inbox and shows the routing dialog. Any failure hides
-        /// the progress dialog and shows dialog 999 with the exception message.
+        /// the progress dialog and shows the error dialog with the exception message.
         /// </summary>
         private async void RoutingAction_Click(object sender, EventArgs e)
         {
@@ -256,8 +256,6 @@ namespace WFAndroidMobile.Adapters
                         GlobalHelper._currentRoutingStatus = GlobalHelper._currentRoutingStatus.Trim(", ".ToCharArray()) + ".";
                         GlobalHelper.HideProgressDialog();
                         ((Activity)_context).ShowDialog(_routingDialog);
-                        UserCredential = null;
-                        result = null;
                     }
                     else
                     {
@@ -273,7 +271,7 @@ namespace WFAndroidMobile.Adapters
             {
                 GlobalHelper.HideProgressDialog();
                 GlobalHelper._lastErrorMessage = ex.Message;
-                ((Activity)_context).ShowDialog(999);
+                ((Activity)_context).ShowDialog(GlobalHelper._error_Dialog);
             }
         }
 
@@ -326,15 +324,15 @@ namespace WFAndroidMobile.Adapters
             Button btnDuration = convertedView.FindViewById<Button>(Resource.Id.btnDuration);
             Button btnActions = convertedView.FindViewById<Button>(Resource.Id.btnActions);
 
-            brivoNorDocumentHeaderData brivoNorDocumentHeaderData = _values[groupPosition];
+            brivoNorDocumentHeaderData documentHeader = _values[groupPosition];
             // The group position is stored in the tag so that one click handler, attached once,
             // still opens whichever document the recycled view currently shows.
             btnActions.Tag = groupPosition;
 
-            btnDuration.Text = brivoNorDocumentHeaderData.Duration.ToString();
+            btnDuration.Text = documentHeader.Duration.ToString();
             // Urgency 1 uses a circle with black duration text. Urgency 2 and every other value
             // use white text on a different circle.
-            switch (brivoNorDocumentHeaderData.Urgency)
+            switch (documentHeader.Urgency)
             {
                 case 1:
                     imgUrgency.SetBackgroundResource(Resource.Drawable.circle1);
@@ -350,11 +348,9 @@ namespace WFAndroidMobile.Adapters
                     break;
             }
 
-            txtDescription.Text = brivoNorDocumentHeaderData.DocDesc;
-            txtDateTime.Text = brivoNorDocumentHeaderData.Created;
+            txtDescription.Text = documentHeader.DocDesc;
+            txtDateTime.Text = documentHeader.Created;
 
-
-            brivoNorDocumentHeaderData = null;
 
             if (convertView == null)
             {
@@ -427,7 +423,7 @@ namespace WFAndroidMobile.Adapters
                 {
                     GlobalHelper._lastErrorMessage += " InnerEx: " + ex.InnerException.Message;
                 }
-                ((Activity)_context).ShowDialog(999);
+                ((Activity)_context).ShowDialog(GlobalHelper._error_Dialog);
                 GlobalHelper.HideProgressDialog();
             }
         }

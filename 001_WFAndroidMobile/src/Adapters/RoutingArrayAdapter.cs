@@ -37,19 +37,19 @@ namespace WFAndroidMobile.Adapters
             TextView txtActionedBy = view.FindViewById<TextView>(Resource.Id.txtActionedBy);
             ImageView imgUserPhoto = view.FindViewById<ImageView>(Resource.Id.imgUserPhoto);
  
-            brivoNorRoutingHistory brivoNorDocumentHeaderData = _values[position];
-            txtActionedFor.Text = StripHTML(brivoNorDocumentHeaderData.Comments);
-            txtActionedBy.Text = "Actioned by " + brivoNorDocumentHeaderData.UserFullName + " " + brivoNorDocumentHeaderData.RoutedDate.ToString("d");
+            brivoNorRoutingHistory routingHistory = _values[position];
+            txtActionedFor.Text = StripHTML(routingHistory.Comments);
+            txtActionedBy.Text = "Actioned by " + routingHistory.UserFullName + " " + routingHistory.RoutedDate.ToString("d");
 
             // This row's phone number goes in the photo's tag on every call, and the dial handler,
             // attached only on first inflation, reads it there, so a recycled view dials the user
             // it now shows. A user without a number leaves the tag empty.
             imgUserPhoto.Tag = null;
-            if (GlobalHelper._historyImageList.ContainsKey(brivoNorDocumentHeaderData.UserID))
+            if (GlobalHelper._historyImageList.ContainsKey(routingHistory.UserID))
             {
                 // The phone list is indexed by the same key that was checked in the image
                 // list, so both lists must contain the same user ids.
-                var phone = GlobalHelper._historyPhoneList[brivoNorDocumentHeaderData.UserID];
+                var phone = GlobalHelper._historyPhoneList[routingHistory.UserID];
                 if (!string.IsNullOrEmpty(phone))
                 {
                     imgUserPhoto.Tag = phone;
@@ -82,9 +82,9 @@ namespace WFAndroidMobile.Adapters
             // The previous photo is cleared first, and a photo is set only when one decodes, so a
             // recycled view never keeps the previous user's photo.
             imgUserPhoto.SetImageBitmap(null);
-            if (GlobalHelper._historyImageList.ContainsKey(brivoNorDocumentHeaderData.UserID))
+            if (GlobalHelper._historyImageList.ContainsKey(routingHistory.UserID))
             {
-                Bitmap bitmap = GlobalHelper.GetImagefromString(GlobalHelper._historyImageList[brivoNorDocumentHeaderData.UserID]);
+                Bitmap bitmap = GlobalHelper.GetImagefromString(GlobalHelper._historyImageList[routingHistory.UserID]);
                 if (bitmap != null)
                 {
                     imgUserPhoto.SetImageBitmap(bitmap);

@@ -9,7 +9,7 @@ namespace WFAndroidMobile.Adapters
 {
     /// <summary>
     /// Tabs for creating a transaction: header, attachments and comments, plus a detail tab when
-    /// the form has a comment block.
+    /// the form has a detail grid or detail report block.
     /// </summary>
     public class TransactionNewPagerAdapter : FragmentPagerAdapter
     {
@@ -32,21 +32,21 @@ namespace WFAndroidMobile.Adapters
                 // blocks do not change it. With no blocks the count is 3.
                 if (_count == 0)
                 {
-                    bool isCommentBlock = false;
+                    bool hasDetailBlock = false;
                     if (TrxHelper._trx.Form.Blocks != null)
                     {
                         foreach (brivoNorBlockObject item in TrxHelper._trx.Form.Blocks)
                         {
                             if (item.blockType == BlockAttributes.BlockType.DetailGrid || item.blockType == BlockAttributes.BlockType.DetailReport)
                             {
-                                isCommentBlock = true;
+                                hasDetailBlock = true;
                                 break;
                             }
                         }
 
                     }
 
-                    if (isCommentBlock)
+                    if (hasDetailBlock)
                     {
                         _count = 4;
                     }

@@ -39,7 +39,7 @@ namespace WFAndroidMobile.Adapters
         public override Java.Lang.Object GetChild(int groupPosition, int childPosition)
         {
             // Falls back to an empty string when the indexes do not resolve, after the shared
-            // error dialog 999 has been requested.
+            // error dialog has been requested.
             string child = "";
 
             try
@@ -51,7 +51,7 @@ namespace WFAndroidMobile.Adapters
                 GlobalHelper.HideProgressDialog();
                 GlobalHelper._lastErrorMessage = ex.Message;
                 if (ex.InnerException != null) GlobalHelper._lastErrorMessage = GlobalHelper._lastErrorMessage + " InnerEx: " + ex.InnerException.Message;
-                ((Activity)_context).ShowDialog(999);
+                ((Activity)_context).ShowDialog(GlobalHelper._error_Dialog);
             }
 
             return child;
@@ -59,7 +59,7 @@ namespace WFAndroidMobile.Adapters
 
         public override long GetChildId(int groupPosition, int childPosition)
         {
-            return (long)childPosition;
+            return childPosition;
         }
 
         public override int GetChildrenCount(int groupPosition)
@@ -77,7 +77,7 @@ namespace WFAndroidMobile.Adapters
                 GlobalHelper.HideProgressDialog();
                 GlobalHelper._lastErrorMessage = ex.Message;
                 if (ex.InnerException != null) GlobalHelper._lastErrorMessage = GlobalHelper._lastErrorMessage + " InnerEx: " + ex.InnerException.Message;
-                ((Activity)_context).ShowDialog(999);
+                ((Activity)_context).ShowDialog(GlobalHelper._error_Dialog);
             }
 
             return result;
@@ -85,7 +85,7 @@ namespace WFAndroidMobile.Adapters
 
         public override Java.Lang.Object GetGroup(int groupPosition)
         {
-            return (Java.Lang.Object) _values[groupPosition].ProcessName.ToString();
+            return _values[groupPosition].ProcessName.ToString();
         }
 
 
@@ -95,7 +95,7 @@ namespace WFAndroidMobile.Adapters
         /// </summary>
         public override long GetGroupId(int groupPosition)
         {
-            return (long)0;
+            return 0;
         }
 
         public override int GroupCount
@@ -108,25 +108,25 @@ namespace WFAndroidMobile.Adapters
 
         public override View GetChildView(int groupPosition, int childPosition, bool isLastChild, View convertView, ViewGroup parent)
         {
-            View View = null;
+            View view = null;
 
             try
             {
-                if ((convertView != null) ) View = convertView;
-                else View = ((LayoutInflater)_context.GetSystemService(Context.LayoutInflaterService)).Inflate(Resource.Layout.listviewrolechildrow, parent, false);
+                if (convertView != null) view = convertView;
+                else view = ((LayoutInflater)_context.GetSystemService(Context.LayoutInflaterService)).Inflate(Resource.Layout.listviewrolechildrow, parent, false);
 
-                TextView textView = (TextView)View.FindViewById(Resource.Id.userlist_child_txt);
+                TextView textView = (TextView)view.FindViewById(Resource.Id.userlist_child_txt);
                 textView.Text = _values[groupPosition].ListOfRoles[childPosition];
 
 
-                Button btnInboxArrow = (Button)View.FindViewById(Resource.Id.btnRoleArrow);
+                Button btnRoleArrow = (Button)view.FindViewById(Resource.Id.btnRoleArrow);
                 // The positions go in the tag as "group;child" on every call, so the one click
                 // handler, attached when the row is first inflated, still starts the process and
                 // role that a recycled row now shows.
-                btnInboxArrow.Tag = groupPosition + ";" + childPosition;
+                btnRoleArrow.Tag = groupPosition + ";" + childPosition;
                 if ((convertView == null))
                 {
-                    btnInboxArrow.Click += (obj, args) =>
+                    btnRoleArrow.Click += (obj, args) =>
                     {
                        string[] positions = ((Button)obj).Tag.ToString().Split(';');
                        int groupIndex = Int32.Parse(positions[0]);
@@ -143,28 +143,28 @@ namespace WFAndroidMobile.Adapters
                 GlobalHelper.HideProgressDialog();
                 GlobalHelper._lastErrorMessage = ex.Message;
                 if (ex.InnerException != null) GlobalHelper._lastErrorMessage = GlobalHelper._lastErrorMessage + " InnerEx: " + ex.InnerException.Message;
-                ((Activity)_context).ShowDialog(999);
+                ((Activity)_context).ShowDialog(GlobalHelper._error_Dialog);
             }
 
             // Stays null if inflation itself threw.
-            return View;
+            return view;
         }
 
         public override View GetGroupView(int groupPosition, bool isExpanded, View convertView, ViewGroup parent)
         {
-            View View = null;
+            View view = null;
 
             try
             {
                 // Reuses the recycled row when given; otherwise inflates without attaching, since
                 // the list view adds it to the parent.
-                if ((convertView != null) ) View = convertView;
-                else View = ((LayoutInflater)_context.GetSystemService(Context.LayoutInflaterService)).Inflate(Resource.Layout.listviewrolegroup, parent, false);
+                if (convertView != null) view = convertView;
+                else view = ((LayoutInflater)_context.GetSystemService(Context.LayoutInflaterService)).Inflate(Resource.Layout.listviewrolegroup, parent, false);
 
-                TextView textView = (TextView)View.FindViewById(Resource.Id.userlist_row_header_txt);
+                TextView textView = (TextView)view.FindViewById(Resource.Id.userlist_row_header_txt);
 
-                brivoNorNewTransactionType groupInbox = _values[groupPosition];
-                textView.Text = groupInbox.ProcessName;
+                brivoNorNewTransactionType transactionType = _values[groupPosition];
+                textView.Text = transactionType.ProcessName;
 
             }
             catch (Exception ex)
@@ -172,10 +172,10 @@ namespace WFAndroidMobile.Adapters
                 GlobalHelper.HideProgressDialog();
                 GlobalHelper._lastErrorMessage = ex.Message;
                 if (ex.InnerException != null) GlobalHelper._lastErrorMessage = GlobalHelper._lastErrorMessage + " InnerEx: " + ex.InnerException.Message;
-                ((Activity)_context).ShowDialog(999);
+                ((Activity)_context).ShowDialog(GlobalHelper._error_Dialog);
             }
 
-            return View;
+            return view;
         }
     }
 }
