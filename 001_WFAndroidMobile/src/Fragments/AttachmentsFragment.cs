@@ -54,9 +54,9 @@ namespace WFAndroidMobile.Fragments
             HasOptionsMenu = true;
         }
 
-        public override void OnViewCreated(Android.Views.View p0, Bundle p1)
+        public override void OnViewCreated(Android.Views.View view, Bundle savedInstanceState)
         {
-            base.OnViewCreated(p0, p1);
+            base.OnViewCreated(view, savedInstanceState);
             ((TransactionReviewFragment)ParentFragment)._frgAttachment = this;
         }
         public override void OnResume()
@@ -108,7 +108,7 @@ namespace WFAndroidMobile.Fragments
         public override void OnActivityResult(int requestCode, int resultCode, Intent data)
         {
             base.OnActivityResult(requestCode, resultCode, data);
-            if (resultCode != 0) // actually done
+            if (resultCode != (int)Android.App.Result.Canceled) // actually done
             {
                 switch (requestCode)
                 {
@@ -197,14 +197,14 @@ namespace WFAndroidMobile.Fragments
                             {
                                 if (att.UniqueID == atmt.UniqueID)
                                 {
-                                    if (att.ObjectState == 0) //New file
+                                    if (att.ObjectState == (int)brivoNorObjectStates.Create) //New file
                                     {
                                         index = WorkflowBase.ViewModel_WFTransaction.Transaction.AttachmentList.IndexOf(att);
                                         break;
                                     }
                                     else //Modify object state -> remove on save
                                     {
-                                        att.ObjectState = 2;
+                                        att.ObjectState = (int)brivoNorObjectStates.Delete;
                                     }
                                 }
                             }
@@ -236,20 +236,19 @@ namespace WFAndroidMobile.Fragments
             // DocumentProvider
             if (Build.VERSION.SdkInt >= BuildVersionCodes.Kitkat && DocumentsContract.IsDocumentUri(Activity, uri))
             {
-                char[] chars = new char[] { ':' };
                 string documentId = DocumentsContract.GetDocumentId(uri);
                 string[] split = documentId.Split(':');
-                string res = "";
+                string id = "";
                 string type= "";
                 if (split.Length == 2)
                 {
                     type = split[0];
-                    res = split[1];
+                    id = split[1];
                 }
                 if (isExternalStorageDocument(uri))
                 {
                     if ("primary".Equals(type.ToLower()))
-                        return Android.OS.Environment.ExternalStorageDirectory+"/"+res;
+                        return Android.OS.Environment.ExternalStorageDirectory+"/"+id;
                 }
                 else if (isDownloadsDocument(uri))
                 {
@@ -274,7 +273,7 @@ namespace WFAndroidMobile.Fragments
                         contentUri = Android.Provider.MediaStore.Audio.Media.ExternalContentUri;
                     }
                     string selection = "_id=?";
-                    string[] selectionArgs = new string[] { res };
+                    string[] selectionArgs = new string[] { id };
 
                     return getDataColumn(Activity, contentUri, selection, selectionArgs);
                 }
@@ -375,7 +374,7 @@ namespace WFAndroidMobile.Fragments
                 att.Description = "Uploaded from eW mobile";
                 
                 att.Attachment = System.Convert.ToBase64String(imageBytes);
-                att.ObjectState = 0;
+                att.ObjectState = (int)brivoNorObjectStates.Create;
                 att.IsAttachment = true;
                 WorkflowBase.ViewModel_WFTransaction.Transaction.AttachmentList.Add(att);
             }
@@ -385,13 +384,13 @@ namespace WFAndroidMobile.Fragments
         private string filename = "";
         private async void TakePicture()
         {
-            var c = Xamarin.Essentials.Preferences.Get("camCount", 0);
-            c = c + 1;
-            Xamarin.Essentials.Preferences.Set("camCount", c);
+            var camCount = Xamarin.Essentials.Preferences.Get("camCount", 0);
+            camCount = camCount + 1;
+            Xamarin.Essentials.Preferences.Set("camCount", camCount);
             var mediaPhoto = new Plugin.Media.Abstractions.StoreCameraMediaOptions()
             {
                 Directory = "eWF_Camera",
-                Name = $"eWF_Camera_{c}.jpg",
+                Name = $"eWF_Camera_{camCount}.jpg",
                 PhotoSize = PhotoSize.Medium,
                 CompressionQuality = 80
             };
@@ -433,7 +432,7 @@ namespace WFAndroidMobile.Fragments
             att.AttachedDate = System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss");
             att.Description = "Uploaded from eW mobile";
             att.Attachment = System.Convert.ToBase64String(content);
-            att.ObjectState = 0;
+            att.ObjectState = (int)brivoNorObjectStates.Create;
             att.IsAttachment = true;
             WorkflowBase.ViewModel_WFTransaction.Transaction.AttachmentList.Add(att);
 
@@ -466,7 +465,7 @@ namespace WFAndroidMobile.Fragments
             att.AttachedDate = System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss");
             att.Description = "Uploaded from eW mobile";
             att.Attachment = System.Convert.ToBase64String(content);
-            att.ObjectState = 0;
+            att.ObjectState = (int)brivoNorObjectStates.Create;
             att.IsAttachment = true;
             WorkflowBase.ViewModel_WFTransaction.Transaction.AttachmentList.Add(att);
 
@@ -492,7 +491,7 @@ namespace WFAndroidMobile.Fragments
                         try
                         {
                             attachments = new System.Collections.ObjectModel.ObservableCollection<brivoNorAttachmentList>(
-                                WorkflowBase.ViewModel_WFTransaction.Transaction.AttachmentList.Where(att => att.ObjectState != 2));
+                                WorkflowBase.ViewModel_WFTransaction.Transaction.AttachmentList.Where(att => att.ObjectState != (int)brivoNorObjectStates.Delete));
                         }
                         catch (System.Exception ex)
                         {
@@ -561,8 +560,8 @@ namespace WFAndroidMobile.Fragments
                         fileoutStream.Write(bytesData);
                         fileoutStream.Close();
 
-                        Java.IO.File file1 = new Java.IO.File(newPath);
-                        Helpers.GlobalFileHelper.OpenFile(Activity, file1);
+                        Java.IO.File savedFile = new Java.IO.File(newPath);
+                        Helpers.GlobalFileHelper.OpenFile(Activity, savedFile);
 
                     }
                     else
@@ -597,7 +596,7 @@ namespace WFAndroidMobile.Fragments
         private string GetFileName(Context context, Uri uri)
         {
             string result = string.Empty;
-            string[] projection = { "_display_name" };
+            string[] projection = { MediaStore.MediaColumns.DisplayName };
 
             var cursor = context.ContentResolver.Query(uri, projection, null, null, null);
             if (cursor != null)
@@ -650,7 +649,7 @@ namespace WFAndroidMobile.Fragments
                     att.Description = "Uploaded from eW mobile";
                     att.Attachment = System.Convert.ToBase64String(byteData);
                     att.IsAttachment = true;
-                    att.ObjectState = 0;
+                    att.ObjectState = (int)brivoNorObjectStates.Create;
                     att.FilePath = fileResult.FullPath;
                     WorkflowBase.ViewModel_WFTransaction.Transaction.AttachmentList.Add(att);
                 }

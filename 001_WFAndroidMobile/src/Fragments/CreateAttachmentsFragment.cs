@@ -68,9 +68,9 @@ namespace WFAndroidMobile.Fragments
             HasOptionsMenu = true;
         }
 
-        public override void OnViewCreated(View p0, Bundle p1)
+        public override void OnViewCreated(View view, Bundle savedInstanceState)
         {
-            base.OnViewCreated(p0, p1);
+            base.OnViewCreated(view, savedInstanceState);
 
             ((TransactionNewFragment)ParentFragment)._frgAttachment = this;
         }
@@ -136,7 +136,7 @@ namespace WFAndroidMobile.Fragments
         {
             base.OnActivityResult(requestCode, resultCode, data);
 
-            if (resultCode != 0)
+            if (resultCode != (int)Android.App.Result.Canceled)
             {
                 switch (requestCode)
                 {
@@ -254,7 +254,7 @@ namespace WFAndroidMobile.Fragments
                 {
                     if ("content".Equals(uri.Scheme.ToLower()))
                     {
-                        return getDataColumn((Context)this.Activity, uri, null, null);
+                        return getDataColumn(this.Activity, uri, null, null);
                     }
                     else if ("file".Equals(uri.Scheme.ToLower()))
                     {
@@ -538,7 +538,7 @@ namespace WFAndroidMobile.Fragments
             byte[] AudioBytes = GlobalFileHelper.readFile(_file);
             brivoNorAttachmentList _attachment = new brivoNorAttachmentList
             {
-                ProcessID = Convert.ToInt32(TrxHelper._processID),
+                ProcessID = TrxHelper._processID,
                 UniqueID = GetRandomUID(),
                 FileName = _file.Name,
                 AttachedDate = System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"),
@@ -629,11 +629,10 @@ namespace WFAndroidMobile.Fragments
 
                 if (!fileCheck.Exists())
                 {
-                    var cred = WorkflowBase.CurrentUserCredentials;
                     brivoNorAttachmentList att = AttachmentItem;
                     if (att != null && att.Attachment != null)
                     {
-                        var stream = Convert.FromBase64String(att.Attachment.ToString());
+                        var attachmentBytes = Convert.FromBase64String(att.Attachment.ToString());
 
                         var attachmentsDir = Android.OS.Environment.ExternalStorageDirectory + "/ValsaBex/Attachments/";
                         var newFilePath = System.IO.Path.Combine(attachmentsDir, att.FileName);
@@ -647,7 +646,7 @@ namespace WFAndroidMobile.Fragments
                             fileCreate.CreateNewFile();
                         }
                         var outfile = new FileOutputStream(newFilePath);
-                        outfile.Write(stream);
+                        outfile.Write(attachmentBytes);
                         outfile.Close();
 
                         var file = new File(newFilePath);
@@ -696,9 +695,7 @@ namespace WFAndroidMobile.Fragments
             var toNumber = 2147482647;
 
             Random rand = new Random();
-            var attNumber = rand.Next(fromNumber, toNumber);
-
-            return attNumber;
+            return rand.Next(fromNumber, toNumber);
         }
 
         private string GetFileName(Context context, Android.Net.Uri uri)

@@ -25,8 +25,8 @@ namespace WFAndroidMobile.Fragments
 
         public override View OnCreateView(LayoutInflater inflator, ViewGroup container, Bundle savedInstanceState)
         {
-            var WrappedInflator = new ContextThemeWrapper(Activity, GlobalThemeHelper.GetThemeId(Activity));
-            var _view = inflator.CloneInContext(WrappedInflator).Inflate(Resource.Layout.phRespondLayoutComments, container, false);
+            var contextThemeWrapper = new ContextThemeWrapper(Activity, GlobalThemeHelper.GetThemeId(Activity));
+            var _view = inflator.CloneInContext(contextThemeWrapper).Inflate(Resource.Layout.phRespondLayoutComments, container, false);
 
             _txtCreateComment = _view.FindViewById<EditText>(Resource.Id.txtCreateComment);
             _txtCreateComment.TextChanged += txtComment_TextChanged;

@@ -105,9 +105,7 @@ namespace WFAndroidMobile.Fragments
         }
         public override bool OnOptionsItemSelected(IMenuItem item)
         {
-            int i = item.ItemId;
-
-            if (i == Resource.Id.detailActionAdd)
+            if (item.ItemId == Resource.Id.detailActionAdd)
             {
                 _rowID=-1;
                 ShowAddForm();
@@ -288,17 +286,17 @@ namespace WFAndroidMobile.Fragments
                                 tv.Text = field.FieldDescLoc;
                                 int padding = GlobalHelper.ConvertDpToPixels(20);
                                 tv.SetPadding(2, padding, 2, padding);
-                                LinearLayout.LayoutParams lp0 = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent, 0.6f);
-                                ll.AddView(tv, lp0);
+                                LinearLayout.LayoutParams labelParams = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent, 0.6f);
+                                ll.AddView(tv, labelParams);
 
-                                LinearLayout.LayoutParams lp = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent, 0.4f);
+                                LinearLayout.LayoutParams valueParams = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent, 0.4f);
                                 // A field whose control type has no display view, or whose value
                                 // fails to convert, returns null here. That aborts the whole list
                                 // and reaches the error dialog through the catch below.
                                 View view_field = this.BuildField(block, field, strVal);
                                 if (view_field != null)
                                 {
-                                    ll.AddView(view_field, lp);
+                                    ll.AddView(view_field, valueParams);
                                 }
                                 else
                                 {
@@ -311,7 +309,7 @@ namespace WFAndroidMobile.Fragments
                     }
                     // The Tag holds the row index as a string; llRecordContainer_Click accepts
                     // only tags that parse as integers.
-                    llRecordContainer.Tag = ((object)ind).ToString();
+                    llRecordContainer.Tag = ind.ToString();
                     llRecordContainer.Clickable = true;
                     llRecordContainer.Click += new EventHandler(llRecordContainer_Click);
                     _llDetailBlocks.AddView(llRecordContainer);
@@ -335,7 +333,7 @@ namespace WFAndroidMobile.Fragments
             }
             catch (Exception ex)
             {
-                // Any failure while building the cards is shown through the activity's dialog 999,
+                // Any failure while building the cards is shown through the activity's error dialog,
                 // with the message left in GlobalHelper._lastErrorMessage.
                 GlobalHelper.HideProgressDialog();
                 GlobalHelper._lastErrorMessage = ex.Message;
@@ -343,7 +341,7 @@ namespace WFAndroidMobile.Fragments
                 {
                     GlobalHelper._lastErrorMessage += " InnerEx: " + ex.InnerException.Message;
                 }
-                Activity.ShowDialog(999);
+                Activity.ShowDialog(GlobalHelper._error_Dialog);
             }
         }
         /// <summary>
@@ -460,12 +458,12 @@ namespace WFAndroidMobile.Fragments
                         }
                         return cbx;
                     case FieldAttributes.ControlType.ctMemo:
-                        var edToDo = new TextView(Activity) { Id = Resource.Id.txtvFieldValue, Gravity = GravityFlags.Left };
-                        edToDo.SetTextAppearance(Activity, _textAppearance);
-                        edToDo.SetTextColor(Activity.Resources.GetColorStateList(Resource.Color.goblue));
-                        edToDo.SetSingleLine(false);
-                        edToDo.Text = stringValue;
-                        return edToDo;
+                        var txtMemo = new TextView(Activity) { Id = Resource.Id.txtvFieldValue, Gravity = GravityFlags.Left };
+                        txtMemo.SetTextAppearance(Activity, _textAppearance);
+                        txtMemo.SetTextColor(Activity.Resources.GetColorStateList(Resource.Color.goblue));
+                        txtMemo.SetSingleLine(false);
+                        txtMemo.Text = stringValue;
+                        return txtMemo;
                     default:
                         return null;
                 }
@@ -480,9 +478,9 @@ namespace WFAndroidMobile.Fragments
             // Only the LinearLayout cards registered in BuildDisplayRows open a row for editing.
             if (sender.GetType() == typeof(LinearLayout))
             {
-                if (GenralHelpers.IsInteger(((object)((LinearLayout)sender).Tag).ToString()))
+                if (GenralHelpers.IsInteger(((LinearLayout)sender).Tag.ToString()))
                 {
-                    _rowID = Convert.ToInt32(((object)((LinearLayout)sender).Tag).ToString());
+                    _rowID = Convert.ToInt32(((LinearLayout)sender).Tag.ToString());
                     ShowAddForm();
                 }
             }
@@ -498,8 +496,8 @@ namespace WFAndroidMobile.Fragments
             
             // Create the input view
             Android.Content.Context contextThemeWrapper = new ContextThemeWrapper(Activity, GlobalThemeHelper.GetThemeId(Activity));
-            LayoutInflater localInflaterZero = (LayoutInflater)Activity.GetSystemService(Android.Content.Context.LayoutInflaterService);
-            LayoutInflater localInflater = localInflaterZero.CloneInContext(contextThemeWrapper);
+            LayoutInflater inflater = (LayoutInflater)Activity.GetSystemService(Android.Content.Context.LayoutInflaterService);
+            LayoutInflater localInflater = inflater.CloneInContext(contextThemeWrapper);
             // The popup is created focusable so its EditTexts can take keyboard input.
             _detailCapPopup = new PopupWindow(localInflater.Inflate(Resource.Layout.popupDetail, null, false), _popupWidth, _popupHeight, true);
 
@@ -556,11 +554,11 @@ namespace WFAndroidMobile.Fragments
                     lbl.Text = field.FieldDescLoc;
                     int padding = GlobalHelper.ConvertDpToPixels(20);
                     lbl.SetPadding(2, padding, 2, padding);
-                    LinearLayout.LayoutParams lp0 = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent, 0.5f);
-                    ll.AddView(lbl, lp0);
+                    LinearLayout.LayoutParams labelParams = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent, 0.5f);
+                    ll.AddView(lbl, labelParams);
                     View view = this.BuildInputField(block, field);
-                    LinearLayout.LayoutParams lp = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent, 0.4f);
-                    ll.AddView(view, lp);
+                    LinearLayout.LayoutParams valueParams = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent, 0.4f);
+                    ll.AddView(view, valueParams);
 
                     // Hidden fields still get an input control with a zero-sized layout. This lets
                     // id lookups, such as LoadRowDataIntoPopup and RefreshCalculatedFields, find
@@ -597,26 +595,26 @@ namespace WFAndroidMobile.Fragments
         /// </summary>
         private View BuildInputField(brivoNorBlockObject block, BrivoNorFieldObject field)
         {
-            InputTypes it;
+            InputTypes inputType;
 
             switch (field.FieldType)
             {
                 case (FieldAttributes.DataType.dtDate):
-                    it = InputTypes.DatetimeVariationDate;
+                    inputType = InputTypes.DatetimeVariationDate;
                     break;
                 case (FieldAttributes.DataType.dtBoolean):
                     // Boolean fields map to the decimal-number flag; switch controls ignore it,
                     // since only text controls use this input type.
-                    it = InputTypes.NumberFlagDecimal;
+                    inputType = InputTypes.NumberFlagDecimal;
                     break;
                 case (FieldAttributes.DataType.dtDouble):
-                    it = InputTypes.ClassNumber;
+                    inputType = InputTypes.ClassNumber;
                     break;
                 case (FieldAttributes.DataType.dtString):
-                    it = InputTypes.TextFlagAutoComplete;
+                    inputType = InputTypes.TextFlagAutoComplete;
                     break;
                 default:
-                    it = InputTypes.TextFlagAutoComplete;
+                    inputType = InputTypes.TextFlagAutoComplete;
                     break;
             }
 
@@ -657,7 +655,7 @@ namespace WFAndroidMobile.Fragments
                     edText.Selected = false;
                     edText.SetEms(10);
                     if(!field.IsReadOnly) edText.Hint = "Enter Value";
-                    edText.InputType = it;
+                    edText.InputType = inputType;
                     edText.Focusable = true;
                     edText.FocusableInTouchMode = true;
                     edText.Clickable = true;
@@ -680,7 +678,7 @@ namespace WFAndroidMobile.Fragments
                     edDateTime.Selected = false;
                     edDateTime.SetEms(10);
                     if (!field.IsReadOnly) edDateTime.Hint = "Enter Date";
-                    edDateTime.InputType = it;
+                    edDateTime.InputType = inputType;
                     edDateTime.Click += new EventHandler(CalendarText_Click);
                     edDateTime.FocusChange += new EventHandler<View.FocusChangeEventArgs>(CalendarText_FocusChange);
                     edDateTime.Focusable = true;
@@ -724,11 +722,11 @@ namespace WFAndroidMobile.Fragments
                     return edLabel;
 
                 case FieldAttributes.ControlType.ctCheckBox:
-                    var cbxtest = new Android.Widget.Switch(Activity);
-                    cbxtest.Id = _baseId + field.FieldID;
-                    cbxtest.Text = "";
-                    cbxtest.TextOn = Activity.GetString(Resource.String.yes);
-                    cbxtest.TextOff = Activity.GetString(Resource.String.no);
+                    var swBoolean = new Android.Widget.Switch(Activity);
+                    swBoolean.Id = _baseId + field.FieldID;
+                    swBoolean.Text = "";
+                    swBoolean.TextOn = Activity.GetString(Resource.String.yes);
+                    swBoolean.TextOff = Activity.GetString(Resource.String.no);
                     
                     // The switch starts from the field's DefaultValue. The row's stored value
                     // (preVal) only sets Selected and does not set Checked.
@@ -737,17 +735,17 @@ namespace WFAndroidMobile.Fragments
                     {
                         bool.TryParse(field.DefaultValue, out bVal);
                     }
-                    cbxtest.Checked = bVal;
+                    swBoolean.Checked = bVal;
 
-                    cbxtest.ContentDescription = field.FieldDescLoc;
-                    cbxtest.Focusable = true;
+                    swBoolean.ContentDescription = field.FieldDescLoc;
+                    swBoolean.Focusable = true;
                     if (field.IsRequired)
                     {
-                        cbxtest.SetTextColor(csl);
-                        cbxtest.Text = "*";
+                        swBoolean.SetTextColor(csl);
+                        swBoolean.Text = "*";
                     }
-                    cbxtest.FocusableInTouchMode = true;
-                    cbxtest.Clickable = true;
+                    swBoolean.FocusableInTouchMode = true;
+                    swBoolean.Clickable = true;
                     bool bSelectVal = false;
                     if (!string.IsNullOrEmpty(preVal))
                     {
@@ -756,29 +754,29 @@ namespace WFAndroidMobile.Fragments
                             bSelectVal = false;
                         }
                     }
-                    cbxtest.Selected = bSelectVal;
-                    cbxtest.CheckedChange += new EventHandler<Android.Widget.CompoundButton.CheckedChangeEventArgs>(cbx_CheckedChange);
-                    return cbxtest;
+                    swBoolean.Selected = bSelectVal;
+                    swBoolean.CheckedChange += new EventHandler<Android.Widget.CompoundButton.CheckedChangeEventArgs>(cbx_CheckedChange);
+                    return swBoolean;
 
                 case FieldAttributes.ControlType.ctMemo:
-                    var edToDo = new EditText(Activity);
-                    edToDo.Id = _baseId + field.FieldID;
-                    edToDo.Enabled = !field.IsReadOnly;
-                    edToDo.Text = preVal;
-                    edToDo.Gravity = GravityFlags.Left;
-                    edToDo.SetTextAppearance(Activity, _textAppearance);
-                    edToDo.SetTextColor(csl);
-                    edToDo.SetSingleLine(false);
-                    edToDo.SetMinLines(3);
-                    edToDo.Selected = false;
-                    edToDo.SetEms(10);
-                    if (!field.IsReadOnly) edToDo.Hint = "Enter Value";
-                    edToDo.InputType = InputTypes.TextFlagMultiLine;
-                    edToDo.Focusable = true;
-                    edToDo.FocusableInTouchMode = true;
-                    edToDo.Clickable = true;
-                    edToDo.FocusChange += new EventHandler<View.FocusChangeEventArgs>(OnFocusChange);
-                    return edToDo;
+                    var edMemo = new EditText(Activity);
+                    edMemo.Id = _baseId + field.FieldID;
+                    edMemo.Enabled = !field.IsReadOnly;
+                    edMemo.Text = preVal;
+                    edMemo.Gravity = GravityFlags.Left;
+                    edMemo.SetTextAppearance(Activity, _textAppearance);
+                    edMemo.SetTextColor(csl);
+                    edMemo.SetSingleLine(false);
+                    edMemo.SetMinLines(3);
+                    edMemo.Selected = false;
+                    edMemo.SetEms(10);
+                    if (!field.IsReadOnly) edMemo.Hint = "Enter Value";
+                    edMemo.InputType = InputTypes.TextFlagMultiLine;
+                    edMemo.Focusable = true;
+                    edMemo.FocusableInTouchMode = true;
+                    edMemo.Clickable = true;
+                    edMemo.FocusChange += new EventHandler<View.FocusChangeEventArgs>(OnFocusChange);
+                    return edMemo;
 
                 default:
                     return null;
@@ -835,7 +833,7 @@ namespace WFAndroidMobile.Fragments
                 {
                     GlobalHelper._lastErrorMessage += " InnerEx: " + ex.InnerException.Message;
                 }
-                Activity.ShowDialog(999);
+                Activity.ShowDialog(GlobalHelper._error_Dialog);
             }
             GlobalHelper.HideProgressDialog();
         }
@@ -854,7 +852,7 @@ namespace WFAndroidMobile.Fragments
 
                 if (TrxHelper.IsFinderField(fieldID))
                 {
-                    InitiateFinder(fieldID, (TextView)sender);
+                    InitiateFinder(fieldID, edField);
                 }
             }
             catch (Exception)
@@ -877,7 +875,7 @@ namespace WFAndroidMobile.Fragments
 
                 if (TrxHelper.IsFinderField(fieldID))
                 {
-                    InitiateFinder(fieldID, (TextView)sender);
+                    InitiateFinder(fieldID, edField);
                     return;
                 }
             }
@@ -991,7 +989,7 @@ namespace WFAndroidMobile.Fragments
                 {
                     GlobalHelper._lastErrorMessage += " InnerEx: " + ex.InnerException.Message;
                 }
-                Activity.ShowDialog(999);
+                Activity.ShowDialog(GlobalHelper._error_Dialog);
             }
         }
         /// <summary>
@@ -1031,7 +1029,7 @@ namespace WFAndroidMobile.Fragments
                 {
                     GlobalHelper._lastErrorMessage += " InnerEx: " + ex.InnerException.Message;
                 }
-                Activity.ShowDialog(999);
+                Activity.ShowDialog(GlobalHelper._error_Dialog);
             }
         }
 
@@ -1100,14 +1098,14 @@ namespace WFAndroidMobile.Fragments
                 {
                     GlobalHelper._lastErrorMessage += " InnerEx: " + ex.InnerException.Message;
                 }
-                Activity.ShowDialog(999);
+                Activity.ShowDialog(GlobalHelper._error_Dialog);
             }
         }
         private void finderButtonClick(object sender, EventArgs e)
         {
             // Expects a Tag of the form "btn" followed by the FieldID, for example "btn12" gives
             // 12.
-            int fieldID = Convert.ToInt32(((object)((ImageView)sender).Tag).ToString().Replace("btn", ""));
+            int fieldID = Convert.ToInt32(((ImageView)sender).Tag.ToString().Replace("btn", ""));
             this.InitiateFinder(fieldID, (ImageView)sender);
         }
 
@@ -1135,7 +1133,7 @@ namespace WFAndroidMobile.Fragments
                 {
                     GlobalHelper._lastErrorMessage += " InnerEx: " + ex.InnerException.Message;
                 }
-                Activity.ShowDialog(999);
+                Activity.ShowDialog(GlobalHelper._error_Dialog);
             }
             GlobalHelper.HideProgressDialog();
         }

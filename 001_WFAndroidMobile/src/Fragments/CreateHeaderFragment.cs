@@ -8,7 +8,6 @@ using Android.Widget;
 using System;
 using WFCoreLib.DataModels;
 using WFCoreLib.DataModels.Generic;
-using WFCoreLib.Helpers;
 using System.Linq;
 
 namespace WFAndroidMobile.Fragments
@@ -64,11 +63,11 @@ namespace WFAndroidMobile.Fragments
             _formFactor = GlobalHelper.GetFormFactor(Activity);
             if (_formFactor == FormFactor.FORM_FACTOR_PHONE)
             {
-                _textAppearance = 16842818;
+                _textAppearance = Android.Resource.Attribute.TextAppearanceSmall;
             }
             else
             {
-                _textAppearance = 16842817;
+                _textAppearance = Android.Resource.Attribute.TextAppearanceMedium;
             }
 
             _isFormatted = true;
@@ -83,10 +82,10 @@ namespace WFAndroidMobile.Fragments
         }
         private void BuildBlock(brivoNorBlockObject block)
         {
-            var main = Activity.GetSystemService(Context.LayoutInflaterService) as LayoutInflater;
+            var inflater = Activity.GetSystemService(Context.LayoutInflaterService) as LayoutInflater;
             var contextThemeWrapper = new ContextThemeWrapper(Activity, GlobalThemeHelper.GetThemeId(Activity));
 
-            var localInflater = main.CloneInContext(contextThemeWrapper);
+            var localInflater = inflater.CloneInContext(contextThemeWrapper);
             var blockView = localInflater.Inflate(Resource.Layout.FormCardViewLayout, _llHeaderBlocks, false);
             var txtBlockName = blockView.FindViewById<TextView>(Resource.Id.txtFormCardViewLabel);
             if (block.ShowInUI)
@@ -105,7 +104,6 @@ namespace WFAndroidMobile.Fragments
             // already contains children, and such blocks are not added.
             if (llContainer.ChildCount == 0)
             {
-                int ctr = 0;
                 foreach (BrivoNorFieldObject field in block.Fields)
                 {
                     if (!field.IsHidden)
@@ -146,8 +144,6 @@ namespace WFAndroidMobile.Fragments
                         {
                             llContainer.AddView(llRow, new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, 1f));
                         }
-
-                        ctr++;
                     }
 
                 }
@@ -476,7 +472,7 @@ namespace WFAndroidMobile.Fragments
                         if (!TrxHelper.UpdateFieldValue(fieldId, txt.Text))
                         {
                             // When the update fails, TrxHelper's error message is rethrown so that
-                            // the catch below can show it in dialog 999.
+                            // the catch below can show it in the error dialog.
                             throw new Exception(TrxHelper._errorMessage);
                         }
 
@@ -495,7 +491,7 @@ namespace WFAndroidMobile.Fragments
                 {
                     GlobalHelper._lastErrorMessage += " InnerEx: " + ex.InnerException.Message;
                 }
-                Activity.ShowDialog(999);
+                Activity.ShowDialog(GlobalHelper._error_Dialog);
             }
         }
 
@@ -517,7 +513,7 @@ namespace WFAndroidMobile.Fragments
                 {
                     GlobalHelper._lastErrorMessage += " InnerEx: " + ex.InnerException.Message;
                 }
-                Activity.ShowDialog(999);
+                Activity.ShowDialog(GlobalHelper._error_Dialog);
             }
         }
 
@@ -647,7 +643,7 @@ namespace WFAndroidMobile.Fragments
                 {
                     GlobalHelper._lastErrorMessage += " InnerEx: " + ex.InnerException.Message;
                 }
-                Activity.ShowDialog(999);
+                Activity.ShowDialog(GlobalHelper._error_Dialog);
             }
 
             // The progress dialog is hidden on both the success path and the error path. On error,

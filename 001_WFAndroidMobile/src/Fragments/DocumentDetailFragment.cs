@@ -17,8 +17,6 @@ using WFAndroidMobile.Helpers;
 
 using WFCoreLib;
 using WFCoreLib.DataModels.Generic;
-using WFCoreLib.DataModels.Workflow.Queries;
-using WFCoreLib.OfflineData;
 
 namespace WFAndroidMobile.Fragments
 {
@@ -111,18 +109,18 @@ namespace WFAndroidMobile.Fragments
             // Blocks with TabIndex 0 keep grid order, row first and then column. Blocks with
             // TabIndex > 0 follow, in TabIndex order. Blocks with a negative TabIndex match
             // neither query and are dropped from the list.
-            var temp = _detailBlockList.OrderBy(b => b.RowPosition).ThenBy(b => b.ColumnPosition).Where(b => b.TabIndex == 0).ToList();
-            var tempTab = _detailBlockList.Where(b => b.TabIndex > 0).OrderBy(b => b.TabIndex).ToList();
+            var untabbedBlocks = _detailBlockList.OrderBy(b => b.RowPosition).ThenBy(b => b.ColumnPosition).Where(b => b.TabIndex == 0).ToList();
+            var tabbedBlocks = _detailBlockList.Where(b => b.TabIndex > 0).OrderBy(b => b.TabIndex).ToList();
             // The two queries were made into lists with ToList first, so clearing the source here
             // does not empty them.
             _detailBlockList.Clear();
-            if (temp.Count > 0)
+            if (untabbedBlocks.Count > 0)
             {
-                _detailBlockList.AddRange(temp.AsEnumerable());
+                _detailBlockList.AddRange(untabbedBlocks);
             }
-            if (tempTab.Count > 0)
+            if (tabbedBlocks.Count > 0)
             {
-                _detailBlockList.AddRange(tempTab.AsEnumerable());
+                _detailBlockList.AddRange(tabbedBlocks);
             }
             _isSorted = true;
         }
@@ -139,13 +137,13 @@ namespace WFAndroidMobile.Fragments
                 _textAppearanceBig = Android.Resource.Attribute.TextAppearanceMedium;
                 // Phones get smaller text and a thinner border than tablets. Note that the border
                 // is converted px to dp, while the padding is converted dp to px.
-                _borderWidth = GlobalHelper.ConvertPixelsToDp(5); ;
+                _borderWidth = GlobalHelper.ConvertPixelsToDp(5);
             }
             else
             {
                 _textAppearance = Android.Resource.Attribute.TextAppearanceMedium;
                 _textAppearanceBig = Android.Resource.Attribute.TextAppearanceLarge;
-                _borderWidth = GlobalHelper.ConvertPixelsToDp(10); ;
+                _borderWidth = GlobalHelper.ConvertPixelsToDp(10);
             }
             _isFormatted = true;
         }
@@ -290,7 +288,7 @@ namespace WFAndroidMobile.Fragments
             }
 
             //Add Totals onto detail blocks
-            foreach (string colName in totalValues.Keys)
+            foreach (string fieldCaption in totalValues.Keys)
             {
                 TextView txtTotal = new TextView(Activity);
                 txtTotal.LayoutParameters = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.WrapContent,
@@ -299,8 +297,8 @@ namespace WFAndroidMobile.Fragments
                 txtTotal.SetTextAppearance(Activity, _textAppearanceBig);
                 txtTotal.SetTextColor(Activity.Resources.GetColorStateList(Resource.Color.blue));
                 txtTotal.SetPadding(_borderWidth, _borderWidth, _borderWidth, _borderWidth);
-                txtTotal.Text = colName + " " + Activity.Resources.GetString(Resource.String.iosTransactionDetailTotalTitle) 
-                                + totalValues[colName].ToString().Replace(",", ".");
+                txtTotal.Text = fieldCaption + " " + Activity.Resources.GetString(Resource.String.iosTransactionDetailTotalTitle) 
+                                + totalValues[fieldCaption].ToString().Replace(",", ".");
                 llDetails.AddView(txtTotal);
             }
 
@@ -316,32 +314,32 @@ namespace WFAndroidMobile.Fragments
                 case FieldAttributes.ControlType.ctDatePicker:
                 case FieldAttributes.ControlType.ctFinder:
                 case FieldAttributes.ControlType.ctDropDown:
-                    TextView txtTest = new TextView(Activity);
-                    txtTest.Id = Resource.Id.txtText;
-                    txtTest.Gravity = GravityFlags.Left;
-                    txtTest.SetTextAppearance(Activity, _textAppearance);
-                    txtTest.SetTextColor(Activity.Resources.GetColorStateList(Resource.Color.black));
-                    txtTest.SetSingleLine(false);
+                    TextView txtValue = new TextView(Activity);
+                    txtValue.Id = Resource.Id.txtText;
+                    txtValue.Gravity = GravityFlags.Left;
+                    txtValue.SetTextAppearance(Activity, _textAppearance);
+                    txtValue.SetTextColor(Activity.Resources.GetColorStateList(Resource.Color.black));
+                    txtValue.SetSingleLine(false);
 
                     DateTime dateValue;
                     if (field.FieldType == FieldAttributes.DataType.dtDate && DateTime.TryParse(stringValue, out dateValue))
                     {
                         // A date value that does not parse, an empty one included, is shown as it
                         // is by the last branch.
-                        txtTest.Text = dateValue.ToShortDateString();
+                        txtValue.Text = dateValue.ToShortDateString();
                     }
                     else if (field.FieldType == FieldAttributes.DataType.dtDouble)
                     {
                         // This shows numbers with a dot decimal separator, the same as the totals
                         // line.
-                        txtTest.Text = stringValue.Replace(",", ".");
+                        txtValue.Text = stringValue.Replace(",", ".");
                     }
                     else
                     {
-                        txtTest.Text = stringValue;
+                        txtValue.Text = stringValue;
                     }
 
-                    return txtTest;
+                    return txtValue;
                 case FieldAttributes.ControlType.ctCheckBox:
                     CheckBox chkField = new CheckBox(Activity);
                     chkField.Id = Resource.Id.txtText;

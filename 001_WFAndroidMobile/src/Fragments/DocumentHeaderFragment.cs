@@ -16,8 +16,6 @@ using WFAndroidMobile.Helpers;
 
 using WFCoreLib;
 using WFCoreLib.DataModels.Generic;
-using WFCoreLib.DataModels.Workflow.Queries;
-using WFCoreLib.OfflineData;
 
 namespace WFAndroidMobile.Fragments
 {
@@ -95,10 +93,9 @@ namespace WFAndroidMobile.Fragments
 
         private void SortHeaderBlockList()
         {
-            List<brivoNorBlockObject> tempBlks = _headerblockList;
             // The list is rebuilt sorted by row and then column, and replaces the old list instead
             // of changing it in place.
-            _headerblockList = tempBlks.OrderBy(b => b.RowPosition).ThenBy(b => b.ColumnPosition).ToList();
+            _headerblockList = _headerblockList.OrderBy(b => b.RowPosition).ThenBy(b => b.ColumnPosition).ToList();
             _isSorted = true;
         }
 

@@ -16,9 +16,6 @@ using WFAndroidMobile.Helpers;
 using WFCoreLib;
 using WFCoreLib.DataModels.Generic;
 using WFCoreLib.DataModels.Workflow;
-using WFCoreLib.DataModels.Workflow.Commands;
-using WFCoreLib.DataModels.Workflow.Queries;
-using WFCoreLib.OfflineData;
 
 namespace WFAndroidMobile.Fragments
 {
@@ -105,10 +102,10 @@ namespace WFAndroidMobile.Fragments
                 // the same history list.
                 _lvRouting.Adapter = new RoutingArrayAdapter(Activity,
                                                         WorkflowBase.ViewModel_WFRoutingHistory.RoutingHistory);
-                Bitmap bm2 = GlobalHelper.GetImagefromString(WorkflowBase.ViewModel_UserProfile.UserProfile.Picture);
-                if (bm2 != null)
+                Bitmap profilePicture = GlobalHelper.GetImagefromString(WorkflowBase.ViewModel_UserProfile.UserProfile.Picture);
+                if (profilePicture != null)
                 {
-                    imgProfile.SetImageBitmap(bm2);
+                    imgProfile.SetImageBitmap(profilePicture);
                 }
             }
             catch (Exception ex)
@@ -122,9 +119,8 @@ namespace WFAndroidMobile.Fragments
                     {
                         GlobalHelper._lastErrorMessage = GlobalHelper._lastErrorMessage + " InnerEx: " + ex.InnerException.Message;
                     }
-                    // 999 is the dialog id the hosting activity handles, presumably to show
-                    // _lastErrorMessage.
-                    Activity.ShowDialog(999);
+                    // The hosting activity's error dialog shows _lastErrorMessage.
+                    Activity.ShowDialog(GlobalHelper._error_Dialog);
                 }
             }
         }

@@ -6,7 +6,6 @@ using Android.OS;
 using Android.Graphics;
 using WFCoreLib.DataModels.Generic;
 using WFAndroidMobile.Helpers;
-using WFAndroidMobile.Models;
 using WFAndroidMobile.Activities;
 using static WFCoreLib.WorkflowBase;
 using WFCoreLib;
@@ -84,7 +83,7 @@ namespace WFAndroidMobile.Fragments
             TryToAutoLogin();
         }
 
-        #region Button udis
+        #region Button events
 
         private void btnLogin_Click(object sender, EventArgs e)
         {
@@ -130,9 +129,9 @@ namespace WFAndroidMobile.Fragments
                 {
                     GlobalHelper._lastErrorMessage += " InnerEx: " + ex.InnerException.Message;
                 }
-                // Dialog 999 shows the text kept in GlobalHelper._lastErrorMessage, so the message
+                // The error dialog shows the text kept in GlobalHelper._lastErrorMessage, so the message
                 // is set first.
-                Activity.ShowDialog(999);
+                Activity.ShowDialog(GlobalHelper._error_Dialog);
             }
             GlobalHelper.HideProgressDialog();
         }
@@ -172,7 +171,7 @@ namespace WFAndroidMobile.Fragments
                 {
                     GlobalHelper._lastErrorMessage += " InnerEx: " + ex.InnerException.Message;
                 }
-                Activity.ShowDialog(999);
+                Activity.ShowDialog(GlobalHelper._error_Dialog);
             }
             GlobalHelper.HideProgressDialog();
         }

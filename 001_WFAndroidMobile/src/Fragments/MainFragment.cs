@@ -127,7 +127,7 @@ namespace WFAndroidMobile.Fragments
 
         /// <summary>
         /// An empty or missing inbox is raised as an exception so its message reaches the shared
-        /// error dialog 999.
+        /// error dialog.
         /// </summary>
         private async void btnInbox_Click(object sender, EventArgs e)
         {
@@ -171,7 +171,7 @@ namespace WFAndroidMobile.Fragments
                 {
                     GlobalHelper._lastErrorMessage += " InnerEx: " + ex.InnerException.Message;
                 }
-                Activity.ShowDialog(999);
+                Activity.ShowDialog(GlobalHelper._error_Dialog);
             }
 
             GlobalHelper.HideProgressDialog();
@@ -189,7 +189,6 @@ namespace WFAndroidMobile.Fragments
             {
                 brivoNorUserCredentials creds = WorkflowBase.CurrentUserCredentials;
                 await ViewModel_WFTransaction.GetTransactionTypes(creds);
-                var available_trxs = ViewModel_WFTransaction.AvailableTransactionTypes;
 
                 if (ViewModel_WFTransaction.AvailableTransactionTypes == null)
                 {
@@ -210,7 +209,7 @@ namespace WFAndroidMobile.Fragments
                 }
                 else
                 {
-                    ((MainActivity)Activity).StartActivity(typeof(TransactionNewSelectActivity));
+                    Activity.StartActivity(typeof(TransactionNewSelectActivity));
                 }
 
             }
@@ -222,7 +221,7 @@ namespace WFAndroidMobile.Fragments
                 {
                     GlobalHelper._lastErrorMessage += " InnerEx: " + ex.InnerException.Message;
                 }
-                Activity.ShowDialog(999);
+                Activity.ShowDialog(GlobalHelper._error_Dialog);
             }
         }
 
@@ -245,7 +244,7 @@ namespace WFAndroidMobile.Fragments
                 {
                     GlobalHelper._lastErrorMessage += " InnerEx: " + ex.InnerException.Message;
                 }
-                Activity.ShowDialog(999);
+                Activity.ShowDialog(GlobalHelper._error_Dialog);
             }
             GlobalHelper.HideProgressDialog();
         }
@@ -269,7 +268,7 @@ namespace WFAndroidMobile.Fragments
                 {
                     GlobalHelper._lastErrorMessage += " InnerEx: " + ex.InnerException.Message;
                 }
-                Activity.ShowDialog(999);
+                Activity.ShowDialog(GlobalHelper._error_Dialog);
             }
         }
 
@@ -340,7 +339,7 @@ namespace WFAndroidMobile.Fragments
                 {
                     GlobalHelper._lastErrorMessage += " InnerEx: " + ex.InnerException.Message;
                 }
-                Activity.ShowDialog(999);
+                Activity.ShowDialog(GlobalHelper._error_Dialog);
             }
         }
         #endregion
@@ -374,7 +373,7 @@ namespace WFAndroidMobile.Fragments
                 {
                     GlobalHelper._lastErrorMessage += " InnerEx: " + ex.InnerException.Message;
                 }
-                Activity.ShowDialog(999);
+                Activity.ShowDialog(GlobalHelper._error_Dialog);
             }
         }
         #endregion

@@ -17,7 +17,7 @@ namespace WFAndroidMobile.Fragments
             base.OnCreate(savedInstanceState);
         }
 
-        public override View OnCreateView(LayoutInflater inflator, ViewGroup container, Bundle p2)
+        public override View OnCreateView(LayoutInflater inflator, ViewGroup container, Bundle savedInstanceState)
         {
             ContextThemeWrapper contextThemeWrapper = new ContextThemeWrapper(this.Activity, GlobalThemeHelper.GetThemeId(this.Activity));
             // The cloned inflater is not used, so the layout inflates with the caller's theme.

@@ -20,7 +20,7 @@ namespace WFAndroidMobile.Fragments
     public class ProcessDocsFragment : AndroidX.Fragment.App.Fragment
     {
         private long _ProcessID = 0;
-        private long _Documents = 0;
+        private long _documentCount = 0;
         private string _title;
         private InboxDetailExpAdapter _adapter;
         private bool _indicatorSet = false;
@@ -48,9 +48,9 @@ namespace WFAndroidMobile.Fragments
 
         }
 
-        public override void OnActivityCreated(Bundle p0)
+        public override void OnActivityCreated(Bundle savedInstanceState)
         {
-            base.OnActivityCreated(p0);
+            base.OnActivityCreated(savedInstanceState);
 
             // The adapter has to exist before SetAdapter below, so loading comes first. It is made
             // once: a pane back from the back stack shows the documents and title it was made with.
@@ -94,10 +94,8 @@ namespace WFAndroidMobile.Fragments
             // The process ID and count are read from GlobalHelper fields, so they must be set
             // before this fragment is attached.
             _ProcessID = GlobalHelper._currentProcessID;
-            _Documents = GlobalHelper._currentInboxCount;
-            _title = GlobalHelper._currentProcessName + " (" + _Documents.ToString() + ")";
-
-            var credentials = WorkflowBase.CurrentUserCredentials;
+            _documentCount = GlobalHelper._currentInboxCount;
+            _title = GlobalHelper._currentProcessName + " (" + _documentCount.ToString() + ")";
 
             // Takes a snapshot list of the headers; later changes to the view model are not shown
             // until this reloads.

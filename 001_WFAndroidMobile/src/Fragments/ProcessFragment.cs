@@ -23,9 +23,9 @@ namespace WFAndroidMobile.Fragments
 
         private ListView lvInbox;
 
-        public override void OnCreate(Bundle p0)
+        public override void OnCreate(Bundle savedInstanceState)
         {
-            base.OnCreate(p0);
+            base.OnCreate(savedInstanceState);
 
             HasOptionsMenu = true;
         }
@@ -44,16 +44,12 @@ namespace WFAndroidMobile.Fragments
 
         }
 
-        public override void OnActivityCreated(Bundle p0)
+        public override void OnActivityCreated(Bundle savedInstanceState)
         {
-
-            var _ = Activity;
-            _ = Activity;
-
             // The progress dialog wraps the adapter build and is hidden before the method returns,
             // so it is only up while the data loads.
             GlobalHelper.ShowProgressDialog(Activity);
-            base.OnActivityCreated(p0);
+            base.OnActivityCreated(savedInstanceState);
             LoadInboxData();
 
             // The adapter is only attached when loading produced one; without it the list stays
@@ -71,7 +67,7 @@ namespace WFAndroidMobile.Fragments
         {
             // The document count for a process is the sum of its low, medium and high priority
             // items, for example 2 + 3 + 1 = 6.
-            int Documents = _adapter.GetItem(e.Position).Low +
+            int documentCount = _adapter.GetItem(e.Position).Low +
                     _adapter.GetItem(e.Position).Medium +
                     _adapter.GetItem(e.Position).High;
 
@@ -79,12 +75,12 @@ namespace WFAndroidMobile.Fragments
             // of either gets nothing.
             if (Activity.GetType() == typeof(InboxActivity))
             {
-                ((InboxActivity)Activity).OnLoadProcessDetails(_adapter.GetItem(e.Position).ProcessID, _adapter.GetItem(e.Position).ProcessName, Documents);
+                ((InboxActivity)Activity).OnLoadProcessDetails(_adapter.GetItem(e.Position).ProcessID, _adapter.GetItem(e.Position).ProcessName, documentCount);
 
             }
             else if (Activity.GetType() == typeof(MainActivity))
             {
-                ((MainActivity)Activity).OnLoadProcessDetails(_adapter.GetItem(e.Position).ProcessID, _adapter.GetItem(e.Position).ProcessName, Documents);
+                ((MainActivity)Activity).OnLoadProcessDetails(_adapter.GetItem(e.Position).ProcessID, _adapter.GetItem(e.Position).ProcessName, documentCount);
             }
 
         }

@@ -99,9 +99,8 @@ namespace WFAndroidMobile.Fragments
         {
             base.OnActivityResult(requestCode, resultCode, data);
 
-            // -1 is the Android result code for OK; a cancelled pick leaves the image and flag
-            // untouched.
-            if (resultCode == -1)
+            // A cancelled pick leaves the image and flag untouched.
+            if (resultCode == (int)Result.Ok)
             {
                 imgContact.SetImageURI(data.Data);
                 boolImageUpdated = true;
@@ -179,23 +178,22 @@ namespace WFAndroidMobile.Fragments
             {
                 // Assumes the drawable is a BitmapDrawable, which holds after SetImageBitmap; the
                 // picked image is encoded back to the string form used by Picture.
-                var result = GlobalHelper.GetStringFromImage(((Android.Graphics.Drawables.BitmapDrawable)imgContact.Drawable).Bitmap);
-                user.Picture = result;
+                user.Picture = GlobalHelper.GetStringFromImage(((Android.Graphics.Drawables.BitmapDrawable)imgContact.Drawable).Bitmap);
             }
 
             var credentials = WorkflowBase.CurrentUserCredentials;
 
             // PutUserProfile catches its own failures: it answers "OK" once saved, the server's
             // text (which may be empty) when it refuses and null when the call fails.
-            var result1 = await WorkflowBase.ViewModel_UserProfile.PutUserProfile(credentials, user);
+            var saveResult = await WorkflowBase.ViewModel_UserProfile.PutUserProfile(credentials, user);
 
             GlobalHelper.HideProgressDialog();
 
             // The host activity has no error dialog, so a save that did not go through says so in
             // a toast.
-            if (result1 != "OK")
+            if (saveResult != "OK")
             {
-                Toast.MakeText(_activity, string.IsNullOrEmpty(result1) ? "The profile could not be saved." : result1, ToastLength.Long).Show();
+                Toast.MakeText(_activity, string.IsNullOrEmpty(saveResult) ? "The profile could not be saved." : saveResult, ToastLength.Long).Show();
             }
         }
 

@@ -12,7 +12,6 @@ using WFCoreLib.HelpersandExtensions;
 using System;
 
 using Newtonsoft.Json;
-using WFCoreLib.Interfaces;
 using System.Net;
 using WFAndroidMobile.Helpers;
 using System.Text;
@@ -141,8 +140,8 @@ namespace WFAndroidMobile.Fragments
             // Instantiate and set the listener of the timePicker
             TimePickerFragment timePicker = new TimePickerFragment();
             timePicker.TimeSelected += timeFrom_TimeSelected;
-            AndroidX.Fragment.App.FragmentManager managerFrom = ((FragmentActivity)_activity).SupportFragmentManager;
-            timePicker.Show(managerFrom, "timePicker");
+            AndroidX.Fragment.App.FragmentManager fragmentManager = ((FragmentActivity)_activity).SupportFragmentManager;
+            timePicker.Show(fragmentManager, "timePicker");
         }
 
         public void btnDateFrom_Click(object sender, EventArgs e)
@@ -150,8 +149,8 @@ namespace WFAndroidMobile.Fragments
             // Instantiate and set the listener of the datePicker
             DatePickerFragment datePicker = new DatePickerFragment();
             datePicker.DateSelected += dateFrom_DateSelected;
-            AndroidX.Fragment.App.FragmentManager managerFrom = ((FragmentActivity)_activity).SupportFragmentManager;
-            datePicker.Show(managerFrom, "datePicker");
+            AndroidX.Fragment.App.FragmentManager fragmentManager = ((FragmentActivity)_activity).SupportFragmentManager;
+            datePicker.Show(fragmentManager, "datePicker");
         }
 
         public void btnTimeTo_Click(object sender, EventArgs e)
@@ -159,8 +158,8 @@ namespace WFAndroidMobile.Fragments
             // Instantiate and set the listener of the timePicker
             TimePickerFragment timePicker = new TimePickerFragment();
             timePicker.TimeSelected += timeTo_TimeSelected;
-            AndroidX.Fragment.App.FragmentManager managerFrom = ((FragmentActivity)_activity).SupportFragmentManager;
-            timePicker.Show(managerFrom, "timePicker");
+            AndroidX.Fragment.App.FragmentManager fragmentManager = ((FragmentActivity)_activity).SupportFragmentManager;
+            timePicker.Show(fragmentManager, "timePicker");
         }
 
         public void btnDateTo_Click(object sender, EventArgs e)
@@ -169,8 +168,8 @@ namespace WFAndroidMobile.Fragments
             // Instantiate and set the listener of the datePicker
             DatePickerFragment datePicker = new DatePickerFragment();
             datePicker.DateSelected += dateTo_DateSelected;
-            AndroidX.Fragment.App.FragmentManager managerFrom = ((FragmentActivity)_activity).SupportFragmentManager;
-            datePicker.Show(managerFrom, "datePicker");
+            AndroidX.Fragment.App.FragmentManager fragmentManager = ((FragmentActivity)_activity).SupportFragmentManager;
+            datePicker.Show(fragmentManager, "datePicker");
         }
 
         public void dateFrom_DateSelected(object v, DateSelectedEventArgs e)
@@ -246,8 +245,8 @@ namespace WFAndroidMobile.Fragments
         }
 
         /// <summary>
-        /// Collects every failure message into one string and shows it in dialog 999; returns true
-        /// only when nothing was collected.
+        /// Collects every failure message into one string and shows it in the error dialog; returns
+        /// true only when nothing was collected.
         /// </summary>
         private bool Validate(brivoNorTimeManagement item)
         {
@@ -334,8 +333,8 @@ namespace WFAndroidMobile.Fragments
                 {
                     GlobalHelper._lastErrorMessage = GlobalHelper._lastErrorMessage + " InnerEx: " + ex.InnerException.Message;
                 }
-                // Dialog 999 is expected to show GlobalHelper._lastErrorMessage.
-                Activity.ShowDialog(999);
+                // The error dialog is expected to show GlobalHelper._lastErrorMessage.
+                Activity.ShowDialog(GlobalHelper._error_Dialog);
             }
 
             return result;
@@ -372,7 +371,7 @@ namespace WFAndroidMobile.Fragments
                 {
                     GlobalHelper._lastErrorMessage = GlobalHelper._lastErrorMessage + " InnerEx: " + ex.InnerException.Message;
                 }
-                Activity.ShowDialog(999);
+                Activity.ShowDialog(GlobalHelper._error_Dialog);
 
             }
 

@@ -47,15 +47,14 @@ namespace WFAndroidMobile.Fragments
         }
 
         /// <summary>
-        /// Despite its name this converts dp to pixels; e.g. 50 at density 2.0 gives 100, with +0.5
-        /// rounding to nearest.
+        /// Converts dp to pixels; e.g. 50 at density 2.0 gives 100, with +0.5 rounding to nearest.
         /// </summary>
-        public int GetDipsFromPixel(float pixels)
+        public int GetPixelsFromDips(float dips)
         {
             // Get the screen's density scale
             float scale = Resources.DisplayMetrics.Density;
             // Convert the dps to pixels, based on density scale
-            return (int)(pixels * scale + 0.5f);
+            return (int)(dips * scale + 0.5f);
         }
 
         public void RefreshData()
@@ -79,7 +78,7 @@ namespace WFAndroidMobile.Fragments
 
 				// Puts the group indicator at the right edge, between 50 dp and 10 dp from the
 				// screen's width.
-				lvTransactions.SetIndicatorBounds(Width - GetDipsFromPixel(50), Width - GetDipsFromPixel(10));
+				lvTransactions.SetIndicatorBounds(Width - GetPixelsFromDips(50), Width - GetPixelsFromDips(10));
 			}
 
             lvTransactions.SetAdapter(_listAdapter);

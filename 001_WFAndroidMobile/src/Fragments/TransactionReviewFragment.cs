@@ -70,7 +70,7 @@ namespace WFAndroidMobile.Fragments
                 {
                     GlobalHelper._lastErrorMessage += " InnerEx: " + _ex.InnerException.Message;
                 }
-                Activity.ShowDialog(999);
+                Activity.ShowDialog(GlobalHelper._error_Dialog);
                 GlobalHelper.HideProgressDialog();
             }
         
