@@ -1,5 +1,5 @@
 // Stand-in for the smaller Android namespaces the app uses: Android (framework ids), OS, Net,
-// Graphics, Media, Provider, Preferences, Runtime, Text, Util, Webkit, Database, Bluetooth.
+// Graphics, Media, Provider, Preferences, Runtime, Text, Util, Webkit, Database.
 // Storage is the device's data folder; pictures keep their encoded bytes and nothing is drawn;
 // the microphone records empty files and the speaker plays instantly.
 using System;
@@ -439,14 +439,6 @@ namespace Android.Database
 
         public string GetString(int columnIndex) => _row[columnIndex].Value;
         public void Close() { }
-    }
-}
-
-namespace Android.Bluetooth
-{
-    public class BluetoothAdapter : Java.Lang.Object
-    {
-        public static BluetoothAdapter DefaultAdapter { get; } = new BluetoothAdapter();
     }
 }
 

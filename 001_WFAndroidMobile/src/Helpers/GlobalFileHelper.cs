@@ -15,8 +15,6 @@ using Java.IO;
 using Java.Lang;
 
 using WFCoreLib;
-using WFCoreLib.DataModels.Views;
-using WFCoreLib.DataModels.Servers;
 using WFCoreLib.DataModels.Generic;
 
 using WFAndroidMobile;

@@ -8,7 +8,6 @@ using System.Linq;
 
 using Android;
 using Android.OS;
-using Android.Bluetooth;
 using Android.Preferences;
 using Android.Content;
 using Android.Util;
@@ -16,8 +15,6 @@ using Android.Graphics;
 using Android.App;
 
 using WFCoreLib;
-using WFCoreLib.DataModels.Views;
-using WFCoreLib.DataModels.Servers;
 using WFAndroidMobile.Helpers;
 using WFCoreLib.DataModels.Generic;
 using WFAndroidMobile.Activities;
@@ -53,8 +50,6 @@ namespace WFAndroidMobile.Helpers
             // Determine density
             int width = ConvertPixelsToDp(metrics.WidthPixels);
             int height = ConvertPixelsToDp(metrics.HeightPixels);
-            int widthPx = ConvertDpToPixels(width);
-            int heightPx = ConvertDpToPixels(height);
 
             // Work out display
             if (width > 1000)
@@ -78,26 +73,25 @@ namespace WFAndroidMobile.Helpers
 
         public static int GetDeviceType(Context context)
         {
-            FormFactor e = GetFormFactor(context);
-            int t = 64;
+            FormFactor formFactor = GetFormFactor(context);
+            int deviceType = 64;
 
-            if ((int)e == 0)
+            if (formFactor == FormFactor.FORM_FACTOR_PHONE)
             {
-                t += 4;
+                deviceType += 4;
             }
             else
             {
-                t += 8;
+                deviceType += 8;
             }
 
-            return t;
+            return deviceType;
         }
 
         public static string GetDeviceName()
         {
             Context context = Android.App.Application.Context;
             string name = Android.OS.Build.Device;
-            var myDevice = BluetoothAdapter.DefaultAdapter;
 
             try
             {
@@ -286,9 +280,7 @@ namespace WFAndroidMobile.Helpers
 
         public static string GetWebServiceURL(Context context)
         {
-            var url = PreferenceManager.GetDefaultSharedPreferences(context).GetString("workflowAPIUrl", "");
-
-            return url;
+            return PreferenceManager.GetDefaultSharedPreferences(context).GetString("workflowAPIUrl", "");
         }
         #endregion
 
@@ -326,8 +318,7 @@ namespace WFAndroidMobile.Helpers
 
         public static string GetMultiInstallURL(Context context)
         {
-            var url = PreferenceManager.GetDefaultSharedPreferences(context).GetString("MultiInstallUrl", "");
-            return url;
+            return PreferenceManager.GetDefaultSharedPreferences(context).GetString("MultiInstallUrl", "");
         }
 
         public static short GetMultiInstallID(Context context)
@@ -342,8 +333,7 @@ namespace WFAndroidMobile.Helpers
 
         public static string GetUsername(Context context)
         {
-            var username = PreferenceManager.GetDefaultSharedPreferences(context).GetString("Username", "");
-            return username;
+            return PreferenceManager.GetDefaultSharedPreferences(context).GetString("Username", "");
         }
 
         public static void SetUsername(Context context, string Username)
@@ -358,8 +348,7 @@ namespace WFAndroidMobile.Helpers
 
         public static string GetPassword(Context context)
         {
-            var password = PreferenceManager.GetDefaultSharedPreferences(context).GetString("Password", "");
-            return password;
+            return PreferenceManager.GetDefaultSharedPreferences(context).GetString("Password", "");
         }
 
         public static void SetPassword(Context context, string Password)

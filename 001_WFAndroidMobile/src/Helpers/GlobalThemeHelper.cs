@@ -7,9 +7,6 @@ using Android.Graphics;
 using Android.App;
 using Newtonsoft.Json;
 using WFCoreLib;
-using WFCoreLib.Forms;
-using WFCoreLib.DataModels.Views;
-using WFCoreLib.DataModels.Servers;
 using WFAndroidMobile;
 using WFAndroidMobile.Helpers;
 using WFCoreLib.DataModels.Generic;
@@ -29,8 +26,7 @@ namespace WFAndroidMobile.Helpers
 
         public static string GetThemeValue(Context context)
         {
-            string theme = PreferenceManager.GetDefaultSharedPreferences(context).GetString("Theme", "");
-            return theme;
+            return PreferenceManager.GetDefaultSharedPreferences(context).GetString("Theme", "");
         }
 
         public static void SetThemeValue(Context context, string value)

@@ -12,13 +12,13 @@ namespace WFAndroidMobile.Helpers
     {
         /// <summary>
         /// This is async void, so the caller cannot await it or catch its errors. Failures inside
-        /// the try end in dialog 999. The context is the activity that shows the routing and error
-        /// dialogs (DocumentActivity, or InboxDetailActivity on a split screen).
+        /// the try end in the error dialog. The context is the activity that shows the routing and
+        /// error dialogs (DocumentActivity, or InboxDetailActivity on a split screen).
         /// </summary>
         public static async void RouteTheInboxDocument(Context context, int ActionID, int RoutingDialogID)
         {
-            GlobalHelper.ShowProgressDialog((Android.App.Activity)context);
-            // Cleared first so that dialog 999 shows only this call's error.
+            GlobalHelper.ShowProgressDialog(context);
+            // Cleared first so that the error dialog shows only this call's error.
             GlobalHelper._lastErrorMessage = "";
 
             try
@@ -43,36 +43,36 @@ namespace WFAndroidMobile.Helpers
                     {
                         // Only the first matching rule throws. aForceComment requires comments for
                         // every ActionID; the others apply only to their own ActionID, for example
-                        // aForceCommentWhenApproving with ActionID 1.
+                        // aForceCommentWhenApproving with aApprove.
                         if (actions.Contains(RoutingAction.aForceComment))
                         {
                             throw new Exception("Comments must be supplied.");
                         }
-                        else if (actions.Contains(RoutingAction.aForceCommentOnAdhoc) && ActionID == 5)
+                        else if (actions.Contains(RoutingAction.aForceCommentOnAdhoc) && ActionID == (int)RoutingAction.aAddHoc)
                         {
                             throw new Exception("Comments must be supplied on adhoc.");
                         }
-                        else if (actions.Contains(RoutingAction.aForceCommentWhenApproving) && ActionID == 1)
+                        else if (actions.Contains(RoutingAction.aForceCommentWhenApproving) && ActionID == (int)RoutingAction.aApprove)
                         {
                             throw new Exception("Comments must be supplied on approval.");
                         }
-                        else if (actions.Contains(RoutingAction.aForceCommentWhenReplyingFromadhoc) && ActionID == 12)
+                        else if (actions.Contains(RoutingAction.aForceCommentWhenReplyingFromadhoc) && ActionID == (int)RoutingAction.aReply)
                         {
                             throw new Exception("Comments must be supplied on replying from adhoc.");
                         }
-                        else if (actions.Contains(RoutingAction.aForceCommentWhenResubmitting) && ActionID == 10)
+                        else if (actions.Contains(RoutingAction.aForceCommentWhenResubmitting) && ActionID == (int)RoutingAction.aResubmit)
                         {
                             throw new Exception("Comments must be supplied on resubmit.");
                         }
-                        else if (actions.Contains(RoutingAction.aForceCommentWhenResubmittingToPreviousPos) && ActionID == 11)
+                        else if (actions.Contains(RoutingAction.aForceCommentWhenResubmittingToPreviousPos) && ActionID == (int)RoutingAction.aResubmitPrevPos)
                         {
                             throw new Exception("Comments must be supplied on resubmitting to previous position.");
                         }
-                        else if (actions.Contains(RoutingAction.aForceCommentWhenReturningToOriginator) && ActionID == 6)
+                        else if (actions.Contains(RoutingAction.aForceCommentWhenReturningToOriginator) && ActionID == (int)RoutingAction.aReturnOriginator)
                         {
                             throw new Exception("Comments must be supplied on return to originator.");
                         }
-                        else if (actions.Contains(RoutingAction.aForceCommentWhenSendingBack) && ActionID == 2)
+                        else if (actions.Contains(RoutingAction.aForceCommentWhenSendingBack) && ActionID == (int)RoutingAction.aBack)
                         {
                             throw new Exception("Comments must be supplied on sending back.");
                         }
@@ -81,9 +81,9 @@ namespace WFAndroidMobile.Helpers
                     // Validate attachments
                     if (actions.Contains(RoutingAction.aForceAttachment))
                     {
-                        // For ActionIDs 1 and 7, a null attachment list is replaced with an empty
+                        // For aApprove and aStart, a null attachment list is replaced with an empty
                         // one. No attachment is actually required.
-                        if (ActionID == 1 || ActionID == 7)
+                        if (ActionID == (int)RoutingAction.aApprove || ActionID == (int)RoutingAction.aStart)
                         {// Approved / Completed
                             if (currentTransaction.AttachmentList == null)
                             {
@@ -95,8 +95,8 @@ namespace WFAndroidMobile.Helpers
                     // Validate signature
                     if (actions.Contains(RoutingAction.aForceSignature))
                     {
-                        // ActionID 0 is the only action exempt from the signature requirement.
-                        if (ActionID != 0)
+                        // aUnRouted is the only action exempt from the signature requirement.
+                        if (ActionID != (int)RoutingAction.aUnRouted)
                         {
                             if (GlobalHelper._hasSignature != true)
                             {
@@ -131,15 +131,15 @@ namespace WFAndroidMobile.Helpers
 
                 // Success, set message for the user
                 // Check routing type
-                if (ActionID == 3 || ActionID == 9)
+                if (ActionID == (int)RoutingAction.aDiscard || ActionID == (int)RoutingAction.aDelete)
                 {// Discarded
                     GlobalHelper._currentRoutingStatus = "The transaction " + routingResult.FormattedDocNo + " was discarded.";
                 }
-                else if (ActionID == 4)
+                else if (ActionID == (int)RoutingAction.aHold)
                 {// Saved
                     GlobalHelper._currentRoutingStatus = "The transaction " + routingResult.FormattedDocNo + " was saved.";
                 }
-                else if (ActionID == 8)
+                else if (ActionID == (int)RoutingAction.aEnd)
                 {// Completed
                     GlobalHelper._currentRoutingStatus = "The transaction " + routingResult.FormattedDocNo + " was routed to the end of the process.";
                 }
@@ -194,7 +194,7 @@ namespace WFAndroidMobile.Helpers
                     // Only the first inner exception is appended. Deeper nesting is not included.
                     GlobalHelper._lastErrorMessage = GlobalHelper._lastErrorMessage + " InnerEx: " + EX.InnerException.Message;
                 }
-                ((Android.App.Activity)context).ShowDialog(999);
+                ((Android.App.Activity)context).ShowDialog(GlobalHelper._error_Dialog);
             }
         }
     }

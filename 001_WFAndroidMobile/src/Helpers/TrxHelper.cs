@@ -85,11 +85,11 @@ namespace WFAndroidMobile.Helpers
 
                 // Every block gets a non-null Rows collection, so row code can index without null
                 // checks.
-                foreach (brivoNorBlockObject obj in _trx.Form.Blocks)
+                foreach (brivoNorBlockObject block in _trx.Form.Blocks)
                 {
-                    if (obj.Rows == null)
+                    if (block.Rows == null)
                     {
-                        obj.Rows = new ObservableCollection<brivoNorBlockRow>();
+                        block.Rows = new ObservableCollection<brivoNorBlockRow>();
                     }
                 }
 
@@ -157,8 +157,6 @@ namespace WFAndroidMobile.Helpers
         /// </summary>
         public static bool IsTrxLoaded()
         {
-            bool result = true;
-
             if (GenralHelpers.IsInteger(_processID.ToString()) == false)
             {
                 return false;
@@ -220,7 +218,7 @@ namespace WFAndroidMobile.Helpers
                 return false;
             }
 
-            return result;
+            return true;
         }
 
         #endregion
@@ -254,11 +252,11 @@ namespace WFAndroidMobile.Helpers
         /// </summary>
         public static brivoNorBlockObject GetDetailBlock()
         {
-            foreach (brivoNorBlockObject obj in _trx.Form.Blocks)
+            foreach (brivoNorBlockObject block in _trx.Form.Blocks)
             {
-                if ((obj.blockType == BlockAttributes.BlockType.DetailGrid) || (obj.blockType == BlockAttributes.BlockType.DetailReport))
+                if ((block.blockType == BlockAttributes.BlockType.DetailGrid) || (block.blockType == BlockAttributes.BlockType.DetailReport))
                 {
-                    return obj;
+                    return block;
                 }
             }
 
@@ -297,11 +295,11 @@ namespace WFAndroidMobile.Helpers
         /// </summary>
         public static brivoNorBlockObject GetBlockByID(int blockID)
         {
-            foreach (brivoNorBlockObject obj in _trx.Form.Blocks)
+            foreach (brivoNorBlockObject block in _trx.Form.Blocks)
             {
-                if (obj.BlockID == blockID)
+                if (block.BlockID == blockID)
                 {
-                    return obj;
+                    return block;
                 }
             }
 
@@ -615,17 +613,14 @@ namespace WFAndroidMobile.Helpers
                 {
                     if (block.Rows != null)
                     {
-                        if (block.Rows != null)
+                        foreach (BrivoNorFieldObject field in block.Fields)
                         {
-                            foreach (BrivoNorFieldObject field in block.Fields)
+                            // The relationship field is compared after trimming both sides. A
+                            // matching field is filled from the selected item's
+                            // RelationGetValue property on the row of the finder field.
+                            if (string.IsNullOrEmpty(field.RelationshipField) == false && field.RelationshipField.Trim() == _finderFieldCode.Trim())
                             {
-                                // The relationship field is compared after trimming both sides. A
-                                // matching field is filled from the selected item's
-                                // RelationGetValue property on the row of the finder field.
-                                if (string.IsNullOrEmpty(field.RelationshipField) == false && field.RelationshipField.Trim() == _finderFieldCode.Trim())
-                                {
-                                    UpdateFieldValue(field.FieldID, _finderSelectedItem.properties[field.RelationGetValue], rowNumber);
-                                }
+                                UpdateFieldValue(field.FieldID, _finderSelectedItem.properties[field.RelationGetValue], rowNumber);
                             }
                         }
                     }
@@ -645,31 +640,27 @@ namespace WFAndroidMobile.Helpers
                     {
                         if (block.Rows != null)
                         {
-                            if (block.Rows != null)
+                            foreach (BrivoNorFieldObject field in block.Fields)
                             {
-                                foreach (BrivoNorFieldObject field in block.Fields)
+                                if (string.IsNullOrEmpty(field.RelationshipField) == false && field.RelationshipField.Trim() == _finderFieldCode.Trim())
                                 {
-                                    if (string.IsNullOrEmpty(field.RelationshipField) == false && field.RelationshipField.Trim() == _finderFieldCode.Trim())
+                                    // A missing RelationGetValue key in the selected item's
+                                    // properties throws here and becomes the generic error
+                                    // below. Only the row being edited is filled.
                                     {
-                                        // A missing RelationGetValue key in the selected item's
-                                        // properties throws here and becomes the generic error
-                                        // below. Only the row being edited is filled.
-                                        {
-                                            UpdateFieldValue(field.FieldID, _finderSelectedItem.properties[field.RelationGetValue], rowNumber);
+                                        UpdateFieldValue(field.FieldID, _finderSelectedItem.properties[field.RelationGetValue], rowNumber);
 
-                                            // Edit box ids follow the convention baseId + FieldID.
-                                            // A field with no view on screen is still updated in
-                                            // the data.
-                                            var textBox = ContentView.FindViewById<EditText>(baseId + field.FieldID);
-                                            if (textBox != null)
-                                            {
-                                                textBox.Text = _finderSelectedItem.properties[field.RelationGetValue];
-                                            }
+                                        // Edit box ids follow the convention baseId + FieldID.
+                                        // A field with no view on screen is still updated in
+                                        // the data.
+                                        var textBox = ContentView.FindViewById<EditText>(baseId + field.FieldID);
+                                        if (textBox != null)
+                                        {
+                                            textBox.Text = _finderSelectedItem.properties[field.RelationGetValue];
                                         }
                                     }
                                 }
                             }
-
                         }
                     }
                 }
@@ -999,14 +990,14 @@ namespace WFAndroidMobile.Helpers
                 if (finder != null && GetFieldByID(fieldID) != null)
                 {
                     // See if we can find by initial value
-                    foreach (brivoNorFinderObject obj in finder)
+                    foreach (brivoNorFinderObject item in finder)
                     {
                         // Only the first property of each finder item is compared with
                         // initialValue, using an exact, case-sensitive match. The loop stops at
                         // the first hit.
-                        if (obj.properties.FirstOrDefault().Value == initialValue)
+                        if (item.properties.FirstOrDefault().Value == initialValue)
                         {
-                            _finderSelectedItem = obj;
+                            _finderSelectedItem = item;
                             _finderFieldCode = GetFieldByID(fieldID).FieldCode;
                             UpdateRelationalValues(rowNum);
                             break;
@@ -1030,7 +1021,7 @@ namespace WFAndroidMobile.Helpers
             ClearFinder();
 
             // The context is stored before the try block so the catch can cast it to an Activity
-            // and show dialog 999.
+            // and show the error dialog.
             _finderContext = fragment.Activity;
 
             try
@@ -1064,7 +1055,7 @@ namespace WFAndroidMobile.Helpers
                 var contentView = _finderPopup.ContentView;
 
                 TextView lblFinderHeading = contentView.FindViewById<TextView>(Resource.Id.txtLvFinderHeading);
-                TextView txtFilter = (TextView)contentView.FindViewById<EditText>(Resource.Id.txtLvFinderFilter);
+                TextView txtFilter = contentView.FindViewById<EditText>(Resource.Id.txtLvFinderFilter);
                 ListView lvFinderList = contentView.FindViewById<ListView>(Resource.Id.lvFinderList);
 
                 txtFilter.Text = "";
@@ -1123,7 +1114,7 @@ namespace WFAndroidMobile.Helpers
                     GlobalHelper._lastErrorMessage += " InnerEx: " + ex.InnerException.Message;
                 }
 
-                ((Activity)_finderContext).ShowDialog(999);
+                ((Activity)_finderContext).ShowDialog(GlobalHelper._error_Dialog);
                 AddToLog("Function TrxHelper.LoadFinder - Error: " + GlobalHelper._lastErrorMessage);
             }
 
@@ -1234,45 +1225,45 @@ namespace WFAndroidMobile.Helpers
                 if (_routingActions != null)
                 {
                     //Comments
-                    if (string.IsNullOrEmpty(_trx.RoutingData.Comments) && ActionId != 0)
+                    if (string.IsNullOrEmpty(_trx.RoutingData.Comments) && ActionId != (int)RoutingAction.aUnRouted)
                     {
                         if (_routingActions.Contains(RoutingAction.aForceComment))
                         {
                             throw new Exception("Comments must be supplied.");
                         }
-                        else if (_routingActions.Contains(RoutingAction.aForceCommentOnAdhoc) && ActionId == 5)
+                        else if (_routingActions.Contains(RoutingAction.aForceCommentOnAdhoc) && ActionId == (int)RoutingAction.aAddHoc)
                         {
                             throw new Exception("Comments must be supplied on adhoc.");
                         }
-                        else if (_routingActions.Contains(RoutingAction.aForceCommentWhenApproving) && ActionId == 1)
+                        else if (_routingActions.Contains(RoutingAction.aForceCommentWhenApproving) && ActionId == (int)RoutingAction.aApprove)
                         {
                             throw new Exception("Comments must be supplied on approval.");
                         }
-                        else if (_routingActions.Contains(RoutingAction.aForceCommentWhenReplyingFromadhoc) && ActionId == 12)
+                        else if (_routingActions.Contains(RoutingAction.aForceCommentWhenReplyingFromadhoc) && ActionId == (int)RoutingAction.aReply)
                         {
                             throw new Exception("Comments must be supplied on replying from adhoc.");
                         }
 
-                        else if (_routingActions.Contains(RoutingAction.aForceCommentWhenResubmitting) && ActionId == 10)
+                        else if (_routingActions.Contains(RoutingAction.aForceCommentWhenResubmitting) && ActionId == (int)RoutingAction.aResubmit)
                         {
                             throw new Exception("Comments must be supplied on resubmit.");
                         }
-                        else if (_routingActions.Contains(RoutingAction.aForceCommentWhenResubmittingToPreviousPos) && ActionId == 11)
+                        else if (_routingActions.Contains(RoutingAction.aForceCommentWhenResubmittingToPreviousPos) && ActionId == (int)RoutingAction.aResubmitPrevPos)
                         {
                             throw new Exception("Comments must be supplied on resubmitting to previous position.");
                         }
-                        else if (_routingActions.Contains(RoutingAction.aForceCommentWhenReturningToOriginator) && ActionId == 6)
+                        else if (_routingActions.Contains(RoutingAction.aForceCommentWhenReturningToOriginator) && ActionId == (int)RoutingAction.aReturnOriginator)
                         {
                             throw new Exception("Comments must be supplied on return to originator.");
                         }
-                        else if (_routingActions.Contains(RoutingAction.aForceCommentWhenSendingBack) && ActionId == 2)
+                        else if (_routingActions.Contains(RoutingAction.aForceCommentWhenSendingBack) && ActionId == (int)RoutingAction.aBack)
                         {
                             throw new Exception("Comments must be supplied on sending back.");
                         }
                     }
 
                     // Attachments
-                    if (_routingActions.Contains(RoutingAction.aForceAttachment) && ActionId != 0)
+                    if (_routingActions.Contains(RoutingAction.aForceAttachment) && ActionId != (int)RoutingAction.aUnRouted)
                     {
                         if (_trx.AttachmentList == null)
                         {
@@ -1303,7 +1294,7 @@ namespace WFAndroidMobile.Helpers
                     }
 
                     // Signature
-                    if (_routingActions.Contains(RoutingAction.aForceSignature) && ActionId != 0 && GlobalHelper._hasSignature == false)
+                    if (_routingActions.Contains(RoutingAction.aForceSignature) && ActionId != (int)RoutingAction.aUnRouted && GlobalHelper._hasSignature == false)
                     {
                         throw new Exception("Signature must be supplied.");
                     }
@@ -1328,17 +1319,17 @@ namespace WFAndroidMobile.Helpers
                 // only uses the local status object, never _trx.
                 ClearTrx();
 
-                // ActionIds 3 and 9 report a discard, 4 and 0 a save, 8 the end of the process.
-                // Every other action lists the receiving roles or users.
-                if (ActionId == 3 || ActionId == 9)
+                // aDiscard and aDelete report a discard, aHold and aUnRouted a save, aEnd the end of
+                // the process. Every other action lists the receiving roles or users.
+                if (ActionId == (int)RoutingAction.aDiscard || ActionId == (int)RoutingAction.aDelete)
                 {
                     GlobalHelper._currentRoutingStatus = "The transaction "+status.FormattedDocNo+" was discarded.";
                 }
-                else if(ActionId == 4 || ActionId == 0)
+                else if(ActionId == (int)RoutingAction.aHold || ActionId == (int)RoutingAction.aUnRouted)
                 {
                     GlobalHelper._currentRoutingStatus = "The transaction " + status.FormattedDocNo + " was saved.";
                 }
-                else if (ActionId == 8)
+                else if (ActionId == (int)RoutingAction.aEnd)
                 {
                     GlobalHelper._currentRoutingStatus = "The transaction " +status.FormattedDocNo + " was routed to the end of the process.";
                 }
@@ -1374,7 +1365,7 @@ namespace WFAndroidMobile.Helpers
             catch (Exception ex)
             {
                 // Every failure, whether from validation, a routing rule or the service, ends in
-                // dialog 999 with _lastErrorMessage set. The progress dialog is hidden first.
+                // the error dialog with _lastErrorMessage set. The progress dialog is hidden first.
                 GlobalHelper.HideProgressDialog();
                 GlobalHelper._lastErrorMessage =  ex.Message;
 
@@ -1382,7 +1373,7 @@ namespace WFAndroidMobile.Helpers
                 {
                     GlobalHelper._lastErrorMessage += " InnerEx: " + ex.InnerException.Message;
                 }
-                ((Activity)context).ShowDialog(999);
+                ((Activity)context).ShowDialog(GlobalHelper._error_Dialog);
             }
 
         }

@@ -41,7 +41,7 @@ namespace WFAndroidMobile.Popups
             _tempButton = new Button(this);
 
             _tempButton.Text = "Click Me";
-            _tempButton.Click += new EventHandler(_tempButton_Click);
+            _tempButton.Click += _tempButton_Click;
 
             //Render the Popup
             _mainLayout = new Android.Views.ViewGroup.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
