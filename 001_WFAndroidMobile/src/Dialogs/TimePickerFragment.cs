@@ -4,7 +4,6 @@ using AndroidX.Fragment.App;
 using Android.Text.Format;
 using WFCoreLib;
 using WFCoreLib.DataModels.Workflow;
-using WFCoreLib.Interfaces;
 using WFAndroidMobile.Helpers;
 using WFAndroidMobile.Events;
 using Android.Widget;
