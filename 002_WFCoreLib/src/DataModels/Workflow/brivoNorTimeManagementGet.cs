@@ -102,10 +102,10 @@ namespace WFCoreLib.DataModels.Workflow
         /// </summary>
         private void NotifyPropertyChanged(String propertyName)
         {
-            PropertyChangedEventHandler RowChanged = PropertyChanged;
-            if (RowChanged != null)
+            PropertyChangedEventHandler handler = PropertyChanged;
+            if (handler != null)
             {
-                RowChanged(this, new PropertyChangedEventArgs(propertyName));
+                handler(this, new PropertyChangedEventArgs(propertyName));
             }
         }
     }

@@ -168,10 +168,10 @@ namespace WFCoreLib.DataModels.Workflow
         /// </summary>
         private void NotifyPropertyChanged(String propertyName)
         {
-            System.ComponentModel.PropertyChangedEventHandler RowChanged = PropertyChanged;
-            if (RowChanged != null)
+            System.ComponentModel.PropertyChangedEventHandler handler = PropertyChanged;
+            if (handler != null)
             {
-                RowChanged.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+                handler.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
             }
         }
 

@@ -127,10 +127,10 @@ namespace WFCoreLib.DataModels.Workflow
         /// </summary>
         private void NotifyPropertyChanged(String propertyName)
         {
-            PropertyChangedEventHandler RowChanged = PropertyChanged;
-            if (RowChanged != null)
+            PropertyChangedEventHandler handler = PropertyChanged;
+            if (handler != null)
             {
-                RowChanged.Invoke(this, new PropertyChangedEventArgs(propertyName));
+                handler.Invoke(this, new PropertyChangedEventArgs(propertyName));
             }
         }
         #endregion

@@ -56,10 +56,10 @@ namespace WFCoreLib.DataModels.Workflow
 
         private void NotifyPropertyChanged(String propertyName)
         {
-            PropertyChangedEventHandler RowChanged = PropertyChanged;
-            if (RowChanged != null)
+            PropertyChangedEventHandler handler = PropertyChanged;
+            if (handler != null)
             {
-                RowChanged.Invoke(this, new PropertyChangedEventArgs(propertyName));
+                handler.Invoke(this, new PropertyChangedEventArgs(propertyName));
             }
         }                
     }
