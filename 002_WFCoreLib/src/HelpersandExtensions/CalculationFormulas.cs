@@ -31,7 +31,7 @@ namespace WFCoreLib.HelpersandExtensions
             Div = 7,
             Modulus = 6,
             Plus = 5
-        } ;
+        }
 
         /// <summary>
         /// Splits at the loosest operator outside brackets and evaluates both sides recursively.
@@ -49,7 +49,7 @@ namespace WFCoreLib.HelpersandExtensions
             bool last_char_was_operator;
             string function;
             string function_expression;
-            int last_paren;
+            int first_paren;
             int num_chars;
 
             // Remove spaces.
@@ -200,18 +200,18 @@ namespace WFCoreLib.HelpersandExtensions
             else if (num_chars > 5 && expr.EndsWith(")"))
             {
                 // See if this is a function call.
-                last_paren = expr.IndexOf("(");
+                first_paren = expr.IndexOf("(");
                 // The name is the text before the first "(" and the argument runs to the final
                 // ")". Names match case-insensitively. An unknown name falls through to the
                 // numeric parse and fails with FormatException.
-                if (last_paren > 0)
+                if (first_paren > 0)
                 {
                     // This looks like a function call.
-                    function = expr.Substring(0, last_paren);
+                    function = expr.Substring(0, first_paren);
 
                     // Get this function's arguments.
-                    function_expression = expr.Substring(last_paren + 1,
-                        num_chars - last_paren - 2);
+                    function_expression = expr.Substring(first_paren + 1,
+                        num_chars - first_paren - 2);
                     switch (function.ToLower())
                     {
                         case "sin":
@@ -229,15 +229,15 @@ namespace WFCoreLib.HelpersandExtensions
                             // "round(2.5*3,1)" gives value "2.5*3" and digits "1". Without a
                             // comma, Substring receives -1 and throws. Math.Round rounds halves to
                             // even by default, so "round(2.5,0)" is 2.
-                            String digits = function_expression.Substring(0,
+                            String valueExpression = function_expression.Substring(0,
                                 function_expression.LastIndexOf(","));
                             String numDec = function_expression
                                 .Substring(function_expression.LastIndexOf(","),
-                                    (function_expression.Length - digits.Length))
+                                    (function_expression.Length - valueExpression.Length))
                                 .Replace(",", "");
-                            double p1 = EvaluateExpression(digits);
-                            int p2 = Convert.ToInt32(numDec);
-                            return Math.Round(p1, p2);
+                            double value = EvaluateExpression(valueExpression);
+                            int decimals = Convert.ToInt32(numDec);
+                            return Math.Round(value, decimals);
                     }
                 }
             }
@@ -301,11 +301,11 @@ namespace WFCoreLib.HelpersandExtensions
             string preparedString = "";
             if (NumChars > 5 && expression.EndsWith(")"))
             {
-                int last_paren = expression.IndexOf("(");
-                if (last_paren > 0)
+                int first_paren = expression.IndexOf("(");
+                if (first_paren > 0)
                 {
-                    preparedString = expression.Substring(last_paren + 1,
-                            NumChars - last_paren - 2);
+                    preparedString = expression.Substring(first_paren + 1,
+                            NumChars - first_paren - 2);
                 }
             }
             List<string> farrParts = new List<string>();
@@ -423,8 +423,8 @@ namespace WFCoreLib.HelpersandExtensions
             }
             else
             {
-                String first = condition[0].ToString();
-                String third = condition[2].ToString();
+                String first = condition[0];
+                String third = condition[2];
 
                 if (condition[1] == "=")
                 {
@@ -517,8 +517,7 @@ namespace WFCoreLib.HelpersandExtensions
         public static brivoNorBlockRow CalculateFormulas(brivoNorBlockRow blockrow,
             BrivoNorFormObject brivoNorFormObject, int blocknumber)
         {
-            brivoNorBlockRow result = new brivoNorBlockRow();
-            result = blockrow;
+            brivoNorBlockRow result = blockrow;
 
             List<FormulaData> lstFormulaData = new List<FormulaData>();
 
@@ -537,9 +536,9 @@ namespace WFCoreLib.HelpersandExtensions
 
                     // Placeholders may refer to fields in any block of the form, not only this
                     // one.
-                    foreach (brivoNorBlockObject blockrows in brivoNorFormObject.Blocks)
+                    foreach (brivoNorBlockObject block in brivoNorFormObject.Blocks)
                     {
-                        foreach (BrivoNorFieldObject fields in blockrows.Fields)
+                        foreach (BrivoNorFieldObject fields in block.Fields)
                         {
                             String KeyValue;
                             if (fields.ColumnName != null)

@@ -292,9 +292,9 @@ namespace WFCoreLib.HelpersandExtensions
             // StrValue holds.
             if (!string.IsNullOrEmpty(MinValue))
             {
-                DateTime mindate;
+                DateTime valueDate;
                 // Once a rule applies, an unparsable StrValue fails validation.
-                if (DateTime.TryParse(StrValue, out mindate))
+                if (DateTime.TryParse(StrValue, out valueDate))
                 {
                     // The "today" keyword is case-insensitive. "[today]" and "today" are stripped,
                     // leaving only the offset expression, for example "today.AddDays(-7)" becomes
@@ -306,7 +306,7 @@ namespace WFCoreLib.HelpersandExtensions
                         {
                             // A bare "today" means the value must fall on or after the current
                             // local date. The time of day is ignored by comparing the dates alone.
-                            if (mindate.Date < DateTime.Now.Date)
+                            if (valueDate.Date < DateTime.Now.Date)
                                 return false;
                         }
                         else if (operatar.ToLower().Contains(".adddays("))
@@ -318,7 +318,7 @@ namespace WFCoreLib.HelpersandExtensions
                                 operatar.Replace(".adddays(", "").Replace(")", "").Trim(),
                                 out timetoadd))
                             {
-                                return mindate > DateTime.Now.AddDays(timetoadd);
+                                return valueDate > DateTime.Now.AddDays(timetoadd);
                             }
                             // If the offset cannot be read as an integer, the value fails. Any
                             // other text after "today" falls through and the value passes.
@@ -327,11 +327,11 @@ namespace WFCoreLib.HelpersandExtensions
                     }
                     else
                     {
-                        DateTime mindateo;
-                        if (DateTime.TryParse(MinValue, out mindateo))
+                        DateTime minDate;
+                        if (DateTime.TryParse(MinValue, out minDate))
                         {
                             // A fixed-date bound is strict, so a value equal to MinValue fails.
-                            return (mindate > mindateo);
+                            return (valueDate > minDate);
                         }
                         return false;
                     }
@@ -354,8 +354,8 @@ namespace WFCoreLib.HelpersandExtensions
             // the comparisons reversed.
             if (!string.IsNullOrEmpty(MaxValue))
             {
-                DateTime mindate;
-                if (DateTime.TryParse(StrValue, out mindate))
+                DateTime valueDate;
+                if (DateTime.TryParse(StrValue, out valueDate))
                 {
                     if (MaxValue.ToLower().Contains("today"))
                     {
@@ -364,7 +364,7 @@ namespace WFCoreLib.HelpersandExtensions
                         {
                             // A bare "today" requires the value to fall on or before the current
                             // local date.
-                            if (mindate.Date > DateTime.Now.Date)
+                            if (valueDate.Date > DateTime.Now.Date)
                                 return false;
                         }
                         else if (operatar.ToLower().Contains(".adddays("))
@@ -376,7 +376,7 @@ namespace WFCoreLib.HelpersandExtensions
                             {
                                 // For "today.adddays(30)" the value must be earlier than now plus
                                 // 30 days, with the time of now included.
-                                return mindate < DateTime.Now.AddDays(timetoadd);
+                                return valueDate < DateTime.Now.AddDays(timetoadd);
                             }
                             // If the offset is unreadable, the value fails. Other text after
                             // "today" falls through and the value passes.
@@ -385,11 +385,11 @@ namespace WFCoreLib.HelpersandExtensions
                     }
                     else
                     {
-                        DateTime maxdateo;
-                        if (DateTime.TryParse(MaxValue, out maxdateo))
+                        DateTime maxDate;
+                        if (DateTime.TryParse(MaxValue, out maxDate))
                         {
                             // A fixed-date bound is strict, so a value equal to MaxValue fails.
-                            return (mindate < maxdateo);
+                            return (valueDate < maxDate);
                         }
                         return false;
                     }

@@ -88,7 +88,6 @@ namespace WFCoreLib.HelpersandExtensions
         {
             try
             {
-                var url = "";
                 var isoFile = IsolatedStorageFile.GetUserStoreForApplication();
                 if (isoFile.FileExists(StorageType.BaseUrl.ToString()))
                     return true;
@@ -96,7 +95,7 @@ namespace WFCoreLib.HelpersandExtensions
                 {
                     // On first run, an empty base URL is written so later GetBaseUrl calls find a
                     // file. It returns false only if storage access throws.
-                    WriteIsolatedStorage(new dmWFURLSetting { BaseUrl = url }, StorageType.BaseUrl);
+                    WriteIsolatedStorage(new dmWFURLSetting { BaseUrl = "" }, StorageType.BaseUrl);
                     return true;
                 }
             }
@@ -120,7 +119,6 @@ namespace WFCoreLib.HelpersandExtensions
                     {
                         using (var stream = isoFile.OpenFile(Key.ToString(), FileMode.Open, FileAccess.ReadWrite))
                         {
-                            var var = new dmWFURLSetting();
                             var ser = new XmlSerializer(typeof(dmWFURLSetting));
                             return (dmWFURLSetting)ser.Deserialize(stream);
                         }
@@ -149,7 +147,6 @@ namespace WFCoreLib.HelpersandExtensions
                 {
                     using (var stream = isoFile.OpenFile(Key.ToString(), FileMode.Open))
                     {
-                        var var = new brivoNorUserCredentials();
                         var ser = new XmlSerializer(typeof(brivoNorUserCredentials));
                         return (brivoNorUserCredentials)ser.Deserialize(stream);
                     }
@@ -172,7 +169,6 @@ namespace WFCoreLib.HelpersandExtensions
                 {
                     using (var stream = isoFile.OpenFile(Key.ToString(), FileMode.Open))
                     {
-                        var var = new brivoNorUserCredentials();
                         var ser = new XmlSerializer(typeof(brivoNorUserCredentials));
                         return (brivoNorUserCredentials)ser.Deserialize(stream);
                     }
@@ -194,7 +190,6 @@ namespace WFCoreLib.HelpersandExtensions
                 {
                     using (var stream = isoFile.OpenFile(Key.ToString(), FileMode.Open))
                     {
-                        var var = new brivoNorUser();
                         var ser = new XmlSerializer(typeof(brivoNorUser));
                         return (brivoNorUser)ser.Deserialize(stream);
                     }
@@ -214,7 +209,6 @@ namespace WFCoreLib.HelpersandExtensions
                 {
                     using (var stream = isoFile.OpenFile(Key.ToString(), FileMode.Open))
                     {
-                        var var = new List<brivoNorInboxItem>();
                         var ser = new XmlSerializer(typeof(List<brivoNorInboxItem>));
                         return (List<brivoNorInboxItem>)ser.Deserialize(stream);
                     }
@@ -234,7 +228,6 @@ namespace WFCoreLib.HelpersandExtensions
                 {
                     using (var stream = isoFile.OpenFile(Key.ToString(), FileMode.Open))
                     {
-                        var var = new List<dmInboxTileInfo>();
                         var ser = new XmlSerializer(typeof(List<dmInboxTileInfo>));
                         return (List<dmInboxTileInfo>)ser.Deserialize(stream);
                     }
@@ -254,7 +247,6 @@ namespace WFCoreLib.HelpersandExtensions
                 {
                     using (var stream = isoFile.OpenFile(Key.ToString(), FileMode.Open))
                     {
-                        var var = new List<brivoNorDocumentHeader>();
                         var ser = new XmlSerializer(typeof(List<brivoNorDocumentHeader>));
                         return (List<brivoNorDocumentHeader>)ser.Deserialize(stream);
                     }
