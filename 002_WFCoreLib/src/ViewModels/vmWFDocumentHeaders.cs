@@ -131,10 +131,10 @@ namespace WFCoreLib.ViewModels
             {
 
                 DocumentUpdate.SaveAction = Action;
-                var policyJSON = Newtonsoft.Json.JsonConvert.SerializeObject(DocumentUpdate);
+                var json = Newtonsoft.Json.JsonConvert.SerializeObject(DocumentUpdate);
                 var uri = new Uri(WorkflowBase.BaseURL + "/transaction/" + DocumentUpdate.RoutingData.RoutingID);
 
-                HttpContent httpContent = new StringContent(policyJSON);
+                HttpContent httpContent = new StringContent(json);
                 httpContent.Headers.ContentType = new MediaTypeHeaderValue("application/json");
                 HttpClient http = GenralHelpers.LoadWFHttpClient(user);
                 http.DefaultRequestHeaders.Add("Authorization-Token", user.token);
@@ -143,7 +143,7 @@ namespace WFCoreLib.ViewModels
                 // PostAsync does not throw on an error status, so an error response body is
                 // returned just like a success. Only exceptions give null.
                 var response = await http.PostAsync(uri, httpContent);
-                var responsestring = await response.Content.ReadAsStringAsync(); ;
+                var responsestring = await response.Content.ReadAsStringAsync();
                 if (responsestring == null)
                 {
                     return null;
@@ -239,9 +239,9 @@ namespace WFCoreLib.ViewModels
                 // below. That is why the collection is replaced with a new instance rather than
                 // cleared: clearing would empty the source before enumeration.
                 DocumentHeaders = new ObservableCollection<brivoNorDocumentHeaderData>();
-                foreach (var brivoNorDocumentHeaderData in sortedDocumentHeaders)
+                foreach (var documentHeader in sortedDocumentHeaders)
                 {
-                    DocumentHeaders.Add(brivoNorDocumentHeaderData);
+                    DocumentHeaders.Add(documentHeader);
                 }
                 NotifyPropertyChanged("DocumentHeaders");
             }
@@ -287,23 +287,23 @@ namespace WFCoreLib.ViewModels
         public async Task<ObservableCollection<brivoNorDocumentHeaderData>> SearchDocumentHeaders(string searchText)
         {
             Type t = typeof(brivoNorDocumentHeaderData);
-            ObservableCollection<brivoNorDocumentHeaderData> SearchResultesult = new ObservableCollection<brivoNorDocumentHeaderData>();
+            ObservableCollection<brivoNorDocumentHeaderData> searchResult = new ObservableCollection<brivoNorDocumentHeaderData>();
             PropertyInfo[] props = t.GetProperties();
 
-            foreach (brivoNorDocumentHeaderData brivoNorDocumentHeaderData in DocumentHeaderSummary)
+            foreach (brivoNorDocumentHeaderData documentHeader in DocumentHeaderSummary)
             {
                 foreach (PropertyInfo pi in props)
                 {
-                    var val = pi.GetValue(brivoNorDocumentHeaderData, null);
+                    var val = pi.GetValue(documentHeader, null);
                     if (val != null && (val.ToString().ToLower().IndexOf(searchText.ToLower()) >= 0))
                     {
-                        SearchResultesult.Add(brivoNorDocumentHeaderData);
+                        searchResult.Add(documentHeader);
                         break;
                     }
                 }
             }
 
-            return SearchResultesult;
+            return searchResult;
         } 
         #endregion
 

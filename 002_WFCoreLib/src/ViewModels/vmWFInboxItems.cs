@@ -40,7 +40,7 @@ namespace WFCoreLib.ViewModels
             {
 
                 //prevent caching at web API Layer
-                string noCache = "?nocache=" + Guid.NewGuid().ToString(); ;
+                string noCache = "?nocache=" + Guid.NewGuid().ToString();
 
                 HttpClient http = GenralHelpers.LoadWFHttpClient(user);
 

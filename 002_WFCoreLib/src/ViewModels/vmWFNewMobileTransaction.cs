@@ -22,9 +22,9 @@ namespace WFCoreLib.ViewModels
         public async Task RouteCreatedDocument(brivoNorUserCredentials user, brivoNorNewSundryMobile newMobileTransaction)
         {
 
-            var policyJSON = JsonConvert.SerializeObject(newMobileTransaction);
+            var json = JsonConvert.SerializeObject(newMobileTransaction);
 
-            HttpContent httpContent = new StringContent(policyJSON);
+            HttpContent httpContent = new StringContent(json);
             httpContent.Headers.ContentType = new MediaTypeHeaderValue("application/json");
 
             HttpClient http = GenralHelpers.LoadWFHttpClient(user);

@@ -36,10 +36,10 @@ namespace WFCoreLib.ViewModels
             {
 
                 DocumentUpdate.SaveAction = Action;
-                var policyJSON = JsonConvert.SerializeObject(DocumentUpdate);
+                var json = JsonConvert.SerializeObject(DocumentUpdate);
 
 
-                HttpContent httpContent = new StringContent(policyJSON);
+                HttpContent httpContent = new StringContent(json);
                 httpContent.Headers.ContentType = new MediaTypeHeaderValue("application/json");
 
                 HttpClient http = GenralHelpers.LoadWFHttpClient(user);
@@ -51,7 +51,7 @@ namespace WFCoreLib.ViewModels
                 http.BaseAddress = uri;
 
                 var response = await http.PostAsync(uri, httpContent);
-                var responsestring = await response.Content.ReadAsStringAsync(); ;
+                var responsestring = await response.Content.ReadAsStringAsync();
                 if (responsestring == null)
                 {
                     return null;

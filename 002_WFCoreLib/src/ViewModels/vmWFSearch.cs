@@ -42,7 +42,6 @@ namespace WFCoreLib.ViewModels
             // A fresh instance is assigned, so bound views see the reference change only through
             // the notification below.
             SearchData = new ObservableCollection<brivoNorOfflineDataCache>(); // reset search
-            ObservableCollection<brivoNorDocumentHeader> data = new ObservableCollection<brivoNorDocumentHeader>(); // new collection
             DateTime myDate = DateTime.Now;
             int myInt = -1;
 

@@ -63,13 +63,11 @@ namespace WFCoreLib.ViewModels
                 }
                 else
                 {
-                    string phrase = postResult.ReasonPhrase;
                     return null;
                 }
             }
             catch (Exception ex)
             {
-                string exmsg = ex.Message;
                 return null;
             }
         }
@@ -153,7 +151,7 @@ namespace WFCoreLib.ViewModels
                 }
                 else
                 {
-                    return result.ToString();
+                    return result;
                 }
             }
             catch (Exception e)

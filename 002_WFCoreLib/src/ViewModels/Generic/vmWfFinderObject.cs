@@ -136,7 +136,7 @@ namespace WFCoreLib.ViewModels.Generic
                     while (child != null)
                     {
                         var data = (JProperty)child;
-                        finderJ.addKeyValue(data.Name.ToString().Trim(), data.Value.ToString().Trim());
+                        finderJ.addKeyValue(data.Name.Trim(), data.Value.ToString().Trim());
                         child = child.Next;
                     }
 
@@ -164,7 +164,7 @@ namespace WFCoreLib.ViewModels.Generic
             {
                 foreach (KeyValuePair<string, string> cell in rowObject.properties)
                 {
-                    if (cell.Value.ToString().ToLower().IndexOf(searchText.ToLower()) >= 0)
+                    if (cell.Value.ToLower().IndexOf(searchText.ToLower()) >= 0)
                     {
                         filteredRows.Add(rowObject);
                         break;
@@ -219,7 +219,7 @@ namespace WFCoreLib.ViewModels.Generic
                 {
                     int indexOfRow = FinderObject.IndexOf(rowObject);
 
-                    foreach (KeyValuePair<string, string> cell in rowObject.properties.Where(item => item.Key.ToString() == sortColumn))
+                    foreach (KeyValuePair<string, string> cell in rowObject.properties.Where(item => item.Key == sortColumn))
                     {
 
                         sortObject item = new sortObject();

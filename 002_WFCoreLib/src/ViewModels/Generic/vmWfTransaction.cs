@@ -70,14 +70,14 @@ namespace WFCoreLib.ViewModels.Generic
                 var url = new Uri(WorkflowBase.BaseURL + "/transaction?routingId=" + RoutingID + "&formId=" + FormID + cacheBuster);
                 client.BaseAddress = url;
                 client.DefaultRequestHeaders.Add("Authorization-Token", user.token);
-                var stream = await client.GetStringAsync(url);
-                var _transaction = JsonConvert.DeserializeObject<brivoNorTransaction>(stream);
+                var json = await client.GetStringAsync(url);
+                var transaction = JsonConvert.DeserializeObject<brivoNorTransaction>(json);
 
                 // The raw JSON is parsed again because row fields are arbitrary keys. Each row's
                 // properties are copied into that row's key-value store below.
-                var _form = JObject.Parse(stream);
+                var _form = JObject.Parse(json);
                
-                for (var i =0; i<_transaction.Form.Blocks.Count;i++) 
+                for (var i =0; i<transaction.Form.Blocks.Count;i++) 
                 {
                     // Indexes i and j address both the JSON and the deserialized model, so blocks
                     // and rows must have the same order and count in both.
@@ -86,7 +86,7 @@ namespace WFCoreLib.ViewModels.Generic
                     {
                         foreach (JProperty row in _rows[j])
                         {
-                            _transaction.Form.Blocks[i].Rows[j].addKeyValue(row.Name.ToString(), row.Value.ToString()); 
+                            transaction.Form.Blocks[i].Rows[j].addKeyValue(row.Name, row.Value.ToString()); 
                         }
                     }
                 }
@@ -96,12 +96,11 @@ namespace WFCoreLib.ViewModels.Generic
                 // Transaction setter already see the matching user list.
                 Users = await GetUsers(user);
                 IsDataLoaded = true;
-                Transaction = _transaction;
+                Transaction = transaction;
                 return Transaction;
             }
             catch (Exception e)
             {
-                var msg = e.Message;
                 return null;
             }
 
@@ -121,12 +120,11 @@ namespace WFCoreLib.ViewModels.Generic
                 var url = new Uri(WorkflowBase.BaseURL + "/users/GetUsers" + cacheBuster);
                 client.BaseAddress = url;
                 client.DefaultRequestHeaders.Add("Authorization-Token", user.token);
-                var stream = await client.GetStringAsync(url);
-                return JsonConvert.DeserializeObject<IEnumerable<brivoNorUser>>(stream);
+                var json = await client.GetStringAsync(url);
+                return JsonConvert.DeserializeObject<IEnumerable<brivoNorUser>>(json);
             }
             catch (Exception e)
             {
-                var msg = e.Message;
                 return new List<brivoNorUser>();
             }
         }
@@ -142,8 +140,6 @@ namespace WFCoreLib.ViewModels.Generic
         /// <returns>Fills the Transaction object or returns null value on error</returns>
         public async Task<brivoNorTransaction> CreateTransaction(brivoNorUserCredentials user, string ProcessID, string  ActivityID, string  RoleID, string FormID)
         {
-            var _transaction = new brivoNorTransaction();
-            _transaction.AttachmentList = new ObservableCollection<brivoNorAttachmentList>();
             var cacheBuster = "&noCache=" + Guid.NewGuid();
             var client = GenralHelpers.LoadWFHttpClient(user);
             var url = new Uri(WorkflowBase.BaseURL + "/transaction/create?processId=" + ProcessID + "&activityId=" + ActivityID + "&role=" + RoleID + "&formId=" + FormID + cacheBuster);
@@ -152,12 +148,11 @@ namespace WFCoreLib.ViewModels.Generic
             try
             {
 
-                var msg =await client.GetStringAsync(url);
+                var json =await client.GetStringAsync(url);
 
-                if (msg == null) return null;
+                if (json == null) return null;
 
-                _transaction = JsonConvert.DeserializeObject<brivoNorTransaction>(msg);
-                Transaction = _transaction;
+                Transaction = JsonConvert.DeserializeObject<brivoNorTransaction>(json);
                 Users = await GetUsers(user);
                 // This is a second notification, named "CreateTransaction", after the one raised
                 // by the Transaction setter.
@@ -197,7 +192,7 @@ namespace WFCoreLib.ViewModels.Generic
         /// </summary>
         public async Task<brivoNorTransaction> SortTransactionDetailRows(string sortColumn, int blockNumber, vmWFTransaction.sortTypes.SortOrder order)
         {
-            List<sortObject> _testing = new List<sortObject>();
+            List<sortObject> cells = new List<sortObject>();
             var count = 0;
             // The block is first flattened into a snapshot of cells, so the original values
             // survive while rows are overwritten below.
@@ -207,23 +202,23 @@ namespace WFCoreLib.ViewModels.Generic
                 foreach (KeyValuePair<string, object> propertie in row.properties)
                 {
                     count++;
-                    sortObject dum = new sortObject();
-                    dum.uniqueNumber = count;
-                    dum.key = propertie.Key;
-                    dum.value = propertie.Value.ToString();
-                    dum.rowNumber = i;
-                    _testing.Add(dum);
+                    sortObject cell = new sortObject();
+                    cell.uniqueNumber = count;
+                    cell.key = propertie.Key;
+                    cell.value = propertie.Value.ToString();
+                    cell.rowNumber = i;
+                    cells.Add(cell);
                 }
             }
 
             List<sortObject> justColumn;
             if (order == sortTypes.SortOrder.ascending) 
             {
-                justColumn = new List<sortObject>(_testing.Where(item => item.key == sortColumn).OrderBy(item => item.value));
+                justColumn = new List<sortObject>(cells.Where(item => item.key == sortColumn).OrderBy(item => item.value));
             }
             else
             {
-                justColumn = new List<sortObject>(_testing.Where(item => item.key == sortColumn).OrderByDescending(item => item.value));
+                justColumn = new List<sortObject>(cells.Where(item => item.key == sortColumn).OrderByDescending(item => item.value));
             }
             
             // The k-th entry in sorted order is written into the k-th row that holds sortColumn,
@@ -233,8 +228,8 @@ namespace WFCoreLib.ViewModels.Generic
             foreach (sortObject item in justColumn)
             {
                 // count is reused here as the target row index.
-                count = _testing.Where(things => things.key == sortColumn).ElementAt(justColumn.IndexOf(item)).rowNumber;
-                foreach(var row in _testing.Where(things => things.rowNumber == item.rowNumber))
+                count = cells.Where(other => other.key == sortColumn).ElementAt(justColumn.IndexOf(item)).rowNumber;
+                foreach(var row in cells.Where(other => other.rowNumber == item.rowNumber))
                 {
                     Transaction.Form.Blocks[blockNumber].Rows[count].replaceKeyValue(row.key, row.value);
                 }
@@ -257,11 +252,11 @@ namespace WFCoreLib.ViewModels.Generic
             client.DefaultRequestHeaders.Add("Authorization-Token", user.token);
             try
             {
-                var msg = await client.GetStringAsync(url);
+                var json = await client.GetStringAsync(url);
 
-                if (msg == null) return null;
+                if (json == null) return null;
 
-                  AvailableTransactionTypes = JsonConvert.DeserializeObject<ObservableCollection<brivoNorNewTransactionType>>(msg);
+                  AvailableTransactionTypes = JsonConvert.DeserializeObject<ObservableCollection<brivoNorNewTransactionType>>(json);
 
                 foreach (brivoNorNewTransactionType item in AvailableTransactionTypes)
                 {
@@ -287,17 +282,15 @@ namespace WFCoreLib.ViewModels.Generic
         {
             try
             {
-                var _brivoNorAttachment = new brivoNorAttachmentList();
-
                 var client = GenralHelpers.LoadWFHttpClient(UserCredentials);
                 var url = new Uri(WorkflowBase.BaseURL + "/attachment?processId=" + processId + "&id=" + id);
                 client.BaseAddress = url;
                 client.DefaultRequestHeaders.Add("Authorization-Token", UserCredentials.token);
-                var stream = await client.GetStringAsync(url);
+                var json = await client.GetStringAsync(url);
 
-                if (stream == null) return null;
+                if (json == null) return null;
 
-                _brivoNorAttachment = JsonConvert.DeserializeObject<brivoNorAttachmentList>(stream);
+                var _brivoNorAttachment = JsonConvert.DeserializeObject<brivoNorAttachmentList>(json);
 
                 IsDataLoaded = true;
                 return _brivoNorAttachment;

@@ -66,10 +66,10 @@ namespace WFCoreLib.ViewModels.Generic
                 client.BaseAddress = url;
                 var result = await client.GetStringAsync(url);
 
-                if (String.IsNullOrEmpty(result.ToString()))
+                if (String.IsNullOrEmpty(result))
                     return 2047;
 
-                return Convert.ToInt32(result.ToString());
+                return Convert.ToInt32(result);
             }
             catch (Exception ex)
             {
@@ -113,9 +113,7 @@ namespace WFCoreLib.ViewModels.Generic
             try
             {
                 var response = await client.PutAsync(url, content);
-                var stream = await response.Content.ReadAsStringAsync();
-                if (stream == null) return null;
-                return stream;
+                return await response.Content.ReadAsStringAsync();
             }
             catch (Exception ex)
             {
@@ -131,7 +129,6 @@ namespace WFCoreLib.ViewModels.Generic
         public async Task<brivoNorRoutingStatus> PutTransaction(brivoNorUserCredentials user, brivoNorTransactionNew transaction, string RoutingID)
         {
             var _brivoNorRoutingStatus = new brivoNorRoutingStatus();
-            brivoNorTransactionNew _transaction = new brivoNorTransactionNew();
             // Every row gets a value for every field of its block, keyed by ColumnName or by
             // FieldDesc when ColumnName is null. Double and integer fields get "0", all others "".
             if (transaction.Form != null && transaction.Form.Blocks != null)
@@ -187,9 +184,6 @@ namespace WFCoreLib.ViewModels.Generic
                 var _save = transaction.SaveAction;
                 var _attachments = transaction.AttachmentList;
                 ObservableCollection<brivoNorAttachmentList> _brivoNorAttachmentList = new ObservableCollection<brivoNorAttachmentList>();
-                // _transaction is the caller's object, not a copy. Changes made in the loop apply
-                // to transaction and are undone after it.
-                _transaction = transaction;
                 foreach (var attatchment in transaction.AttachmentList)
                 {
                     if (attatchment == null) { continue; }
@@ -197,13 +191,13 @@ namespace WFCoreLib.ViewModels.Generic
                     _brivoNorAttachmentList.Add(attatchment);
                     // Each partial request carries one attachment, SaveAction 0 and a fixed
                     // comment. The original comment and SaveAction are restored afterwards.
-                    _transaction.SaveAction = 0;
-                    _transaction.AttachmentList = _brivoNorAttachmentList;
-                    _transaction.RoutingData.Comments = "Attachment added seperately.";
-                    json = JsonConvert.SerializeObject(_transaction);
+                    transaction.SaveAction = 0;
+                    transaction.AttachmentList = _brivoNorAttachmentList;
+                    transaction.RoutingData.Comments = "Attachment added seperately.";
+                    json = JsonConvert.SerializeObject(transaction);
                     // Rows are rewritten into their key-value form before measuring, so the size
                     // checked is that of the body sent.
-                    json = await CreateBlockRowData(json, _transaction);
+                    json = await CreateBlockRowData(json, transaction);
                     size = json.Length / 1024;
                     if (size <= WorkflowBase.ContentSizeLimit)
                     {
@@ -262,14 +256,14 @@ namespace WFCoreLib.ViewModels.Generic
                 {
                     response = await client.PutAsync(url, content);
                 }
-                var stream = await response.Content.ReadAsStringAsync();
+                var responseText = await response.Content.ReadAsStringAsync();
                 // An empty response is treated as a failure.
-                if (string.IsNullOrEmpty(stream))
+                if (string.IsNullOrEmpty(responseText))
                 {
                     _brivoNorRoutingStatus.Message = "No confirmation received from the server.";
                     return _brivoNorRoutingStatus;
                 }
-                _brivoNorRoutingStatus = JsonConvert.DeserializeObject<brivoNorRoutingStatus>(stream);
+                _brivoNorRoutingStatus = JsonConvert.DeserializeObject<brivoNorRoutingStatus>(responseText);
                 return _brivoNorRoutingStatus;
             }
             catch (Exception ex)
@@ -330,13 +324,13 @@ namespace WFCoreLib.ViewModels.Generic
                     response = await client.PutAsync(url, content);
                 }
 
-                var stream = await response.Content.ReadAsStringAsync();
-                if (string.IsNullOrEmpty(stream))
+                var responseText = await response.Content.ReadAsStringAsync();
+                if (string.IsNullOrEmpty(responseText))
                 {
                     _brivoNorRoutingStatus.Message = "No confirmation received from the server.";
                     return _brivoNorRoutingStatus;
                 }
-                _brivoNorRoutingStatus = JsonConvert.DeserializeObject<brivoNorRoutingStatus>(stream);
+                _brivoNorRoutingStatus = JsonConvert.DeserializeObject<brivoNorRoutingStatus>(responseText);
                 return _brivoNorRoutingStatus;
             }
             catch (Exception ex)
