@@ -133,20 +133,20 @@ namespace WFAndroidMobile.Activities
 
             MenuInflater.Inflate(Resource.Menu.formworkflowmenu, _menu);
 
-            IMenuItem subMenu1Item = _menu.FindItem(Resource.Id.mnu_actions);
+            IMenuItem actionsItem = _menu.FindItem(Resource.Id.mnu_actions);
             if (ViewModel_WFTransaction.Transaction != null)
             {
-                ISubMenu subMenu1 = subMenu1Item.SubMenu;
+                ISubMenu actionsMenu = actionsItem.SubMenu;
 
 
                 // Clears the submenu before filling it, so each action from ActionBarList appears
                 // once, keyed by its numeric Key used as the menu item id.
-                subMenu1.Clear();
+                actionsMenu.Clear();
 
                 var values = ViewModel_WFTransaction.Transaction.ActionBarList.ToList();
                 foreach (var action in values)
                 {                  
-                    subMenu1.Add(0, action.Key, 0, action.Value);
+                    actionsMenu.Add(0, action.Key, 0, action.Value);
                 }
             }
 
@@ -222,16 +222,16 @@ namespace WFAndroidMobile.Activities
             {
                 MenuInflater.Inflate(Resource.Menu.formworkflowmenu, _menu);
 
-                IMenuItem subMenu1Item = _menu.FindItem(Resource.Id.mnu_actions);
+                IMenuItem actionsItem = _menu.FindItem(Resource.Id.mnu_actions);
                 if (ViewModel_WFTransaction.Transaction != null)
                 {
-                    ISubMenu subMenu1 = subMenu1Item.SubMenu;
+                    ISubMenu actionsMenu = actionsItem.SubMenu;
 
-                    subMenu1.Clear();
+                    actionsMenu.Clear();
                     var values = ViewModel_WFTransaction.Transaction.ActionBarList.ToList();
 
                     foreach (var action in values)
-                        subMenu1.Add(0, action.Key, 0, action.Value);
+                        actionsMenu.Add(0, action.Key, 0, action.Value);
                 }
             }
         }

@@ -124,7 +124,7 @@ namespace WFAndroidMobile.Adapters
                 // handler, attached when the row is first inflated, still starts the process and
                 // role that a recycled row now shows.
                 btnRoleArrow.Tag = groupPosition + ";" + childPosition;
-                if ((convertView == null))
+                if (convertView == null)
                 {
                     btnRoleArrow.Click += (obj, args) =>
                     {

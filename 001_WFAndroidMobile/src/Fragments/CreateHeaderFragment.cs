@@ -126,12 +126,12 @@ namespace WFAndroidMobile.Fragments
                         int margins = GlobalHelper.ConvertDpToPixels(20);
                         lbl.SetPadding(2, margins, 2, margins);
                         // The label and the field share the row with weights of 0.5 and 0.4.
-                        LinearLayout.LayoutParams param = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, 0.5f);
-                        llRow.AddView(lbl, param);
+                        LinearLayout.LayoutParams labelParams = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, 0.5f);
+                        llRow.AddView(lbl, labelParams);
 
                         View view = BuildField(block, field);
-                        LinearLayout.LayoutParams param2 = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, 0.4f);
-                        llRow.AddView(view, param2);
+                        LinearLayout.LayoutParams valueParams = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent, 0.4f);
+                        llRow.AddView(view, valueParams);
 
                         // This branch cannot be reached, because hidden fields are already
                         // filtered out above. Only visible rows are added.
